@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UI.Gamepad;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Pellaren.Vendors;
+using Pellaren.Workshop;
+using Environment = Pellaren.Vendors.Environment;
+namespace Menu
+{
+	/// <summary>
+	/// Add-on pack list. Only packs marked Shipped are shown, and a pack counts as installed when
+	/// its first bundle has an info file.
+	/// </summary>
+	public class AddonsMenu : MonoBehaviour
+	{
+		[Serializable]
+		public struct AddonItem
+		{
+			public Sprite Icon;
+
+			public string Key;
+
+			public int NumLevels;
+
+			public string UrlSteam;
+
+			public string UrlEpic;
+
+			public string UrlGog;
+
+			public string UrlHumble;
+
+			public bool Shipped;
+		}
+
+		[SerializeField]
+		private AddonsMenuItem _itemPrefab;
+
+		[SerializeField]
+		private Transform _container;
+
+		[SerializeField]
+		private AddonItem[] _items;
+
+		[SerializeField]
+		private AudioSource _audioSource;
+
+		[SerializeField]
+		private AudioClip _click;
+
+		private bool _loadingGame;
+
+		/// <summary>
+		/// Static so the flag survives the scene load started by a run click.
+		/// </summary>
+		public static bool WasVisible;
+
+		private List<AddonsMenuItem> _instances = new List<AddonsMenuItem>();
+
+		public bool Visible => gameObject.activeSelf;
+
+		private void OnRunClick(string key)
+		{
+			// Set before the guard so a repeated click still records that the menu was open.
+			WasVisible = true;
+			// Guards against starting a second async scene load while the first is pending.
+			if (!_loadingGame)
+			{
+				_audioSource.PlayOneShot(_click);
+				_loadingGame = true;
+				LevelSelector.DLCName = key;
+				SceneManager.LoadSceneAsync("LevelSelector");
+			}
+		}
+
+		private void OnBuyClick(string key)
+		{
+			AddonItem[] items = _items;
+			for (int i = 0; i < items.Length; i++)
+			{
+				AddonItem addonItem = items[i];
+				if (addonItem.Key != key)
+				{
+					continue;
+				}
+				// The store page is picked by the running platform's id; any platform not listed
+				// falls back to a general web page.
+				if ("Steam" == Environment.Id)
+				{
+					Environment.ShowWebPage(addonItem.UrlSteam, workshop: false);
+				}
+				else if ("Gog" == Environment.Id)
+				{
+					Environment.ShowWebPage(addonItem.UrlGog, workshop: false);
+				}
+				else if ("Humble" == Environment.Id)
+				{
+					Environment.ShowWebPage(addonItem.UrlHumble, workshop: false);
+				}
+				else if ("Epic" == Environment.Id)
+				{
+					Environment.ShowWebPage(addonItem.UrlEpic, workshop: false);
+				}
+				else
+				{
+					Environment.ShowWebPage("http://game-studio.example/", workshop: false);
+				}
+				// Keys are matched once; the first item with this key wins.
+				break;
+			}
+		}
+
+		public void OnCloseClick()
+		{
+			WasVisible = false;
+			gameObject.SetActive(false);
+		}
+
+		public void Show()
+		{
+			// Stores the current count before showing, so the badge reads zero on later checks
+			// until the set of uninstalled packs changes.
+			PlayerPrefs.SetInt("NewAddonsCount", NewAddonsCount);
+			gameObject.SetActive(true);
+			// Children are destroyed back to front because the child indexes shift as entries are
+			// removed.
+			for (int num = _container.childCount - 1; num >= 0; num--)
+			{
+				UnityEngine.Object.Destroy(_container.GetChild(num).gameObject);
+			}
+			_instances.Clear();
+			for (int i = 0; i < _items.Length; i++)
+			{
+				AddonItem addonItem = _items[i];
+				if (!addonItem.Shipped)
+				{
+					continue;
+				}
+				AddonsMenuItem component = UnityEngine.Object.Instantiate<GameObject>(_itemPrefab.gameObject).GetComponent<AddonsMenuItem>();
+				component.gameObject.SetActive(true);
+				component.transform.SetParent(_container, worldPositionStays: false);
+				if (File.Exists(Path.Combine(Path.Combine(LevelSelector.BundleRoot, addonItem.Key + "s1"), "info")))
+				{
+					component.Setup(addonItem.Key, addonItem.NumLevels, addonItem.Icon, bought: true, OnRunClick);
+				}
+				else
+				{
+					component.Setup(addonItem.Key, addonItem.NumLevels, addonItem.Icon, bought: false, OnBuyClick);
+				}
+				if (GamepadInfo.IsAlive)
+				{
+					// The index is over all items, so if item 0 is not shipped no entry starts
+					// selected; Update then falls back to the first entry.
+					component.Selected = i == 0;
+				}
+				_instances.Add(component);
+			}
+		}
+
+		public int NewAddonsCount
+		{
+			get
+			{
+				int num = 0;
+				AddonItem[] items = _items;
+				for (int i = 0; i < items.Length; i++)
+				{
+					AddonItem addonItem = items[i];
+					if (addonItem.Shipped && !File.Exists(Path.Combine(Path.Combine(LevelSelector.BundleRoot, addonItem.Key + "s1"), "info")))
+					{
+						num++;
+					}
+				}
+				// -1 is the default when nothing is stored yet, so a first run always reports the
+				// real count.
+				if (PlayerPrefs.GetInt("NewAddonsCount", -1) == num)
+				{
+					num = 0;
+				}
+				return num;
+			}
+		}
+
+		private void Update()
+		{
+			global::Rewired.Player player = GamepadInfo.Player;
+			if (player == null || !GamepadInfo.IsAlive)
+			{
+				return;
+			}
+			int num = 0;
+			for (int i = 0; i < _instances.Count; i++)
+			{
+				if (_instances[i].Selected)
+				{
+					num = i;
+					break;
+				}
+			}
+			if (player.GetButtonRepeating("SelectUp"))
+			{
+				// Adding Count before the modulo keeps the index from going negative: with 4
+				// entries, 0 moves to 3.
+				num = (num - 1 + _instances.Count) % _instances.Count;
+			}
+			if (player.GetButtonRepeating("SelectDown"))
+			{
+				num = (num + 1) % _instances.Count;
+			}
+			if (player.GetButtonDown("Confirm"))
+			{
+				// The run callback is used even for packs that are not installed.
+				OnRunClick(_instances[num].Key);
+			}
+			if (player.GetButtonDown("Cancel"))
+			{
+				OnCloseClick();
+			}
+			// Applied every frame so that exactly one entry holds the gamepad highlight.
+			for (int j = 0; j < _instances.Count; j++)
+			{
+				_instances[j].Selected = j == num;
+			}
+		}
+	}
+}

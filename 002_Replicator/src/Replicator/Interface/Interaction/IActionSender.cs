@@ -1,0 +1,7 @@
+namespace Replicator.Interface.Interaction
+{
+    public interface IActionSender
+    {
+        void SendAction(IAction action);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Replicator.Interface.Model
+{
+    public struct AddedProperty
+    {
+        public string Name;
+        public string TypeName;
+    }
+}
