@@ -4,22 +4,6 @@ using UnityEngine;
 public static partial class Locale
 {
     /// <summary>
-    /// Language whose table every getter below reads. Nothing is cached, so assigning a new value
-    /// switches all later lookups at once, but text already copied into UI elements stays as it was
-    /// until it is read again. An unassigned field holds the enum's zero value, so that language
-    /// needs a table too.
-    /// </summary>
-    public static Locales Current;
-
-    /// <summary>
-    /// Outer key is the language, inner key is the text identifier. Being static readonly, it can
-    /// only be assigned in a field initializer or static constructor of this class, which may sit
-    /// in another part of the partial class. The dictionaries inside it can still be changed at run
-    /// time.
-    /// </summary>
-    public static readonly Dictionary<Locales, Dictionary<string, string>> Translation;
-
-    /// <summary>
     /// Every getter here does two indexer lookups, Translation[Current] and then the key. If
     /// Current has no table, or that table lacks the key, the getter throws KeyNotFoundException
     /// instead of returning null or an empty string. So each language table must hold every key
@@ -271,7 +255,7 @@ public static partial class Locale
     public static string SoupRes { get { return Translation[Current]["SoupRes"]; } }
     public static string PlayerLogRes { get { return Translation[Current]["PlayerLogRes"]; } }
     public static string RamenRes { get { return Translation[Current]["RamenRes"]; } }
-    public static string ConsolesRes { get { return Translation[Current]["ConsolesRes"]; } }
+    public static string ConsoleRes { get { return Translation[Current]["ConsolesRes"]; } }
     public static string MangaRes { get { return Translation[Current]["MangaRes"]; } }
 
     /// <summary>

@@ -3,22 +3,6 @@ using System.Collections.Generic;
 public static partial class Locale
 {
     /// <summary>
-    /// Read on every property access rather than cached, so changing this value switches all later
-    /// lookups to the new language at once. Strings a caller already fetched and stored keep the
-    /// old language until they are read again. Before any property is read, it must hold a language
-    /// that has an entry in Translation, or the outer lookup throws KeyNotFoundException.
-    /// </summary>
-    public static Locale.Locales Current;
-    /// <summary>
-    /// Maps each language to its key-to-text table. The field is readonly but the dictionaries are
-    /// not, so entries can still be added or replaced after start-up, and every getter sees such
-    /// changes immediately. Lookups use the dictionary indexer, so an absent language or key throws
-    /// KeyNotFoundException and never yields null or a fallback string. Every key used below must
-    /// therefore be present in the table of every language that Current can take.
-    /// </summary>
-    public static readonly Dictionary<Locale.Locales, Dictionary<string, string>> Translation;
-
-    /// <summary>
     /// Each getter does two lookups: first the table for Current, then the key inside it. The key
     /// literal matches the property name character for character. Renaming a property without
     /// renaming its literal still compiles but changes nothing about the lookup, while editing the

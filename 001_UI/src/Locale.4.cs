@@ -3,20 +3,6 @@ using System.Collections.Generic;
 public static partial class Locale
 {
 	/// <summary>
-	/// Outer key is the language, inner key is the text key. The table must hold an entry for
-	/// Current, and that entry must hold every key used below: a missing language or key throws
-	/// KeyNotFoundException when the property is read, not when the table is built. Adding a
-	/// property here therefore means adding its key to every language's inner table.
-	/// </summary>
-	public static readonly Dictionary<Locales, Dictionary<string, string>> Translation;
-	/// <summary>
-	/// Changing this switches every property below at once, because each one looks its text up
-	/// again on every read and nothing is cached. Text already copied into a label keeps the old
-	/// language until it is read again. Any value of Locales that has no entry in Translation makes
-	/// every property throw.
-	/// </summary>
-	public static Locales Current;
-	/// <summary>
 	/// Each property is a fresh double lookup, language first and key second, so a caller that
 	/// shows the same text every frame pays two hash lookups each time. The key string is the
 	/// property name spelled the same way, and case matters, so renaming a property without

@@ -3,24 +3,6 @@ using System.Collections.Generic;
 public static partial class Locale
 {
     /// <summary>
-    /// Read again on every property access and never cached. Changing it affects the next read, but
-    /// strings that callers already stored keep the old language until they are fetched again.
-    /// Until it is assigned, it holds the enum's default value, and that value must have an entry
-    /// in Translation or every getter below throws.
-    /// </summary>
-    public static Locales Current;
-	/// <summary>
-	/// readonly only stops the outer reference from being replaced. It can be assigned only in a
-	/// field initializer or a static constructor of this class, in any part of the partial class.
-	/// Both dictionary levels stay mutable. Every getter does two indexer lookups, language first
-	/// and then key. A missing language or key throws KeyNotFoundException, with no fallback to
-	/// another language and no null returned in its place. If Translation itself is null, the first
-	/// read throws NullReferenceException. A null value stored in an inner dictionary comes back as
-	/// null.
-	/// </summary>
-	public static readonly Dictionary<Locales, Dictionary<string, string>> Translation;
-
-    /// <summary>
     /// The key looked up is the string literal, not the property name, so renaming a property
     /// leaves its key unchanged. Editing a literal means the same key must exist in every
     /// language's dictionary. Under the default string comparer, keys match by exact case, so the
@@ -603,6 +585,62 @@ public static partial class Locale
     public static string ugc5_name_49 => Translation[Current]["ugc5_name_49"];
 
     public static string ugc5_name_50 => Translation[Current]["ugc5_name_50"];
+
+    /// <summary>
+    /// Level names of the ugc6 pack, 01 to 52; level panels look them up by reflection.
+    /// </summary>
+    public static string ugc6_name_01 => Translation[Current]["ugc6_name_01"];
+    public static string ugc6_name_02 => Translation[Current]["ugc6_name_02"];
+    public static string ugc6_name_03 => Translation[Current]["ugc6_name_03"];
+    public static string ugc6_name_04 => Translation[Current]["ugc6_name_04"];
+    public static string ugc6_name_05 => Translation[Current]["ugc6_name_05"];
+    public static string ugc6_name_06 => Translation[Current]["ugc6_name_06"];
+    public static string ugc6_name_07 => Translation[Current]["ugc6_name_07"];
+    public static string ugc6_name_08 => Translation[Current]["ugc6_name_08"];
+    public static string ugc6_name_09 => Translation[Current]["ugc6_name_09"];
+    public static string ugc6_name_10 => Translation[Current]["ugc6_name_10"];
+    public static string ugc6_name_11 => Translation[Current]["ugc6_name_11"];
+    public static string ugc6_name_12 => Translation[Current]["ugc6_name_12"];
+    public static string ugc6_name_13 => Translation[Current]["ugc6_name_13"];
+    public static string ugc6_name_14 => Translation[Current]["ugc6_name_14"];
+    public static string ugc6_name_15 => Translation[Current]["ugc6_name_15"];
+    public static string ugc6_name_16 => Translation[Current]["ugc6_name_16"];
+    public static string ugc6_name_17 => Translation[Current]["ugc6_name_17"];
+    public static string ugc6_name_18 => Translation[Current]["ugc6_name_18"];
+    public static string ugc6_name_19 => Translation[Current]["ugc6_name_19"];
+    public static string ugc6_name_20 => Translation[Current]["ugc6_name_20"];
+    public static string ugc6_name_21 => Translation[Current]["ugc6_name_21"];
+    public static string ugc6_name_22 => Translation[Current]["ugc6_name_22"];
+    public static string ugc6_name_23 => Translation[Current]["ugc6_name_23"];
+    public static string ugc6_name_24 => Translation[Current]["ugc6_name_24"];
+    public static string ugc6_name_25 => Translation[Current]["ugc6_name_25"];
+    public static string ugc6_name_26 => Translation[Current]["ugc6_name_26"];
+    public static string ugc6_name_27 => Translation[Current]["ugc6_name_27"];
+    public static string ugc6_name_28 => Translation[Current]["ugc6_name_28"];
+    public static string ugc6_name_29 => Translation[Current]["ugc6_name_29"];
+    public static string ugc6_name_30 => Translation[Current]["ugc6_name_30"];
+    public static string ugc6_name_31 => Translation[Current]["ugc6_name_31"];
+    public static string ugc6_name_32 => Translation[Current]["ugc6_name_32"];
+    public static string ugc6_name_33 => Translation[Current]["ugc6_name_33"];
+    public static string ugc6_name_34 => Translation[Current]["ugc6_name_34"];
+    public static string ugc6_name_35 => Translation[Current]["ugc6_name_35"];
+    public static string ugc6_name_36 => Translation[Current]["ugc6_name_36"];
+    public static string ugc6_name_37 => Translation[Current]["ugc6_name_37"];
+    public static string ugc6_name_38 => Translation[Current]["ugc6_name_38"];
+    public static string ugc6_name_39 => Translation[Current]["ugc6_name_39"];
+    public static string ugc6_name_40 => Translation[Current]["ugc6_name_40"];
+    public static string ugc6_name_41 => Translation[Current]["ugc6_name_41"];
+    public static string ugc6_name_42 => Translation[Current]["ugc6_name_42"];
+    public static string ugc6_name_43 => Translation[Current]["ugc6_name_43"];
+    public static string ugc6_name_44 => Translation[Current]["ugc6_name_44"];
+    public static string ugc6_name_45 => Translation[Current]["ugc6_name_45"];
+    public static string ugc6_name_46 => Translation[Current]["ugc6_name_46"];
+    public static string ugc6_name_47 => Translation[Current]["ugc6_name_47"];
+    public static string ugc6_name_48 => Translation[Current]["ugc6_name_48"];
+    public static string ugc6_name_49 => Translation[Current]["ugc6_name_49"];
+    public static string ugc6_name_50 => Translation[Current]["ugc6_name_50"];
+    public static string ugc6_name_51 => Translation[Current]["ugc6_name_51"];
+    public static string ugc6_name_52 => Translation[Current]["ugc6_name_52"];
 
     /// <summary>
     /// These ugc5 descriptions run from s1_0 to s2_9, which is 2 × 10 = 20 keys. Using the same s{n

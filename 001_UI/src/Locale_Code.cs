@@ -2,21 +2,6 @@ using System.Collections.Generic;
 
 public static partial class Locale
 {
-    /// <summary>
-    /// The language used by every getter below. It is read on each call and nothing is cached, so
-    /// assigning a new value changes the next text returned. Until it is assigned it holds the zero
-    /// value of Locales.
-    /// </summary>
-    public static Locales Current;
-
-    /// <summary>
-    /// Outer key is the language and inner key is the text key. Every getter indexes both levels
-    /// with the Dictionary indexer, so a language missing from the outer table, or a key missing
-    /// from that language's table, throws KeyNotFoundException instead of returning null or an
-    /// empty string.
-    /// </summary>
-    public static readonly Dictionary<Locales, Dictionary<string, string>> Translation;
-
     // Exposed translations
     public static string ugc2_name_17
     {

@@ -207,7 +207,7 @@ namespace Client
             _modelObserver = new ModelObserver<TVModel>(model, CreateReplica, DestroyReplica);
             _actionSender = new Server.TVClient(_modelObserver, LevelLoader.IsEditing);
             _runtime = new GameRuntime();
-            _runtime.RailsRuntime.SetTerrainSize(model.TerrainModel.Width.V);
+            _runtime.RailsRuntime.SetTerrainSize(model.TerrainModel.Width.V, model.TerrainModel.Height.V);
 
             _modelObserver.RegisterReplica<TerrainModel>(Prefabs.Replicas.Terrain);
             _modelObserver.RegisterReplica<LevelObjectModel>(Prefabs.Replicas.LevelObject);

@@ -14,6 +14,15 @@ namespace Client
 	public class TVReplica<TProperty> : CachedComponentsBehaviour, IReplicaView, IPropertyView
 		where TProperty : IModelProperty
 	{
+		/// <summary>
+		/// Shortcuts to the live level's statics, for the replicas.
+		/// </summary>
+		protected static TVModel Model { get { return Game.Model; } }
+		protected static global::Client.Runtime.GameRuntime Runtime { get { return Game.Runtime; } }
+		protected static Server.TVClient ActionSender { get { return Game.ActionSender; } }
+		protected static Server.TVController Controller { get { return Game.Controller; } }
+		protected static UI.ViewControllers.GameCanvasVC GameCanvasVC { get { return Game.GameCanvasVC; } }
+
 		protected virtual void ReplicaAdded(TProperty property, TVModel model)
 		{
 		}

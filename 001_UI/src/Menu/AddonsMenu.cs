@@ -5,11 +5,11 @@ using System.Linq;
 using UI.Gamepad;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Pellaren.Vendors;
 using Pellaren.Workshop;
-using Environment = Pellaren.Vendors.Environment;
 namespace Menu
 {
+	using static Pellaren.Vendors;
+
 	/// <summary>
 	/// Add-on pack list. Only packs marked Shipped are shown, and a pack counts as installed when
 	/// its first bundle has an info file.
@@ -90,23 +90,23 @@ namespace Menu
 				// falls back to a general web page.
 				if ("Steam" == Environment.Id)
 				{
-					Environment.ShowWebPage(addonItem.UrlSteam, workshop: false);
+					Environment.ShowWebPage(addonItem.UrlSteam, false);
 				}
 				else if ("Gog" == Environment.Id)
 				{
-					Environment.ShowWebPage(addonItem.UrlGog, workshop: false);
+					Environment.ShowWebPage(addonItem.UrlGog, false);
 				}
 				else if ("Humble" == Environment.Id)
 				{
-					Environment.ShowWebPage(addonItem.UrlHumble, workshop: false);
+					Environment.ShowWebPage(addonItem.UrlHumble, false);
 				}
 				else if ("Epic" == Environment.Id)
 				{
-					Environment.ShowWebPage(addonItem.UrlEpic, workshop: false);
+					Environment.ShowWebPage(addonItem.UrlEpic, false);
 				}
 				else
 				{
-					Environment.ShowWebPage("http://game-studio.example/", workshop: false);
+					Environment.ShowWebPage("http://game-studio.example/", false);
 				}
 				// Keys are matched once; the first item with this key wins.
 				break;

@@ -6,7 +6,6 @@ using Hull.Unity.Pooling;
 using Menu.Workshop;
 using UnityEngine;
 using UnityEngine.UI;
-using Pellaren.Vendors;
 using Pellaren.Workshop;
 namespace Menu
 {

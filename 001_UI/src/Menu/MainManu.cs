@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Hull.Unity.Animation;
 using Hull.Unity.Pooling;
-using Locale;
+using Locales = Locale.Locales;
 using UI;
 using UI.Gamepad;
 using UI.ViewControllers;
@@ -16,7 +16,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Client;
-using Pellaren.Vendors;
 using Menu.Workshop;
 
 namespace Menu
@@ -339,9 +338,9 @@ namespace Menu
 				// An unparsable stored locale throws, is caught, and leaves the current locale
 				// unchanged.
 				Locales locales = (Locales)Enum.Parse(typeof(Locales), PersistentData.GetString("Options:Locale", GetDefaultLocale().ToString()));
-				if (Locale.Locale.Current != locales)
+				if (Locale.Current != locales)
 				{
-					Locale.Locale.Current = locales;
+					Locale.Current = locales;
 					Localized.FireLocaleChanged();
 				}
 			}
@@ -358,7 +357,7 @@ namespace Menu
 			try
 			{
 				string localeId = Pellaren.Vendors.Environment.LocaleId;
-				foreach (KeyValuePair<Locales, Dictionary<string, string>> item in global::Locale.Locale.Translation)
+				foreach (KeyValuePair<Locales, Dictionary<string, string>> item in global::Locale.Translation)
 				{
 					// Throws if a translation lacks the "STEAM_ID" entry; the catch then falls
 					// back to English.

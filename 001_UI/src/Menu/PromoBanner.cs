@@ -3,7 +3,6 @@ using System;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 
-using Environment = Pellaren.Vendors.Environment;
 using Hull.Unity.Animation;
 
 using System.Linq;
@@ -12,6 +11,7 @@ using Hull.Unity.Pooling;
 
 namespace Menu
 {
+    using static Pellaren.Vendors;
 	public class PromoBanner : MonoBehaviour
 	{
         #region Serializable Fields

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Pellaren.Vendors;
+using static Pellaren.Vendors;
 
 namespace Menu
 {

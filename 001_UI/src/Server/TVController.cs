@@ -7,13 +7,14 @@ using Hull.Extensions;
 
 using Replicator;
 using Replicator.Implementation.Controller;
-using Replicator.Implementation.Interaction;
 using Replicator.Implementation.Model;
 using Replicator.Interface.Controller;
+using Replicator.Interface.Interaction;
 using Replicator.Interface.Model;
 
+using Server.ActionHandlers;
+using Server.ActionHandlers.LevelEditor;
 using Server.Updaters;
-using Server.Validators;
 
 using Shared;
 using Shared.Actions;
@@ -24,7 +25,6 @@ using UnityEngine;
 
 using Object = UnityEngine.Object;
 
-using Command = Shared.Model.Command;
 using Random = UnityEngine.Random;
 
 namespace Server
@@ -43,6 +43,55 @@ namespace Server
         /// Produces a new GUID on every read, so two reads never return the same id.
         /// </summary>
         public static string UniqueId { get { return Guid.NewGuid().ToString(); } }
+
+        /// <summary>
+        /// Actions run at once inside SendAction, so a sender reads their result on its next line.
+        /// </summary>
+        public TVController(TVModel model, TVClient client) : base(model, new IClient[] { client }, true)
+        {
+            _levelObjectAffectedIndiciesCache = new Dictionary<string, int[]>();
+            _specialMechanicsUpdater = new SpecialMechanicsUpdater(model);
+
+            RegisterActionHandler(new AddBridgeActionHandler());
+            RegisterActionHandler(new AddLevelObjectActionHandler());
+            RegisterActionHandler(new AddTrainActionHandler());
+            RegisterActionHandler(new BridgeBuiltActionHandler());
+            RegisterActionHandler(new BuildProductionActionHandler());
+            RegisterActionHandler(new ChangeFundsActionHandler());
+            RegisterActionHandler(new ChangeGameStatusActionHandler());
+            RegisterActionHandler(new ChangeProducingResourceActionHandler());
+            RegisterActionHandler(new ControlTrainActionHandler());
+            RegisterActionHandler(new DispatchTrainActionHandler());
+            RegisterActionHandler(new OpenGateActionHandler());
+            RegisterActionHandler(new RepairTrainActionHandler());
+            RegisterActionHandler(new RestartLevelActionHandler());
+            RegisterActionHandler(new ScheduleTrainActionHandler());
+            RegisterActionHandler(new SetNextTrainActionHandler());
+            RegisterActionHandler(new SetRailsActionHandler());
+            RegisterActionHandler(new SwitchArrowActionHandler());
+            RegisterActionHandler(new SynchronizeObjectParametersActionHandler());
+            RegisterActionHandler(new UpgradeTrainActionHandler());
+            RegisterActionHandler(new ChangeLevelObjectActionHandler());
+            RegisterActionHandler(new ChangeProductionRequirementsActionHandler());
+            RegisterActionHandler(new DeleteLevelObjectActionHandler());
+            RegisterActionHandler(new RandomizeLevelActionHandler());
+            RegisterActionHandler(new RenameLevelActionHandler());
+            RegisterActionHandler(new ResizeTerrainActionHandler());
+            RegisterActionHandler(new SetBuildScheduleActionHandler());
+            RegisterActionHandler(new SetGeneralSettingsActionHandler());
+            RegisterActionHandler(new SetQuestActionHandler());
+            RegisterActionHandler(new SetRewardCoefficientActionHandler());
+            RegisterActionHandler(new SetTerrainLevelActionHandler());
+            RegisterActionHandler(new SetTerrainTextureActionHandler());
+            RegisterActionHandler(new UpdateBoosterRadiusActionHandler());
+
+            RegisterUpdater(new GeneralUpdater());
+            RegisterUpdater(new ProductionsUpdater());
+            RegisterUpdater(new TrainsUpdater());
+            RegisterUpdater(new ColorTrainsUpdater());
+            RegisterUpdater(new ElectricityUpdater());
+            RegisterUpdater(_specialMechanicsUpdater);
+        }
 
         /// <summary>
         /// Left empty so the controller runs only when ForceStart is called.

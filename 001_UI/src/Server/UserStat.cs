@@ -7,7 +7,6 @@ using Hull.Types;
 using Replicator;
 
 using Server.Updaters;
-using Server.Validators;
 
 using Shared.Model;
 

@@ -46,7 +46,7 @@ namespace UI
 			return Input.GetKeyUp(GetKeyCode(name, deflt, false)) || Input.GetKeyUp(GetKeyCode(name, alternative, true));
 		}
 
-		public static KeyCode GetKeyCode(string name, KeyCode deflt, bool alternative)
+		public static KeyCode GetKeyCode(string name, KeyCode deflt = KeyCode.None, bool alternative = false)
 		{
 			KeyCode keyCode;
 			Dictionary<string, KeyCode> keyCache = alternative ?
@@ -74,7 +74,7 @@ namespace UI
 			return keyCode;
 		}
 
-		public static KeyCode GetKeyCode(string name, string deflt, bool alternative)
+		public static KeyCode GetKeyCode(string name, string deflt, bool alternative = false)
 		{
 			KeyCode keyCode;
 			Dictionary<string, KeyCode> keyCache = alternative ?

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 namespace UI
@@ -17,8 +18,31 @@ namespace UI
 
 		#pragma warning restore 0649
 
+		/// <summary>
+		/// Moves the panel by the shortest shift that puts it wholly inside one of the areas (the
+		/// special area, fitted to the depot first, included); a panel already inside one stays.
+		/// A panel larger than an area is aligned to the area's left or top edge.
+		/// </summary>
 		public void PlaceInside(RectTransform rt)
 		{
+			RecalculateSpecialArea();
+			Rect rect = RectTransformToScreenSpace(rt);
+			Vector2 best = Vector2.zero;
+			float bestDistance = float.MaxValue;
+			foreach (RectTransform area in _areas.Append(_specialArea))
+			{
+				Rect a = RectTransformToScreenSpace(area);
+				Vector2 shift = new Vector2(
+					Mathf.Max(a.xMin - rect.xMin, Mathf.Min(0, a.xMax - rect.xMax)),
+					Mathf.Max(a.yMin - rect.yMin, Mathf.Min(0, a.yMax - rect.yMax)));
+				if (shift.sqrMagnitude < bestDistance)
+				{
+					bestDistance = shift.sqrMagnitude;
+					best = shift;
+				}
+			}
+			// The rects have a top-left origin, so a shift down the screen lowers position.y.
+			rt.position += new Vector3(best.x, -best.y, 0);
 		}
 
 		/// <summary>

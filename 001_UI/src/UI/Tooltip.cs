@@ -1,3 +1,4 @@
+using System.Linq;
 using Client;
 using Hull.Extensions;
 using Hull.Unity.Types;

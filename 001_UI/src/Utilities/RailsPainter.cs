@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Client;
-using Client.Game.Runtime;
 using Client.Runtime.Utils;
 using Hull.Extensions;
 using Hull.Types;
@@ -177,9 +176,9 @@ namespace Utilities
 
                 // Guards the preview array write; a cell outside the array is refused and leaves
                 // the available set empty.
-                if (index >= 0 && index < RailsRuntime.BuildingRails.Length)
+                if (index >= 0 && index < Game.Runtime.RailsRuntime.BuildingRails.Length)
                 {
-                    RailsRuntime.BuildingRails[index] = mask;
+                    Game.Runtime.RailsRuntime.BuildingRails[index] = mask;
 
                     if (CanBuild(model, x, y, dir, false))
                         _availableCells.Add(cell + dir.Delta);
@@ -348,7 +347,7 @@ namespace Utilities
                 var index = terrainModel.GetCellIndex(point.X, point.Y);
                 // Clears preview rails only for cells still on the path, so it must run before the
                 // path is changed.
-                RailsRuntime.BuildingRails[index] = default(DirectionMask);
+                Game.Runtime.RailsRuntime.BuildingRails[index] = default(DirectionMask);
             }
         }
 
@@ -406,9 +405,9 @@ namespace Utilities
                     var index = terrainModel.GetCellIndex(point.X, point.Y);
                     // Only cells with both directions known are written; the build time lets the
                     // preview be animated from the moment it was placed.
-                    RailsRuntime.BuildingRails[index] = curdir | nextdir;
-                    RailsRuntime.BuildingDirection[index] = nextdir;
-                    RailsRuntime.BuildTime[index] = Time.timeSinceLevelLoad;
+                    Game.Runtime.RailsRuntime.BuildingRails[index] = curdir | nextdir;
+                    Game.Runtime.RailsRuntime.BuildingDirection[index] = nextdir;
+                    Game.Runtime.RailsRuntime.BuildTime[index] = Time.timeSinceLevelLoad;
                 }
 
                 curdir = nextdir.Negative;

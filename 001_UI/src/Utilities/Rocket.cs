@@ -1,7 +1,6 @@
 using Client;
 using Client.Runtime;
 using Hull.Types;
-using Shared.Runtime.Animations;
 using UnityEngine;
 
 namespace Utilities

@@ -1,13 +1,9 @@
 using Client;
-using Client.Controllers;
-using Client.Core;
 using Client.Runtime;
-using Client.Runtime.TileLand;
 using Hull.Extensions;
 using Hull.Types;
 using Shared.Model;
 using Shared.Model.Utils;
-using Shared.Runtime;
 using UnityEngine;
 using World;
 

@@ -16,7 +16,6 @@ using Client.Replicas;
 using Utilities;
 using UI.ViewControllers;
 using System.Globalization;
-using Hull.Unity.EnhancedTouch;
 using Server.Updaters;
 
 namespace World

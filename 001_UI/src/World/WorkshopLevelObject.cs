@@ -51,6 +51,14 @@ namespace World
 					foreach (var filePath in dstLocals)
 					{
 						string extension = Path.GetExtension(filePath).ToLower();
+						// The publisher writes the parameters beside the model file, as
+						// "<model file>.data"; the model itself is art and stands here as a blank
+						// child named after its file.
+						if (extension == ".data")
+						{
+							Parameters = new Shared.Model.LevelObjectParameters(File.ReadAllText(filePath));
+							new UnityEngine.GameObject(Path.GetFileNameWithoutExtension(filePath)).transform.SetParent(transform, false);
+						}
 					}
 					Loaded = true;
 				}

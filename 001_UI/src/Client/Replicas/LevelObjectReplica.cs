@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Hull.Extensions;
-using Hull.Tasking;
 using Hull.Types;
 using Hull.Unity.Pooling;
 using Replicator.Implementation.Model;
@@ -12,7 +11,6 @@ using UI.ViewControllers;
 using Shared.Model;
 using Shared.Model.Utils;
 using Shared.Actions;
-using Game;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -22,15 +22,15 @@ namespace Client.Runtime
         }
 
         /// <summary>
-        /// All per-cell arrays are reallocated to size*size, discarding their old contents; they
-        /// must stay the same length as the terrain's cell count.
+        /// All per-cell arrays are reallocated to width*height, discarding their old contents;
+        /// they must stay the same length as the terrain's cell count.
         /// </summary>
-        public void SetTerrainSize(int size)
+        public void SetTerrainSize(int width, int height)
         {
-            this.BuildingRails = new DirectionMask[size * size];
-            this.BuildingDirection = new Direction[size * size];
-            this.CellHilights = new RailsRuntime.CellHilight[size * size];
-            this.BuildTime = new float[size * size];
+            this.BuildingRails = new DirectionMask[width * height];
+            this.BuildingDirection = new Direction[width * height];
+            this.CellHilights = new RailsRuntime.CellHilight[width * height];
+            this.BuildTime = new float[width * height];
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace Menu.Workshop
             else
             {
                 // don't wait for children, because this level is not using any workshop items
-                LevelLoader.LoadWorkshop();
+                _children = new List<WorkshopLevelObject>();
             }
         }
 

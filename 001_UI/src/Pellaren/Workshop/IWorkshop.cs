@@ -1,6 +1,6 @@
 using System;
 using Client;
-using Client.HighScores;
+using static Client.HighScores;
 using System.Collections.Generic;
 using UnityEngine;
 

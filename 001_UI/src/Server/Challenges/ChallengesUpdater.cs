@@ -1,7 +1,6 @@
 using System;
 using Hull.Extensions;
 using Shared.Model;
-using UI.Statistic;
 using UnityEngine;
 
 namespace Server.Challenges

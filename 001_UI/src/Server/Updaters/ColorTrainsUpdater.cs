@@ -47,7 +47,7 @@ namespace Server.Updaters
                         KeyValuePair<string, ProductionModel> p = productionKvp;
                         if (controller.Configuration.ProductionObjectParameters[model.LevelObjectsModel.Objects[p.Key].PrefabId.V].SpecialMechanics != ProductionObjectSpecialMechanics.None)
                             continue;
-                        if (p.Value.ProducingResource.V < ResourceType.rRedTrain || p.Value.ProducingResource.V > ResourceType.rBlackTrain || p.Value.Incomplete.V)
+                        if (p.Value.ProducingResource.V < ResourceType.ColorA || p.Value.ProducingResource.V > ResourceType.ColorH || p.Value.Incomplete.V)
                             continue;
                         // The break below ends forced mode as soon as one production receives a
                         // train.
@@ -68,7 +68,7 @@ namespace Server.Updaters
 
                     // Runs only if ForcedProduction is still set, because a successful refill
                     // above clears it, and that case would hit an empty key here.
-                    if (colorTrainsModel.ForcedTimeout.V <= 0)
+                    if (colorTrainsModel.ForcedTimeout.V <= 0 && !string.IsNullOrEmpty(colorTrainsModel.ForcedProduction.V))
                     {
                         ProductionModel production = model.LevelObjectsModel.Productions[colorTrainsModel.ForcedProduction.V];
                         if (!production.Blocked.V && model.TrainsModel.NextTrain.V >= 0)
@@ -212,11 +212,11 @@ namespace Server.Updaters
 
         public static bool IsColoredResource(ResourceType rt)
         {
-            return rt >= ResourceType.rRedTrain && rt <= ResourceType.rBlackTrain;
+            return rt >= ResourceType.ColorA && rt <= ResourceType.ColorH;
         }
 
         /// <summary>
-        /// Each build-schedule mask bit i selects colour rRedTrain+i. One random incomplete
+        /// Each build-schedule mask bit i selects colour ColorA+i. One random incomplete
         /// production among those colours is built. Find throws if a masked colour has no
         /// production.
         /// </summary>
@@ -226,7 +226,7 @@ namespace Server.Updaters
             {
                 if(buildScheduleItem.Scheduled == model.ColorTrainsModel.TrainsScheduled.V)
                 {
-                    var toBuild = Enumerable.Range(0, 8).Where(i => (buildScheduleItem.Mask & (1 << i)) != 0).Select(i => Find(model, (ResourceType)(ResourceType.rRedTrain + i))).Where(p => p.Value.Incomplete.V).OrderBy(p => UnityEngine.Random.value).FirstOrDefault();
+                    var toBuild = Enumerable.Range(0, 8).Where(i => (buildScheduleItem.Mask & (1 << i)) != 0).Select(i => Find(model, (ResourceType)(ResourceType.ColorA + i))).Where(p => p.Value.Incomplete.V).OrderBy(p => UnityEngine.Random.value).FirstOrDefault();
                     if(toBuild.Value != null)
                     {
                         var id = toBuild.Key;
@@ -245,8 +245,8 @@ namespace Server.Updaters
         {
             // The key is an unordered colour-pair bitmask. Red with the third colour gives 1|4 =
             // 5, and equal colours set a single bit. Missing pairs default to 10.
-            int key = 1 << ((int)a - (int)ResourceType.rRedTrain);
-            key |= 1 << ((int)b - (int)ResourceType.rRedTrain);
+            int key = 1 << ((int)a - (int)ResourceType.ColorA);
+            key |= 1 << ((int)b - (int)ResourceType.ColorA);
             
             int value;
             if (!model.ColorTrainsModel.RewardCoefficient.TryGetValue(key, out value))

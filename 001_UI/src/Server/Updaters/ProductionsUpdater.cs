@@ -105,7 +105,7 @@ namespace Server.Updaters
 							// The timer still advances when the building is unpowered, but
 							// isProducing stays false, so the booster and freezer bookkeeping
 							// treat it as idle.
-							var timeToProduce = productionModel.TimeToProduce.V;
+							float timeToProduce = productionModel.TimeToProduce.V;
 							if (levelObjectParameters.SpecialMechanics == ProductionObjectSpecialMechanics.Market)
 							{
 								// A market ignores its configured time and completes every 0.2

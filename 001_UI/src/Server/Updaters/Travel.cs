@@ -9,8 +9,6 @@ using Replicator.Interface.Controller;
 using Server.Challenges;
 using Shared.Model;
 using Shared.Model.Utils;
-using Client.Client.Prefs;
-using Server.Updaters.Travelling;
 namespace Server.Updaters
 {
  
@@ -344,7 +342,7 @@ namespace Server.Updaters
         private static void CheckDefeat(TVModel model, TVController controller)
         {
             // Once any defeat reason is set, it is never re-evaluated.
-            if (model.GeneralModel.DefeatReason.V != DefeatReason.NoDefeat)
+            if (model.GeneralModel.DefeatReason.V != DefeatReason.None)
                 return;
 
             // m ends up as the cheapest repair among broken trains. With no trains at all, it

@@ -1,7 +1,6 @@
 using Client;
 using Hull.Types;
 using Replicator.Interface.Interaction;
-using Runtime.UnityExtensions;
 using Shared.Actions;
 using UI.ViewControllers;
 using UnityEngine;

@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Client;
 using Client.Runtime;
 using Client.Runtime.Utils;
 using Hull.Extensions;
 using Hull.Types;
-using Localization;
 using Replicator.Interface.Interaction;
 using Shared.Actions;
 using Shared.Actions.LevelEditor;
-using Shared.Extensions;
 using Shared.Model;
 using Shared.Model.Utils;
 using Server;
@@ -73,6 +72,21 @@ namespace UI.Controllers
     public override void OnPointerDown(PointerEventData eventData)
     {
       base.OnPointerDown(eventData);
+      SnapshotHilights();
+    }
+
+    /// <summary>
+    /// Starts a path on a cell chosen with the gamepad, as a left press on it does.
+    /// </summary>
+    public void StartPainting(Vector2I cell)
+    {
+      RailsPainter.Start(Game.Model, cell.X, cell.Y);
+      UpdateAvailableCells();
+      SnapshotHilights();
+    }
+
+    private void SnapshotHilights()
+    {
       if (RailsPainter.Count > 0)
       {
         RailsRuntime.ShowBuildingGrid(true);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Client;
 using Client.Runtime.Utils;
-using Client.Types.PrefabsHolder;
 using Hull.Types;
 using Shared.Actions;
 using Shared.Model.Utils;

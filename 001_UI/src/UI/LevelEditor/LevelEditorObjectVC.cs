@@ -14,8 +14,6 @@ using Shared.Actions;
 using Shared.Actions.LevelEditor;
 using Shared.Model;
 using UI.Controllers.LevelEditor;
-using Util;
-using Pellaren.Vendors;
 using Pellaren.Workshop;
 using World;
 using UnityEngine;

@@ -91,9 +91,9 @@ namespace UI.LevelEditor
         private void OnRuntimeChange()
         {
             var runtime = Client.Game.Runtime.LevelEditorRuntime;
-            // Basic mode leaves the panel and mode button as they are; every other mode hides the
+            // Mode None leaves the panel and mode button as they are; every other mode hides the
             // panel unless it is WorkshopObjects.
-            if (runtime.Mode != LevelEditorRuntime.LevelEditorStateMode.Basic)
+            if (runtime.Mode != LevelEditorRuntime.LevelEditorStateMode.None)
             {
                 var m = runtime.Mode == LevelEditorRuntime.LevelEditorStateMode.WorkshopObjects;
                 _workshopObjectsPanel.SetActive(m);

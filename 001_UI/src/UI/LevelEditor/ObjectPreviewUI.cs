@@ -1,4 +1,3 @@
-using Client.Map;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Client.Base;
-using Client.Map;
 using Hull.Unity.Pooling;
 using Hull.Unity.Extensions;
 using Utilities.LevelEditor;

@@ -1,6 +1,5 @@
 using System.Globalization;
 using Client;
-using Model;
 using Shared.Actions.LevelEditor;
 using UnityEngine;
 using UnityEngine.UI;

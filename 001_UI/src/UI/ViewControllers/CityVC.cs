@@ -5,7 +5,6 @@ using Hull.Unity.Animation;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using World.LPT;
 using Shared.Model;
 using UI.Controllers.LevelEditor;
 using World;

@@ -34,7 +34,7 @@ namespace UI.ViewControllers
 	    }
 	    
 	    // This runs on every change, including a return to None.
-	    Game.GameCanvasVC.TooltipVC.Hide();
+	    Game.GameCanvasVC.TooltipVC.Hide(null, true);
 
 	    if (property.V != DefeatReason.None) {
 		// The Bankrupt stat is counted for every defeat reason. Editor levels send no analytics.

@@ -1,5 +1,8 @@
 namespace UI.ViewControllers
 {
+	using System.Collections.Generic;
+	using System.Linq;
+	using Hull.Unity.Pooling;
 	using Replicator.Implementation.View;
 
 	using Shared.Actions;
@@ -49,6 +52,11 @@ namespace UI.ViewControllers
 		/// Цена покупки локомотива
 		/// </summary>
 		private int _trainPrice;
+
+		/// <summary>
+		/// Depot rows by train id
+		/// </summary>
+		private readonly Dictionary<int, DepotTrainVC> _rows = new Dictionary<int, DepotTrainVC>();
 
 		private void Awake()
 		{
@@ -101,6 +109,33 @@ namespace UI.ViewControllers
 
 				this._trainPrice = Client.Game.Settings.GetEnginePrice(trainPrefab.Parameters);
 				this._addTrainPrice.text = MoneyUtils.FormatCurrency(this._trainPrice);
+			}
+
+			// One row per depot train (special trains have none), made when the train first
+			// appears; a new row is filled in full, the others only with what changed.
+			foreach (var pair in property.Trains)
+			{
+				if (pair.Value.IsSpecial.V)
+				{
+					continue;
+				}
+
+				if (this._rows.TryGetValue(pair.Key, out DepotTrainVC row))
+				{
+					row.UpdateUI(pair.Value);
+				}
+				else
+				{
+					row = this._rows[pair.Key] = Pool.Instantiate(PrefabsHolder.Prefabs.UI.DepotTrainVC);
+					row.TrainId = pair.Key;
+					row.UpdateUI(pair.Value, true);
+				}
+			}
+
+			foreach (int trainId in this._rows.Keys.Where(id => !property.Trains.ContainsKey(id)).ToList())
+			{
+				Pool.Destroy(this._rows[trainId]);
+				this._rows.Remove(trainId);
 			}
 
 			// Если мы не можем купить следующий поезд - выключаем кнопку купить

@@ -1,7 +1,5 @@
 namespace UI.ViewControllers
 {
-	using TooltipStuff.C;
-	using TooltipStuff.M;
 	using Shared.Model;
 	using UnityEngine;
 	using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Client;
-using Client.Game.Events;
 using Hull.Extensions;
 using Hull.Unity.Extensions;
 using Hull.Unity.Pooling;
@@ -17,7 +16,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
 using Utilities;
-using Pellaren.Vendors;
+using static Pellaren.Vendors;
 
 namespace UI.ViewControllers
 {
@@ -499,6 +498,8 @@ namespace UI.ViewControllers
 
 		void Update()
 		{
+			GamepadController.Update();
+
 			if (_lastToggleTime > 0f)
 			{
 				// Counts down only while game time advances (a zero or negative frame delta means

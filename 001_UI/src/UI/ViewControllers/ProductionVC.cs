@@ -5,7 +5,6 @@ using Client;
 using Hull.Extensions;
 using Hull.Unity.Extensions;
 using Hull.Unity.Pooling;
-using Replicator.Implementation.Extensions;
 using Shared.Actions;
 using Shared.Model;
 using UI.Gamepad;
@@ -140,7 +139,7 @@ namespace UI.ViewControllers {
                 else if (_productionObject.Parameters.SpecialMechanics == ProductionObjectSpecialMechanics.PaidDrivethrough)
                     _tooltip.SetKey("PaidDrivethrough");
                  else if (_productionObject.Parameters.SpecialMechanics == ProductionObjectSpecialMechanics.IncrementalPaidDrivethrough)
-                    _tooltip.SetKey("IncrementalPaidDrivethrough");
+                    _tooltip.SetKey("ProgressivePaidDrivethrough");
                 else if (_productionObject.Parameters.SpecialMechanics == ProductionObjectSpecialMechanics.TimeFreeze)
                     _tooltip.SetKey("Inhibitor");
                 else if (_productionObject.Parameters.SpecialMechanics == ProductionObjectSpecialMechanics.Booster)

@@ -6,10 +6,10 @@ using UnityEngine.Events;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Hull.Extensions;
 using Hull.Unity.Extensions;
 using Hull.Unity.Pooling;
-using Localization;
 using Replicator.Interface;
 using Shared.Actions;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using Client;
 using Hull.Unity.Types;
-using Localization;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;

@@ -1,9 +1,9 @@
+using System.Linq;
 using Client;
 using Hull.Extensions;
 using Replicator.Interface.Interaction;
 using Server.Updaters;
 using Shared.Actions;
-using Shared.GameStuff;
 using Shared.Model;
 using UI.Gamepad;
 using UnityEngine;

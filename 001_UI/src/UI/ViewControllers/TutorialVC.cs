@@ -9,17 +9,11 @@ using Shared;
 using Shared.Model;
 using Shared.Model.Utils;
 using World;
-using Server.Data;
 using Server.Updaters;
-using Server.Mechanics;
 using UI;
 using Client;
-using Client.Utilities;
 using Client.Runtime;
 using UI.Views;
-using Localization;
-using GameInput;
-using Client.Audio;
 using Hull.Types;
 using Utilities;
 
@@ -612,7 +606,7 @@ namespace UI.ViewControllers
 								case 2:
 								case 15:
 								case 19:
-									if(RailsPainter.GetPainter().IsPainging)
+									if(RailsPainter.GetPainter(false).IsPainging)
 									{
 										MessageBoxVC.Close();
 									}
@@ -621,7 +615,7 @@ namespace UI.ViewControllers
 								case 3:
 									// Step 3 closes when painting stops, meaning the player
 									// released the drag.
-									if(!RailsPainter.GetPainter().IsPainging)
+									if(!RailsPainter.GetPainter(false).IsPainging)
 									{
 										MessageBoxVC.Close();
 									}

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Client;
-using Client.HighScores;
+using static Client.HighScores;
 using Hull.Extensions;
 using Rewired;
 using Server.Challenges;

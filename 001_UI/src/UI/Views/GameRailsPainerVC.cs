@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Client;
 using Client.Runtime;
 using Client.Runtime.Utils;

@@ -5,7 +5,7 @@ namespace Client.Runtime.Utils
 		/// <summary>
 		/// Only in these modes are the markers drawn centered on the cell.
 		/// </summary>
-		public static bool AreMarkersCentered(LevelEditorRuntime runtime)
+		public static bool AreMarkersCentered(this LevelEditorRuntime runtime)
 		{
 			return runtime.Mode == LevelEditorRuntime.LevelEditorStateMode.Paint ||
 				runtime.Mode == LevelEditorRuntime.LevelEditorStateMode.Objects ||

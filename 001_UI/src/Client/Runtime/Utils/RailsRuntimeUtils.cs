@@ -13,7 +13,7 @@ namespace Client.Runtime.Utils
 		/// <summary>
 		/// Combines the placed rails with the ones previewed during building.
 		/// </summary>
-		public static DirectionMask GetMergedRails(Vector2I cell, RailsModel railsModel, TerrainModel terrainModel)
+		public static DirectionMask GetMergedRails(this Vector2I cell, RailsModel railsModel, TerrainModel terrainModel)
 		{
 			return RailsModelUtils.GetRails(terrainModel, railsModel, cell) | RailsRuntimeUtils.GetBuildingRails(cell, terrainModel);
 		}

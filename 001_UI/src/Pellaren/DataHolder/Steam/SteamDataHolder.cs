@@ -26,7 +26,7 @@ namespace Pellaren.DataHolder.Steam
         /// Restricts deserialization to string dictionaries, their entries and the string comparers
         /// from the core library; any other type aborts the load.
         /// </summary>
-        private sealed class SaveDataBinder : SerializationBinder
+        internal sealed class SaveDataBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

@@ -15,9 +15,9 @@ namespace Pellaren.Env.Epic
         {
             _moved = false;
 
-            // Start itself calls MoveNext, which unsubscribes and loads MainMenu, so the login
-            // handler is never subscribed here.
-            MoveNext();
+            // Reading Instance creates the manager, which starts the login; the menu opens from
+            // the login handler or from the timeout in Update.
+            EosManager.Instance.LoggedIn += OnInstanceOnLoggedIn;
         }
 
         private void OnInstanceOnLoggedIn(bool success)
@@ -30,7 +30,7 @@ namespace Pellaren.Env.Epic
 
             // A missing file or a failed Init still moves on, so startup continues without the
             // cloud save.
-            EosManager.Instance.DownloadFile("train-valley-2-data.txt", data =>
+            EosManager.Instance.DownloadFile(Pellaren.DataHolder.Epic.EpicDataHolder.FileName, data =>
             {
                 if (data != null)
                 {

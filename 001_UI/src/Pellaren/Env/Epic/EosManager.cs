@@ -569,8 +569,8 @@ namespace Pellaren.Env.Epic
         }
 
         /// <summary>
-        /// Maps the profile's preferred language code to the game's language name; unknown codes,
-        /// or no user info yet, give an empty string.
+        /// Maps the profile's preferred language code to the Steam language code that the locale
+        /// tables hold as STEAM_ID; unknown codes, or no user info yet, give an empty string.
         /// </summary>
         public string LocaleId
         {
@@ -588,8 +588,8 @@ namespace Pellaren.Env.Epic
                     { "cs", "czech" },
                     { "pt", "brazilian" },
                     { "ro", "romanian" },
-                    { "zh", "中文" },
-                    { "ja", "日本語" },
+                    { "zh", "schinese" },
+                    { "ja", "japanese" },
                     { "tr", "turkish" },
                 };
 

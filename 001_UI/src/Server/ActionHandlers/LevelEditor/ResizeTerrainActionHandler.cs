@@ -28,7 +28,7 @@ namespace Server.ActionHandlers.LevelEditor
 			// Vertices form a grid one larger than cells: a 64-cell side has 65 vertices, so 65*65
 			// levels.
 			int[] levels = new int[(newWidth + 1) * (newHeight + 1)];
-			int[] textureIndices = new int[(newWidth + 1) * (newHeight + 1)];
+			int[] textureIndices = new int[newWidth * newHeight];
 			DirectionMask[] railMasks = new DirectionMask[newWidth * newHeight];
 			bool[] arrowStates = new bool[newWidth * newHeight];
 			DirectionMask[] undeletable = new DirectionMask[newWidth * newHeight];

@@ -19,7 +19,7 @@ namespace Shared.Model.Utils
 		/// Finds the grid cell for an object's lower-left corner and the leftover offset from that
 		/// cell's footprint centre, limited to the placement tolerance.
 		/// </summary>
-		public static void GetBestPosition(TerrainModel model, LevelObjectParameters levelObject, Vector3 position, float rotation, bool adjustAltitude, out Vector2I cell, out Vector3 offset)
+		public static void GetBestPosition(this TerrainModel model, LevelObjectParameters levelObject, Vector3 position, float rotation, bool adjustAltitude, out Vector2I cell, out Vector3 offset)
 		{
 			float width = levelObject.Width;
 			float height = levelObject.Height;
@@ -61,7 +61,7 @@ namespace Shared.Model.Utils
 		/// Lists the indices of the cells under an object's scaled, offset footprint; cells off the
 		/// terrain are left out.
 		/// </summary>
-		public static IEnumerable<int> GetAffectedCellIndices(LevelObjectModel levelObjectModel, LevelObjectParameters parameters, TerrainModel terrainModel)
+		public static IEnumerable<int> GetAffectedCellIndices(this LevelObjectModel levelObjectModel, LevelObjectParameters parameters, TerrainModel terrainModel)
 		{
 			float width = parameters.Width;
 			float height = parameters.Height;
@@ -104,7 +104,7 @@ namespace Shared.Model.Utils
 			return indices;
 		}
 
-		public static Vector2I[] GetAffectedCells(LevelObjectModel levelObjectModel, LevelObjectParameters parameters, TerrainModel terrainModel)
+		public static Vector2I[] GetAffectedCells(this LevelObjectModel levelObjectModel, LevelObjectParameters parameters, TerrainModel terrainModel)
 		{
 			return GetAffectedCellIndices(levelObjectModel, parameters, terrainModel).Map(delegate(int i)
 			{
@@ -156,7 +156,7 @@ namespace Shared.Model.Utils
 		/// Returns each object covering at least one of the given cells, listed once however many
 		/// cells it covers.
 		/// </summary>
-		public static IEnumerable<LevelObjectModel> GetObjectsOnCells(TVModel model, Server.TVController controller, IEnumerable<Vector2I> cells)
+		public static IEnumerable<LevelObjectModel> GetObjectsOnCells(this TVModel model, Server.TVController controller, IEnumerable<Vector2I> cells)
 		{
 			List<LevelObjectModel> result = new List<LevelObjectModel>();
 			foreach (KeyValuePair<string, LevelObjectModel> entry in model.LevelObjectsModel.Objects)
@@ -176,7 +176,7 @@ namespace Shared.Model.Utils
 			return result;
 		}
 
-		public static IEnumerable<LevelObjectModel> GetObjectsOnCell(TVModel model, Server.TVController controller, Vector2I cell)
+		public static IEnumerable<LevelObjectModel> GetObjectsOnCell(this TVModel model, Server.TVController controller, Vector2I cell)
 		{
 			List<LevelObjectModel> result = new List<LevelObjectModel>();
 			foreach (KeyValuePair<string, LevelObjectModel> entry in model.LevelObjectsModel.Objects)
@@ -235,7 +235,7 @@ namespace Shared.Model.Utils
 		/// Rebuilds the flood cache from scratch; it must be cleared first so cells from moved or
 		/// removed objects are dropped.
 		/// </summary>
-		public static void RecalculateFloodedCells(TVModel model, Server.TVController controller)
+		public static void RecalculateFloodedCells(this TVModel model, Server.TVController controller)
 		{
 			Client.GameCaches.ClearFlood();
 			foreach (KeyValuePair<string, LevelObjectModel> entry in model.LevelObjectsModel.Objects)
@@ -254,7 +254,7 @@ namespace Shared.Model.Utils
 		/// Floods cells whose lowest corner is under the object's base level and removes their
 		/// rails.
 		/// </summary>
-		public static void MakeRailsFloodedUnderLevelObject(TVModel model, LevelObjectParameters p, LevelObjectModel lo)
+		public static void MakeRailsFloodedUnderLevelObject(this TVModel model, LevelObjectParameters p, LevelObjectModel lo)
 		{
 			// Heights are stored in half-unit levels, so y 1.2 gives level ceil(2.4) = 3.
 			int level = Mathf.CeilToInt(World.LevelObject.GetPosition(model.TerrainModel, p, lo.Cell.V, lo.Rotation.V, lo.Offset.V).y / 0.5f);

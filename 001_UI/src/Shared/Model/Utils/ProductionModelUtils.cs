@@ -13,7 +13,7 @@ namespace Shared.Model.Utils
 		/// Works out a production's dispatch cell and the direction a train arrives from, using its
 		/// rotation, size, exit offset and exit length.
 		/// </summary>
-		public static void GetDispatchPosition(TVModel model, Server.TVController controller, string productionId, out Vector2I dispatchCell, out Direction inDirection)
+		public static void GetDispatchPosition(this TVModel model, Server.TVController controller, string productionId, out Vector2I dispatchCell, out Direction inDirection)
 		{
 			LevelObjectModel levelObjectModel = model.LevelObjectsModel.Objects[productionId];
 			LevelObjectParameters parameters = levelObjectModel.GetParameters(controller);
@@ -49,7 +49,7 @@ namespace Shared.Model.Utils
 		/// Gives the row or column of cells just outside the footprint, from start to end, plus the
 		/// straight rail mask those cells run along.
 		/// </summary>
-		public static void GetCustomsBlockedCells(TVModel model, Server.TVController controller, string productionId, out Vector2I start, out Vector2I end, out DirectionMask railsMask)
+		public static void GetCustomsBlockedCells(this TVModel model, Server.TVController controller, string productionId, out Vector2I start, out Vector2I end, out DirectionMask railsMask)
 		{
 			LevelObjectModel levelObjectModel = model.LevelObjectsModel.Objects[productionId];
 			LevelObjectParameters parameters = levelObjectModel.GetParameters(controller);
@@ -87,7 +87,7 @@ namespace Shared.Model.Utils
 		/// Returns the id of the production whose dispatch cell matches the cell, or null if none
 		/// does.
 		/// </summary>
-		public static string GetArrivedProduction(TVModel model, Server.TVController controller, Vector2I cell)
+		public static string GetArrivedProduction(this TVModel model, Server.TVController controller, Vector2I cell)
 		{
 			foreach (KeyValuePair<string, ProductionModel> entry in model.LevelObjectsModel.Productions)
 			{
@@ -105,7 +105,7 @@ namespace Shared.Model.Utils
 		/// <summary>
 		/// Returns the id of a cloning-facility production whose footprint holds the cell, or null.
 		/// </summary>
-		public static string GetCloningFacilitySideExitProduction(TVModel model, Server.TVController controller, Vector2I cell)
+		public static string GetCloningFacilitySideExitProduction(this TVModel model, Server.TVController controller, Vector2I cell)
 		{
 			int cellIndex = TerrainModelUtils.GetCellIndex(model.TerrainModel, cell);
 			foreach (KeyValuePair<string, ProductionModel> entry in model.LevelObjectsModel.Productions)

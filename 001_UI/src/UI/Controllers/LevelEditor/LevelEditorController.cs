@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using ClientModelSerializer = Client.ModelSerializer;
-using Server.TVClient;
+using static Server.TVClient;
 
 namespace UI.Controllers.LevelEditor
 {

@@ -1,6 +1,7 @@
+using System.Linq;
 using Client;
 using Replicator.Interface.Model;
-using Client.Runtime.LevelEditorRuntime;
+using static Client.Runtime.LevelEditorRuntime;
 using Hull.Extensions;
 using Hull.Types;
 using Shared.Actions.LevelEditor;

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Pellaren;
 using Pellaren.Workshop;
-using Character;
 using World;
 
 namespace UI.Controllers.LevelEditor
@@ -47,6 +46,8 @@ namespace UI.Controllers.LevelEditor
                     Game.Controller.Configuration.LevelObjectParameters[prefab.PrefabId] = prefab.Parameters;
                 }
             }
+
+            Success();
         }
 
         public static WorkshopLevelObject AddWorkshopObject(ulong publishedFieldId, string title = "", IWorkshopAuthor authorId = null)

@@ -106,7 +106,7 @@ namespace UI.Views.LevelEditor {
         private void OnRuntimeChange() {
             var r = Client.Game.Runtime.LevelEditorRuntime;
 
-            var active = r.Mode != LevelEditorRuntime.LevelEditorStateMode.Off;
+            var active = r.Mode != LevelEditorRuntime.LevelEditorStateMode.None;
             // Writes activeSelf only when it differs, so unchanged elements are not toggled on
             // every runtime change.
             _hideableElements.ForEach(e => { if(e.activeSelf != active) e.SetActive(active); });
