@@ -68,7 +68,7 @@ namespace Steamworks
 
         // ---- queries
 
-        public static UGCQueryHandle_t CreateQueryAllUGCRequest(EUGCQuery eQueryType, EUGCMatchingUGCType eMatchingeMatchingUGCTypeFileType,
+        public static UGCQueryHandle_t CreateQueryAllUGCRequest(EUGCQuery eQueryType, EUGCMatchingUGCType eMatchingType,
             AppId_t nCreatorAppID, AppId_t nConsumerAppID, uint unPage)
         {
             var h = Local.NextHandle();

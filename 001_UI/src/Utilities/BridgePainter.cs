@@ -95,7 +95,10 @@ namespace Utilities
 				var last = i == _parts.Length - 1;
 				var main = i > 0 && !last && i <= mainSections;
 				var prefab = main ? bridge.MainSection : i == 0 || last ? bridge.Entrance : bridge.FillSection;
-				var to = last ? _path.Count - 1 : from + (main ? sectionLength : 1) - 1;
+				// The far entrance takes the last cell, however many cells the sections left.
+				if (last)
+					from = _path.Count - 1;
+				var to = from + (main ? sectionLength : 1) - 1;
 				// A part stands on the middle of the cells it covers; the far entrance faces back.
 				_positions[i] = new Vector3((_path[from].X + _path[to].X) * 0.5f + 0.5f, 0f, (_path[from].Y + _path[to].Y) * 0.5f + 0.5f);
 				_rotations[i] = last ? (rotation + 180f) % 360f : rotation;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Events): runtime listener lists that Invoke calls in order.
 using System;
-using System.Collections.Immutable;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
 {
@@ -10,33 +11,33 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        // Immutable, so listeners added or removed while the event runs take effect on the next Invoke.
-        protected ImmutableList<Delegate> m_Calls = ImmutableList<Delegate>.Empty;
+        // Runtime listeners are kept outside the event's fields, so a copy made by Instantiate starts
+        // without them, as in Unity.
+        private static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> s_Calls = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
 
-        public void RemoveAllListeners() => m_Calls = ImmutableList<Delegate>.Empty;
+        protected List<Delegate> Calls => s_Calls.GetOrCreateValue(this);
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) => m_Calls = m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls = m_Calls.Remove(call);
+        public void AddListener(UnityAction call) => Calls.Add(call);
 
+        // A listener added while the event runs is called from the next Invoke on.
         public void Invoke()
         {
-            foreach (UnityAction call in m_Calls) call();
+            foreach (UnityAction call in Calls.ToArray()) call();
         }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => m_Calls = m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls = m_Calls.Remove(call);
+        public void AddListener(UnityAction<T0> call) => Calls.Add(call);
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in m_Calls) call(arg0);
+            foreach (UnityAction<T0> call in Calls.ToArray()) call(arg0);
         }
     }
 }

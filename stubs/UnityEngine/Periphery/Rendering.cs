@@ -39,12 +39,12 @@ namespace UnityEngine
         }
 
         public Bounds bounds { get; set; }
-        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
+        public Vector3[] vertices { set => m_Vertices = (Vector3[])value.Clone(); }
         public Vector3[] normals { get; set; }
         public Color[] colors { get; set; }
-        public Vector2[] uv { get => GetUV2(0); set => SetUV2(0, value); }
-        public Vector2[] uv2 { get => GetUV2(1); set => SetUV2(1, value); }
-        public int[] triangles { get => m_Triangles.TryGetValue(0, out var t) ? (int[])t.Clone() : new int[0]; set => m_Triangles[0] = (int[])value.Clone(); }
+        public Vector2[] uv { set => SetUV2(0, value); }
+        public Vector2[] uv2 { set => SetUV2(1, value); }
+        public int[] triangles { set => m_Triangles[0] = (int[])value.Clone(); }
 
         public void Clear()
         {
@@ -86,9 +86,6 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        private Vector2[] GetUV2(int channel) =>
-            m_UVs.TryGetValue(channel, out var list) ? list.Select(v => new Vector2(v.x, v.y)).ToArray() : new Vector2[0];
-
         private void SetUV2(int channel, Vector2[] value) =>
             m_UVs[channel] = value.Select(v => new Vector4 { x = v.x, y = v.y }).ToList();
     }
@@ -128,6 +125,8 @@ namespace UnityEngine
 
         // The renderer that made this material its own copy.
         internal Renderer owner;
+
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {

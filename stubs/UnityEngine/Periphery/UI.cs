@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.UI): UI components as data holders that raise their events;
-// nothing is drawn or laid out. Serialized state sits in [SerializeField] fields so clones keep it,
-// while the runtime listener lists start empty on every instance.
+// nothing is drawn or laid out.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -118,7 +117,7 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
 
-        [NonSerialized] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
     }
@@ -127,7 +126,7 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
 
-        [NonSerialized] public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] private bool m_IsOn;
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
@@ -150,7 +149,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
-        [NonSerialized] private SliderEvent m_OnValueChanged = new SliderEvent();
+        private SliderEvent m_OnValueChanged = new SliderEvent();
 
         // Changing a limit re-clamps the value, which notifies when the value moves.
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
@@ -195,7 +194,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
-        [NonSerialized] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+        private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public List<OptionData> options { get => m_Options; set => m_Options = value; }
         public int value { get => m_Value; set => Set(value, true); }
@@ -221,8 +220,8 @@ namespace UnityEngine.UI
 
         [SerializeField] private string m_Text = "";
         [SerializeField] private ContentType m_ContentType;
-        [NonSerialized] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [NonSerialized] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        private SubmitEvent m_OnEndEdit = new SubmitEvent();
+        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public string text { get => m_Text; set => SetText(value, true); }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }

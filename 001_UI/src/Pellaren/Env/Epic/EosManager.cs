@@ -7,7 +7,6 @@ using Epic.OnlineServices;
 using Epic.OnlineServices.Auth;
 using Epic.OnlineServices.Achievements;
 using Epic.OnlineServices.Connect;
-using Epic.OnlineServices.Json;
 using Epic.OnlineServices.Logging;
 using Epic.OnlineServices.Platform;
 using Epic.OnlineServices.UserInfo;
