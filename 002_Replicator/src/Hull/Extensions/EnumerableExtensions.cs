@@ -5,8 +5,9 @@ namespace Hull.Extensions
 {
     /// <summary>
     /// LINQ-like helpers. Map and Filter run at once and return a list, so a result taken before
-    /// its elements change keeps what matched then. Methods named as in System.Linq take an
-    /// optional last argument, so a file that imports both still binds the System.Linq call.
+    /// its elements change keeps what matched then. Methods named as in System.Linq end with an
+    /// optional argument that the callers leave out: in a file that imports both namespaces the
+    /// System.Linq method needs no default filled in, so it is the better match, not an ambiguous one.
     /// </summary>
     public static class EnumerableExtensions
     {
@@ -62,23 +63,24 @@ namespace Hull.Extensions
             return seed;
         }
 
-        public static bool Any<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        public static bool Any<T>(this IEnumerable<T> source, Func<T, bool> predicate, int startIndex = 0)
         {
-            return source.IndexOf(predicate) != -1;
+            return IndexOf(source, predicate, startIndex) != -1;
         }
 
-        public static bool All<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        public static bool All<T>(this IEnumerable<T> source, Func<T, bool> predicate, int startIndex = 0)
         {
-            return source.IndexOf(item => !predicate(item)) == -1;
+            return IndexOf(source, item => !predicate(item), startIndex) == -1;
         }
 
-        /// <summary>The number of elements, or of those that match the predicate.</summary>
-        public static int Count<T>(this IEnumerable<T> source, Func<T, bool> predicate = null)
+        /// <summary>The number of elements from startIndex on, or of those that match the predicate.</summary>
+        public static int Count<T>(this IEnumerable<T> source, Func<T, bool> predicate = null, int startIndex = 0)
         {
             var count = 0;
+            var index = 0;
             foreach (var item in source)
             {
-                if (predicate == null || predicate(item))
+                if (index++ >= startIndex && (predicate == null || predicate(item)))
                     count++;
             }
             return count;
@@ -91,24 +93,32 @@ namespace Hull.Extensions
                 return !e.MoveNext();
         }
 
-        public static T First<T>(this IEnumerable<T> source)
+        /// <summary>The first element, or the first that matches the predicate.</summary>
+        public static T First<T>(this IEnumerable<T> source, Func<T, bool> predicate = null)
         {
             foreach (var item in source)
-                return item;
-            throw new InvalidOperationException("The sequence is empty");
+            {
+                if (predicate == null || predicate(item))
+                    return item;
+            }
+            throw new InvalidOperationException("No element found");
         }
 
-        public static T Last<T>(this IEnumerable<T> source)
+        /// <summary>The last element, or the last that matches the predicate.</summary>
+        public static T Last<T>(this IEnumerable<T> source, Func<T, bool> predicate = null)
         {
             var found = false;
             var last = default(T);
             foreach (var item in source)
             {
-                last = item;
-                found = true;
+                if (predicate == null || predicate(item))
+                {
+                    last = item;
+                    found = true;
+                }
             }
             if (!found)
-                throw new InvalidOperationException("The sequence is empty");
+                throw new InvalidOperationException("No element found");
             return last;
         }
 
@@ -142,10 +152,15 @@ namespace Hull.Extensions
         /// <summary>The index of the first element that matches, or -1.</summary>
         public static int IndexOf<T>(this IEnumerable<T> source, Func<T, bool> predicate)
         {
+            return IndexOf(source, predicate, 0);
+        }
+
+        private static int IndexOf<T>(IEnumerable<T> source, Func<T, bool> predicate, int startIndex)
+        {
             var index = 0;
             foreach (var item in source)
             {
-                if (predicate(item))
+                if (index >= startIndex && predicate(item))
                     return index;
                 index++;
             }

@@ -44,18 +44,13 @@ namespace Hull.Types
             return direction.Bit != 0 && (Bits & direction.Bit) == direction.Bit;
         }
 
-        public DirectionMask Without(Direction direction)
-        {
-            return new DirectionMask(Bits & ~direction.Bit);
-        }
-
         public DirectionMask Without(DirectionMask mask)
         {
             return new DirectionMask(Bits & ~mask.Bits);
         }
 
         public static DirectionMask operator |(DirectionMask a, DirectionMask b) { return new DirectionMask(a.Bits | b.Bits); }
-        public static DirectionMask operator |(DirectionMask a, Direction b) { return new DirectionMask(a.Bits | b.Bit); }
+        public static implicit operator DirectionMask(Direction direction) { return new DirectionMask(direction.Bit); }
         public static DirectionMask operator &(DirectionMask a, DirectionMask b) { return new DirectionMask(a.Bits & b.Bits); }
         public static bool operator ==(DirectionMask a, DirectionMask b) { return a.Bits == b.Bits; }
         public static bool operator !=(DirectionMask a, DirectionMask b) { return a.Bits != b.Bits; }

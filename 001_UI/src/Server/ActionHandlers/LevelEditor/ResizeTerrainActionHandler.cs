@@ -90,7 +90,7 @@ namespace Server.ActionHandlers.LevelEditor
 			rails.Undeletable.Value = new List<DirectionMask>(undeletable);
 
 			// Runtime size must match the new model before the recalculation uses it.
-			railsRuntime.SetTerrainSize(newWidth);
+			railsRuntime.SetTerrainSize(newWidth, newHeight);
 			RailsModelUtils.RecalculateBridgesAndTunnels(true, model, controller);
 
 			// Objects are shifted after the recalculation, so it still sees their old cells;
