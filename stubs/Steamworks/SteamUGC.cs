@@ -271,14 +271,14 @@ namespace Steamworks
                 parent.Children.Add(nChildPublishedFileID.m_PublishedFileId);
                 Local.SaveWorkshop();
             }
-            return Dispatcher.Complete(new AddUGCDependencyResult_t { m_eResult = Found(parent) });
+            return Dispatcher.Complete(new AddAppDependencyResult_t { m_eResult = Found(parent) });
         }
 
         public static SteamAPICall_t RemoveDependency(PublishedFileId_t nParentPublishedFileID, PublishedFileId_t nChildPublishedFileID)
         {
             var parent = Find(nParentPublishedFileID);
             if (parent != null && parent.Children.Remove(nChildPublishedFileID.m_PublishedFileId)) Local.SaveWorkshop();
-            return Dispatcher.Complete(new RemoveUGCDependencyResult_t { m_eResult = Found(parent) });
+            return Dispatcher.Complete(new RemoveAppDependencyResult_t { m_eResult = Found(parent) });
         }
 
         // ---- the local user's items

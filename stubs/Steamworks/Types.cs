@@ -82,9 +82,7 @@ namespace Steamworks
     public struct PersonaStateChange_t { public ulong m_ulSteamID; }
     public struct StartPlaytimeTrackingResult_t { public EResult m_eResult; }
     public struct StopPlaytimeTrackingResult_t { public EResult m_eResult; }
-    public struct AddUGCDependencyResult_t { public EResult m_eResult; }
-    public struct RemoveUGCDependencyResult_t { public EResult m_eResult; }
-    /// <summary>Results of AddAppDependency/RemoveAppDependency (an app, not an item, as the dependency).</summary>
+    /// <summary>Results of AddDependency/RemoveDependency, the types the game waits for.</summary>
     public struct AddAppDependencyResult_t { public EResult m_eResult; }
     public struct RemoveAppDependencyResult_t { public EResult m_eResult; }
     public struct RemoteStorageSubscribePublishedFileResult_t { public EResult m_eResult; public PublishedFileId_t m_nPublishedFileId; }

@@ -458,8 +458,8 @@ namespace UI.ViewControllers
 
 			if(_flightPath != null)
 			{
-				_transform.position = _flightPath.GetPoint(_flightT);
-				transform.LookAt(_lookAtPath.GetPoint(_flightT));
+				_transform.position = _flightPath.GetPoint(_flightT * _flightPath.Length);
+				transform.LookAt(_lookAtPath.GetPoint(_flightT * _lookAtPath.Length));
 				// One spline segment takes 20 seconds of scaled time. When it wraps, the leftover
 				// t carries over into a newly generated segment.
 				_flightT += 0.05f * Time.deltaTime;

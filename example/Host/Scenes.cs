@@ -1,0 +1,106 @@
+// The scenes the game loads by name, as Unity would build them from scene files: the root objects whose Awake/Start
+// drive each scene or that the code finds, with blank placeholders where the scene would hold art.
+using System;
+using System.IO;
+using Client;
+using Menu;
+using UI.ViewControllers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static Host.Placeholders;
+
+namespace Host
+{
+    public static class Scenes
+    {
+        public static readonly string[] Names = { "EOSEntry", "MainMenu", "LevelSelector", "WorkshopFetcher", "LevelLoader", "Editor", "Prefabs" };
+
+        // Points the engine's and Steam's data at one folder (GAME_DATA_DIR, else game-data in the temp folder)
+        // and registers a builder for every scene name the code loads.
+        public static void RegisterAll(string dataFolder = null)
+        {
+            dataFolder = dataFolder ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Path.GetTempPath(), "game-data");
+            UnityHost.DataFolder = dataFolder;
+            Steamworks.SteamStandIn.DataFolder = dataFolder;
+            // The installed game's bundle folder; the season bundles themselves are not here.
+            Directory.CreateDirectory(LevelSelector.BundleRoot);
+            Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
+            Register("MainMenu", MainMenu);
+            Register("LevelSelector", LevelSelectorScene);
+            Register("WorkshopFetcher", () => Add<Menu.Workshop.WorkshopPreloader>());
+            Register("LevelLoader", () => Add<LevelLoader>());
+            Register("Editor", Editor);
+            Register("Prefabs", () => Add<PrefabsHolder>().Set("_prefabs", PrefabsBuilder.Build()));
+        }
+
+        static void Register(string name, Action build) => UnityHost.RegisterScene(name, () =>
+        {
+            NewScene();
+            build();
+            FillScene();
+        });
+
+        // Starts a level the way the game does: the run parameters, then the loader scene.
+        public static void StartLevel(GameRunParameters parameters) => LevelLoader.LoadGame(parameters);
+
+        public static void Load(string scene) => SceneManager.LoadScene(scene);
+
+        static Camera MainCamera<T>() where T : Component
+        {
+            var camera = Add<Camera>("Main Camera");
+            camera.gameObject.tag = "MainCamera";
+            camera.gameObject.AddComponent<T>();
+            return camera;
+        }
+
+        static void MainMenu()
+        {
+            MainCamera<MenuCamera>();
+            Add<MainManu>();
+            Add<BestFromWorkshop>();
+            Add<PromoBanner>();
+        }
+
+        static void LevelSelectorScene()
+        {
+            MainCamera<LevelSelectorCamera>();
+            var garage = Add<LevelSelectorGarage>();
+            var pickers = new LevelSelectorGarageTrainPicker[6];
+            for (int i = 0; i < pickers.Length; i++) pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage);
+            garage.Set("_pickers", pickers);
+            Add<LevelSelector>().Set("_levelSelectorGarage", garage).Set("_garage", garage);
+        }
+
+        // One scene for playing and editing a level: the level root, the game canvas and the editor canvas.
+        static void Editor()
+        {
+            Camera camera = MainCamera<CameraVC>();
+            camera.gameObject.AddComponent<CameraSettings>();
+            var canvas = Add<GameCanvasVC>("GameCanvas");
+            Add<Game>().Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
+            Add<InterfaceVC>(null, canvas);
+            Add<DepotVC>(null, canvas);
+            Add<DepotSelectorVC>(null, canvas);
+            Add<ColorTrainsBarVC>(null, canvas);
+            Add<VictoryScreenShowerVC>(null, canvas);
+            Add<VictoryScreenVC>(null, canvas);
+            Add<DefeatScreenVC>(null, canvas);
+            Add<TooltipVC>(null, canvas);
+            Add<UI.SafeArea>(null, canvas);
+            Add<UI.Views.GameRailsPainerVC>(null, canvas);
+            Add<TutorialVC>(null, canvas);
+            Add<UI.Controllers.RailsController>();
+            Add<UI.Controllers.CursorController>();
+            // The editor canvas: shown by Game when a level is edited.
+            var editor = Add<Transform>("LevelEditorCanvas", canvas, false);
+            canvas.Set("_levelEdtitorCanvas", editor.gameObject);
+            Add<UI.Controllers.LevelEditor.LevelEditorController>(null, editor);
+            Add<UI.Views.LevelEditor.LevelEditorView>(null, editor);
+            Add<UI.Controllers.LevelEditor.TerrainEditorController>(null, editor);
+            Add<UI.Controllers.LevelEditor.LevelEditorCursorController>(null, editor);
+            Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor);
+            Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor);
+            Add<UI.Controllers.LevelEditor.GizmoController>(null, editor);
+        }
+    }
+}
