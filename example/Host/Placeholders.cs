@@ -45,9 +45,10 @@ namespace Host
         }
 
         // A prefab: an asset outside every scene, its references filled with objects of its own hierarchy.
-        public static T Prefab<T>(string name, Action<T> setup = null) where T : Component =>
-            (T)Prefab(typeof(T), name, c => setup?.Invoke((T)c), 0);
+        public static T Prefab<T>(string name, Action<T> setup = null, bool fill = true) where T : Component =>
+            (T)Prefab(typeof(T), name, c => setup?.Invoke((T)c), fill ? 0 : -1);
 
+        // depth -1: the component's own references are left as set up.
         static Component Prefab(Type type, string name, Action<Component> setup, int depth)
         {
             Component c = null;
@@ -58,12 +59,15 @@ namespace Host
                 var go = new GameObject(name);
                 c = go.GetComponent(type) ?? go.AddComponent(type);
                 setup?.Invoke(c);
-                Fill(c, go, depth);
+                if (depth >= 0) Fill(c, go, depth);
                 UnityHost.Prefab(go);
             });
             scene = outer;
             return c;
         }
+
+        // The prefab that references of its type get (instead of a blank one).
+        public static void UsePrefab(Component prefab) => prefabs[prefab.GetType()] = prefab;
 
         // Fills what the scene data would hold: strings, arrays, lists and serializable classes are never null, and
         // every missing object reference gets a blank placeholder.
@@ -116,14 +120,13 @@ namespace Host
             }
             if (t.IsAbstract || depth > 6) return null;
             bool game = t.Assembly == GameAssembly;
-            bool prefab = owner == null || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
-                || name.IndexOf("template", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool prefab = owner == null || name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (prefab)
             {
                 if (!prefabs.TryGetValue(t, out Component p) || !p) prefabs[t] = p = Prefab(t, name, null, depth + 1);
                 return p;
             }
-            if (game)
+            if (game && name.IndexOf("template", StringComparison.OrdinalIgnoreCase) < 0)
                 foreach (Component c in scene)
                     if (c && t.IsInstanceOfType(c)) return c;
             var go = new GameObject(name);

@@ -24,6 +24,9 @@ namespace Host
             Steamworks.SteamStandIn.DataFolder = dataFolder;
             // The installed game's bundle folder; the season bundles themselves are not here.
             Directory.CreateDirectory(LevelSelector.BundleRoot);
+            // The music player the menus instantiate, with a one-track playlist of a blank clip.
+            UsePrefab(Prefab<Music>("Music", m => m.Set("_playlist", new[] { "Theme" })));
+            UnityHost.RegisterResource("Music/Theme", new AudioClip { name = "Theme" });
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
             Register("MainMenu", MainMenu);
             Register("LevelSelector", LevelSelectorScene);

@@ -1,0 +1,100 @@
+// The prefab registry the Prefabs scene holds (Prefabs.GamePrefabs): placeholder prefabs, without art, that carry the
+// parameters a level needs: productions, a station, a city and its upgrade, decorations, a bridge and a tunnel, the
+// crater, engines in the garage slots (era * 10 + variant, 6 eras of 9), the special trains and wagons.
+using System;
+using System.Collections.Generic;
+using Prefabs;
+using Shared.Model;
+using UnityEngine;
+using World;
+using static Host.Placeholders;
+
+namespace Host
+{
+    public static class PrefabsBuilder
+    {
+        public static GamePrefabs Build()
+        {
+            var groups = new Dictionary<string, List<LevelObject>>();
+            LevelObject Obj(string id, string group, int size, Action<LevelObjectParameters> setup = null, Action<GameObject> add = null) =>
+                Prefab<LevelObject>(id, o =>
+                {
+                    var parameters = new LevelObjectParameters { Width = size, Height = size };
+                    setup?.Invoke(parameters);
+                    o.Set("_id", id).Set("_group", group).Set("_parameters", parameters);
+                    add?.Invoke(o.gameObject);
+                    if (!groups.ContainsKey(group)) groups[group] = new List<LevelObject>();
+                    groups[group].Add(o);
+                });
+            void Production(string id, string group, ResourceType produces, params ResourceType[] requires) => Obj(id, group, 2, null, go =>
+            {
+                var production = go.AddComponent<ProductionObject>().Set("_parameters", new ProductionObjectParameters
+                    { ExitLength = 1, ProducingResource = produces, RequiredResources = requires });
+                Fill(production, go);
+            });
+            LevelObject City(string id, GameObject upgrade) => Obj(id, "Cities", 2, null, go =>
+                go.AddComponent<CityObject>().Set("_parameters", new CityObjectParameters { UpgradeCost = 5000 }).Set("_upgrade", upgrade));
+
+            Production("Forest", "Productions", ResourceType.Logs);
+            Production("Sawmill", "Productions", ResourceType.Boards, ResourceType.Logs);
+            Production("CoalMine", "Productions", ResourceType.Coal);
+            Production("PowerPlant", "Productions", ResourceType.Electricity, ResourceType.Coal);
+            Production("Station", "Stations", ResourceType.Workers);
+            City("City", City("BigCity", null).gameObject);
+            Obj("Tree", "Forest", 1, p => { p.Type = LevelObjectType.Tree; p.FreeRotation = true; p.PlacementTolerance = 0.5f; });
+            Obj("Rock", "Rocks", 1);
+            LevelObject crater = Obj("Crater", "Rocks", 1, p => p.IsPermanent = true);
+            LevelObject bridgeEnd = Obj("BridgeEnd", "Bridges", 1, p => p.IsBridge = true);
+            LevelObject bridgeSection = Obj("BridgeSection", "Bridges", 1, p => p.IsBridge = true);
+            LevelObject tunnelEnd = Obj("TunnelEnd", "Bridges", 1, p => { p.IsBridge = true; p.IsTunnel = true; });
+            BridgeObject Bridge(string id, bool tunnel, int price, LevelObject end, LevelObject section) => Prefab<BridgeObject>(id, b =>
+                b.Set("_id", id).Set("_isTunnel", tunnel).Set("_pricePerCell", price).Set("_entrance", end).Set("_mainSection", section).Set("_fillSection", section));
+
+            EngineObject Engine(string id, int generation, EngineSpecialMechanics mechanics = EngineSpecialMechanics.None) =>
+                Prefab<EngineObject>(id, e => e.Set("_id", id).Set("_parameters", new EngineParameters
+                    { Generation = generation, Upgrade = 1, Speed = 0.5f + 0.25f * generation, Acceleration = 0.5f, Length = 1, SpecialMechanics = mechanics }));
+            var engines = new EngineObject[64];
+            for (int i = 0; i < 60; i++)
+                if (i % 10 < 9) engines[i] = Engine($"Engine{i / 10 + 1}-{i % 10 + 1}", i / 10 + 1);
+            EngineObject longTrain = engines[60] = Engine("LongTrain", 2, EngineSpecialMechanics.LongNonControllableTrain);
+            EngineObject shortTrain = engines[61] = Engine("ShortTrain", 2, EngineSpecialMechanics.ShortNonControllableTrain);
+            EngineObject hogwarts = engines[62] = Engine("HogwartsExpress", 2, EngineSpecialMechanics.HogwartsExpress);
+            EngineObject ushuaia = engines[63] = Engine("UshuaiaEngine", 2, EngineSpecialMechanics.UshuaiaTrain);
+
+            // Wagons without a tender engine; [0] is the default one, and a later wagon for a resource wins.
+            VagonObject Vagon(string id, ResourceType carries) =>
+                Prefab<VagonObject>(id, v => v.Set("_id", id).Set("_parameters", new VagonParameters { CarriedResource = carries, Length = 1 }), false);
+            var workers = new[] { Vagon("WorkersVagon1", ResourceType.Workers), Vagon("WorkersVagon2", ResourceType.Workers) };
+            VagonObject hogwartsVagon = Vagon("HogwartsVagon", ResourceType.Workers);
+            var vagons = new List<VagonObject> { Vagon("Vagon", ResourceType.Goods), hogwartsVagon };
+            vagons.AddRange(workers);
+            foreach (ResourceType r in new[] { ResourceType.Logs, ResourceType.Boards, ResourceType.Coal, ResourceType.Electricity, ResourceType.Workers })
+                vagons.Add(Vagon(r + "Vagon", r));
+
+            var replicas = new Replicas()
+                .Set("_terrain", Prefab<Client.Replicas.TerrainReplica>("TerrainReplica"))
+                .Set("_levelObject", Prefab<Client.Replicas.LevelObjectReplica>("LevelObjectReplica"))
+                .Set("_rails", Prefab<Client.Replicas.RailsReplica>("RailsReplica"))
+                .Set("_train", Prefab<Client.Replicas.TrainReplica>("TrainReplica"));
+
+            var levelObjects = new List<GamePrefabs.LevelObjectGroup>();
+            foreach (var g in groups) levelObjects.Add(new GamePrefabs.LevelObjectGroup { Name = g.Key, LevelObjects = g.Value });
+            var prefabs = new GamePrefabs()
+                .Set("_levelObjects", levelObjects.ToArray())
+                .Set("_engineObjects", engines)
+                .Set("_vagonObjects", vagons.ToArray())
+                .Set("_bridgeObjects", new[] { Bridge("Bridge", false, 100, bridgeEnd, bridgeSection), Bridge("Tunnel", true, 150, tunnelEnd, tunnelEnd) })
+                .Set("_crater", crater)
+                .Set("_replicas", replicas)
+                .Set("_longNonControllableTrain", longTrain)
+                .Set("_shortNonControllableTrain", shortTrain)
+                .Set("_hogwartsExpress", hogwarts)
+                .Set("_ushuaiaEngine", ushuaia)
+                .Set("_hogwartsVagon", hogwartsVagon)
+                .Set("_workersVagonsPrefabs", workers);
+            // Everything else (terrain chunk, rails pieces, UI, sounds, editor items) is a blank placeholder.
+            Fill(prefabs, null);
+            return prefabs;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+// The start: `dotnet run --project example/Host -- <scene> [level file] [frames]` registers the scenes, loads the named
+// one (EOSEntry, MainMenu, LevelSelector, WorkshopFetcher, Prefabs; LevelLoader plays a level, Editor edits one, from
+// the file or else a new untitled level), runs the frames (default 600) and prints what the game logs and, for a
+// level, a summary of the model.
+using System;
+using System.IO;
+using Client;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length == 0 || Array.IndexOf(Scenes.Names, args[0]) < 0)
+            {
+                Console.Error.WriteLine("usage: Host <" + string.Join("|", Scenes.Names) + "> [level file] [frames]");
+                return 2;
+            }
+            int frames = 600;
+            string file = null;
+            for (int i = 1; i < args.Length; i++)
+                if (int.TryParse(args[i], out int n)) frames = n; else file = args[i];
+
+            Scenes.RegisterAll();
+            bool level = args[0] == "LevelLoader" || args[0] == "Editor";
+            if (!level) Scenes.Load(args[0]);
+            else
+            {
+                byte[] bytes = file != null ? File.ReadAllBytes(file) : null;
+                bool edit = args[0] == "Editor";
+                Scenes.StartLevel(new GameRunParameters
+                {
+                    Level = bytes != null && !edit ? UnityHost.TextAsset(Path.GetFileNameWithoutExtension(file), bytes) : null,
+                    SavedLevel = bytes != null && edit ? new MemoryStream(bytes) : null,
+                    IsEditor = edit,
+                    Name = file != null ? Path.GetFileNameWithoutExtension(file) : "Untitled",
+                });
+            }
+            UnityHost.Frames(frames);
+            if (level) Console.WriteLine(Summary());
+            return 0;
+        }
+
+        public static string Summary()
+        {
+            if (!Game.Instantinated) return "No level is running.";
+            var m = Game.Model;
+            var g = m.GeneralModel;
+            return $"Level '{g.LevelName.V}': {m.TerrainModel.Width.V}x{m.TerrainModel.Height.V} cells, {m.LevelObjectsModel.Objects.Count} objects "
+                + $"({m.LevelObjectsModel.Productions.Count} productions, {m.LevelObjectsModel.Cities.Count} cities), {m.TrainsModel.Trains.Count} trains, "
+                + $"funds {g.Funds.V}, time {g.LevelTimeA.V:0.0} s, paused {g.IsPaused.V}, won {g.Won.V}, defeat {g.DefeatReason.V}";
+        }
+    }
+}
