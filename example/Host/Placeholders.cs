@@ -33,15 +33,29 @@ namespace Host
             throw new MissingFieldException(target.GetType().Name, field);
         }
 
-        // A scene object: a GameObject holding the component, its references filled.
+        // A scene object: a GameObject holding the component, its references filled once the scene is made.
         public static T Add<T>(string name = null, Component parent = null, bool active = true) where T : Component
         {
-            var go = new GameObject(name ?? typeof(T).Name);
-            if (parent != null) go.transform.SetParent(parent.transform, false);
+            GameObject go = New(typeof(T), name ?? typeof(T).Name, parent?.gameObject);
             go.SetActive(active);
+            return Add<T>(go);
+        }
+
+        public static T Add<T>(GameObject go) where T : Component
+        {
             T c = go.GetComponent<T>() ?? go.AddComponent<T>();
             scene.Add(c);
             return c;
+        }
+
+        // User interface objects (the game's UI and menus, Unity's UI) have a RectTransform, as do the children of one.
+        static GameObject New(Type t, string name, GameObject parent)
+        {
+            bool ui = t.Namespace != null && (t.Namespace.StartsWith("UI") || t.Namespace.StartsWith("Menu"))
+                || typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(t) || parent?.transform is RectTransform;
+            var go = new GameObject(name, ui ? new[] { typeof(RectTransform) } : null);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            return go;
         }
 
         // A prefab: an asset outside every scene, its references filled with objects of its own hierarchy.
@@ -56,7 +70,7 @@ namespace Host
             scene = new List<Component>();
             UnityHost.Build(() =>
             {
-                var go = new GameObject(name);
+                GameObject go = New(type, name, null);
                 c = go.GetComponent(type) ?? go.AddComponent(type);
                 setup?.Invoke(c);
                 if (depth >= 0) Fill(c, go, depth);
@@ -71,7 +85,8 @@ namespace Host
 
         // Fills what the scene data would hold: strings, arrays, lists and serializable classes are never null, and
         // every missing object reference gets a blank placeholder.
-        public static void Fill(object target, GameObject owner, int depth = 0)
+        // arrays: the length of the arrays of object references that are filled (by default empty).
+        public static void Fill(object target, GameObject owner, int depth = 0, int arrays = 0)
         {
             for (Type k = target.GetType(); k != null && k.Assembly == GameAssembly; k = k.BaseType)
                 foreach (FieldInfo f in k.GetFields(Fields))
@@ -86,15 +101,21 @@ namespace Host
                             v = owner.GetComponent(t) ?? owner.AddComponent(t);
                         else v = Placeholder(t, owner, f.Name.TrimStart('_'), depth);
                     }
-                    else if (v != null || t.IsValueType) continue;
-                    else if (t == typeof(string)) v = "";
-                    else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
-                    else if (t.Assembly == GameAssembly && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract)
+                    else if (t.Assembly == GameAssembly && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract)
                     {
-                        v = Activator.CreateInstance(t, true);
+                        v = v ?? Activator.CreateInstance(t, true);
                         Fill(v, owner, depth + 1);
                     }
+                    else if (v != null || t.IsValueType) continue;
+                    else if (t == typeof(string)) v = "";
+                    else if (t.IsArray)
+                    {
+                        Type e = t.GetElementType();
+                        var a = Array.CreateInstance(e, typeof(UnityEngine.Object).IsAssignableFrom(e) ? arrays : 0);
+                        for (int i = 0; i < a.Length; i++) a.SetValue(Placeholder(e, owner, f.Name.TrimStart('_') + i, depth), i);
+                        v = a;
+                    }
+                    else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
                     else continue;
                     f.SetValue(target, v);
                 }
@@ -104,10 +125,8 @@ namespace Host
         {
             if (t == typeof(GameObject))
             {
-                var g = new GameObject(name);
-                if (owner == null) return UnityHost.Prefab(g);
-                g.transform.SetParent(owner.transform, false);
-                return g;
+                GameObject g = New(t, name, owner);
+                return owner == null ? UnityHost.Prefab(g) : g;
             }
             if (!typeof(Component).IsAssignableFrom(t))
             {
@@ -129,8 +148,7 @@ namespace Host
             if (game && name.IndexOf("template", StringComparison.OrdinalIgnoreCase) < 0)
                 foreach (Component c in scene)
                     if (c && t.IsInstanceOfType(c)) return c;
-            var go = new GameObject(name);
-            go.transform.SetParent(owner.transform, false);
+            GameObject go = New(t, name, owner);
             Component comp = go.GetComponent(t) ?? go.AddComponent(t);
             if (!game) return comp;
             // The game's own components stand in for objects the scene holds inactive until the code shows them.

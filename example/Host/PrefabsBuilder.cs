@@ -77,6 +77,18 @@ namespace Host
                 .Set("_rails", Prefab<Client.Replicas.RailsReplica>("RailsReplica"))
                 .Set("_train", Prefab<Client.Replicas.TrainReplica>("TrainReplica"));
 
+            // Icons indexed by resource (or resource icon) and by challenge.
+            Sprite[] Sprites(params Type[] enums)
+            {
+                int n = 0;
+                foreach (Type e in enums) foreach (int v in Enum.GetValues(e)) n = Math.Max(n, v + 1);
+                var sprites = new Sprite[n];
+                for (int i = 0; i < n; i++) sprites[i] = new Sprite { name = "Icon" + i };
+                return sprites;
+            }
+            var ui = new UIPrefabs().Set("_resourceIcons", Sprites(typeof(ResourceType), typeof(Utilities.ResourceIcon)))
+                .Set("_challengeIconsLight", Sprites(typeof(ChallengeType))).Set("_challengeIconsDark", Sprites(typeof(ChallengeType)));
+
             var levelObjects = new List<GamePrefabs.LevelObjectGroup>();
             foreach (var g in groups) levelObjects.Add(new GamePrefabs.LevelObjectGroup { Name = g.Key, LevelObjects = g.Value });
             var prefabs = new GamePrefabs()
@@ -86,6 +98,7 @@ namespace Host
                 .Set("_bridgeObjects", new[] { Bridge("Bridge", false, 100, bridgeEnd, bridgeSection), Bridge("Tunnel", true, 150, tunnelEnd, tunnelEnd) })
                 .Set("_crater", crater)
                 .Set("_replicas", replicas)
+                .Set("_ui", ui)
                 .Set("_longNonControllableTrain", longTrain)
                 .Set("_shortNonControllableTrain", shortTrain)
                 .Set("_hogwartsExpress", hogwarts)

@@ -43,17 +43,21 @@ namespace Host
             FillScene();
         });
 
-        // Starts a level the way the game does: the run parameters, then the loader scene.
-        public static void StartLevel(GameRunParameters parameters) => LevelLoader.LoadGame(parameters);
+        // Starts a level the way the game does: the prefabs (which the menu loads), the run parameters, then the
+        // loader scene; both load in the next frame.
+        public static void StartLevel(GameRunParameters parameters)
+        {
+            PrefabsHolder.Check();
+            LevelLoader.LoadGame(parameters);
+        }
 
         public static void Load(string scene) => SceneManager.LoadScene(scene);
 
         static Camera MainCamera<T>() where T : Component
         {
-            var camera = Add<Camera>("Main Camera");
-            camera.gameObject.tag = "MainCamera";
-            camera.gameObject.AddComponent<T>();
-            return camera;
+            GameObject go = Add<T>("Main Camera").gameObject;
+            go.tag = "MainCamera";
+            return go.GetComponent<Camera>() ?? go.AddComponent<Camera>();
         }
 
         static void MainMenu()
@@ -69,18 +73,26 @@ namespace Host
             MainCamera<LevelSelectorCamera>();
             var garage = Add<LevelSelectorGarage>();
             var pickers = new LevelSelectorGarageTrainPicker[6];
-            for (int i = 0; i < pickers.Length; i++) pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage);
+            for (int i = 0; i < pickers.Length; i++)
+            {
+                // One picker per era, with its nine variants.
+                pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage);
+                Fill(pickers[i], pickers[i].gameObject, 0, 9);
+            }
             garage.Set("_pickers", pickers);
+            // An icon for every engine slot.
+            Fill(garage, garage.gameObject, 0, 60);
             Add<LevelSelector>().Set("_levelSelectorGarage", garage).Set("_garage", garage);
         }
 
         // One scene for playing and editing a level: the level root, the game canvas and the editor canvas.
         static void Editor()
         {
+            var game = Add<Game>();
             Camera camera = MainCamera<CameraVC>();
-            camera.gameObject.AddComponent<CameraSettings>();
+            Add<CameraSettings>(camera.gameObject);
             var canvas = Add<GameCanvasVC>("GameCanvas");
-            Add<Game>().Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
+            game.Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
             Add<InterfaceVC>(null, canvas);
             Add<DepotVC>(null, canvas);
             Add<DepotSelectorVC>(null, canvas);
