@@ -1,7 +1,6 @@
 // Unity's scene and prefab data, as far as the game's code needs it: sets serialized fields by reflection and fills the
 // references that the missing art would hold with blank placeholders.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Hull.Unity.Types;
@@ -17,10 +16,36 @@ namespace Host
         // The game's components of the scene being built: a reference of their type points at them.
         static List<Component> scene = new List<Component>();
 
-        internal static void NewScene() => scene.Clear();
+        static readonly Dictionary<Component, int> arrayLengths = new Dictionary<Component, int>();
+
+        internal static void NewScene() { scene.Clear(); arrayLengths.Clear(); }
+
+        // The scene holds this many objects in each array of object references of the component.
+        public static T Arrays<T>(this T c, int length) where T : Component { arrayLengths[c] = length; return c; }
+
+        // The named arrays of object references hold this many placeholders.
+        public static T Slots<T>(this T c, int length, params string[] fields) where T : Component
+        {
+            foreach (string field in fields)
+                for (Type t = c.GetType(); t != null; t = t.BaseType)
+                    if (t.GetField(field, Fields) is FieldInfo f) { f.SetValue(c, PlaceholderArray(f, c.gameObject, length, 0)); break; }
+            return c;
+        }
+
+        // An object with this many blank, hidden children (rows of stars, boards of an animation).
+        public static T Children<T>(this T c, int count) where T : Component
+        {
+            for (int i = 0; i < count; i++) New(typeof(Transform), c.name + i, c.gameObject).SetActive(false);
+            return c;
+        }
 
         // Fills the references of the scene objects made so far (after all are made, so that they find each other).
-        internal static void FillScene() { foreach (Component c in scene.ToArray()) Fill(c, c.gameObject); }
+        internal static void FillScene()
+        {
+            var done = new HashSet<GameObject>();
+            foreach (Component c in scene.ToArray())
+                if (done.Add(c.gameObject)) FillAll(c.gameObject, 0, arrayLengths.TryGetValue(c, out int n) ? n : 0);
+        }
 
         // Sets a field, private ones of base classes included, as the scene data would.
         public static T Set<T>(this T target, string field, object value)
@@ -59,11 +84,11 @@ namespace Host
         }
 
         // A prefab: an asset outside every scene, its references filled with objects of its own hierarchy.
-        public static T Prefab<T>(string name, Action<T> setup = null, bool fill = true) where T : Component =>
-            (T)Prefab(typeof(T), name, c => setup?.Invoke((T)c), fill ? 0 : -1);
+        // fill false: the component's own references are left as set up; arrays as in Fill.
+        public static T Prefab<T>(string name, Action<T> setup = null, bool fill = true, int arrays = 0) where T : Component =>
+            (T)Prefab(typeof(T), name, c => setup?.Invoke((T)c), fill ? 0 : -1, arrays);
 
-        // depth -1: the component's own references are left as set up.
-        static Component Prefab(Type type, string name, Action<Component> setup, int depth)
+        static Component Prefab(Type type, string name, Action<Component> setup, int depth, int arrays = 0)
         {
             Component c = null;
             List<Component> outer = scene;
@@ -73,7 +98,7 @@ namespace Host
                 GameObject go = New(type, name, null);
                 c = go.GetComponent(type) ?? go.AddComponent(type);
                 setup?.Invoke(c);
-                if (depth >= 0) Fill(c, go, depth);
+                if (depth >= 0) FillAll(go, depth, arrays);
                 UnityHost.Prefab(go);
             });
             scene = outer;
@@ -82,6 +107,13 @@ namespace Host
 
         // The prefab that references of its type get (instead of a blank one).
         public static void UsePrefab(Component prefab) => prefabs[prefab.GetType()] = prefab;
+
+        // Fills the game's components of the object (the one added and those it requires).
+        static void FillAll(GameObject go, int depth, int arrays = 0)
+        {
+            foreach (Component c in go.GetComponentsInChildren<Component>(true))
+                if (c.gameObject == go && c.GetType().Assembly == GameAssembly) Fill(c, go, depth, arrays);
+        }
 
         // Fills what the scene data would hold: strings, arrays, lists and serializable classes are never null, and
         // every missing object reference gets a blank placeholder.
@@ -98,7 +130,7 @@ namespace Host
                     {
                         if (v as UnityEngine.Object) continue;
                         if (f.IsDefined(typeof(CacheComponentAttribute), false))
-                            v = owner.GetComponent(t) ?? owner.AddComponent(t);
+                            v = Art(owner.GetComponent(t) ?? owner.AddComponent(t));
                         else v = Placeholder(t, owner, f.Name.TrimStart('_'), depth);
                     }
                     else if (t.Assembly == GameAssembly && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract)
@@ -108,17 +140,29 @@ namespace Host
                     }
                     else if (v != null || t.IsValueType) continue;
                     else if (t == typeof(string)) v = "";
-                    else if (t.IsArray)
-                    {
-                        Type e = t.GetElementType();
-                        var a = Array.CreateInstance(e, typeof(UnityEngine.Object).IsAssignableFrom(e) ? arrays : 0);
-                        for (int i = 0; i < a.Length; i++) a.SetValue(Placeholder(e, owner, f.Name.TrimStart('_') + i, depth), i);
-                        v = a;
-                    }
+                    else if (t.IsArray) v = PlaceholderArray(f, owner, typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType()) ? arrays : 0, depth);
                     else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
                     else continue;
                     f.SetValue(target, v);
                 }
+        }
+
+        static Array PlaceholderArray(FieldInfo f, GameObject owner, int length, int depth)
+        {
+            Type e = f.FieldType.GetElementType();
+            var a = Array.CreateInstance(e, length);
+            for (int i = 0; i < length; i++) a.SetValue(Placeholder(e, owner, f.Name.TrimStart('_') + i, depth), i);
+            return a;
+        }
+
+        // A renderer draws with a blank material, a mesh filter holds a blank mesh, a button or other control shows an
+        // image on its object, as the editor makes them.
+        public static Component Art(Component c)
+        {
+            if (c is UnityEngine.UI.Selectable && !c.GetComponent<UnityEngine.UI.Image>()) c.gameObject.AddComponent<UnityEngine.UI.Image>();
+            if (c is Renderer r && !r.sharedMaterial) r.sharedMaterial = (Material)Placeholder(typeof(Material), null, c.name, 0);
+            if (c is MeshFilter m && !m.sharedMesh) m.sharedMesh = new Mesh { name = c.name };
+            return c;
         }
 
         static UnityEngine.Object Placeholder(Type t, GameObject owner, string name, int depth)
@@ -131,7 +175,7 @@ namespace Host
             if (!typeof(Component).IsAssignableFrom(t))
             {
                 if (t == typeof(Texture2D) || t == typeof(Texture)) return new Texture2D(1, 1) { name = name };
-                if (t == typeof(Material)) return new Material((Shader)null) { name = name };
+                if (t == typeof(Material)) return new Material((Shader)null) { name = name, mainTexture = new Texture2D(1, 1) };
                 if (t.IsAbstract || t.GetConstructor(Fields, Type.EmptyTypes) == null) return null;
                 var o = (UnityEngine.Object)Activator.CreateInstance(t, true);
                 o.name = name;
@@ -150,13 +194,12 @@ namespace Host
                     if (c && t.IsInstanceOfType(c)) return c;
             GameObject go = New(t, name, owner);
             Component comp = go.GetComponent(t) ?? go.AddComponent(t);
-            if (!game) return comp;
+            if (!game) return Art(comp);
             // The game's own components stand in for objects the scene holds inactive until the code shows them.
             go.SetActive(false);
             scene.Add(comp);
-            Fill(comp, go, depth + 1);
+            FillAll(go, depth + 1);
             return comp;
         }
-
     }
 }

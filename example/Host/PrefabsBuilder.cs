@@ -25,12 +25,13 @@ namespace Host
                     add?.Invoke(o.gameObject);
                     if (!groups.ContainsKey(group)) groups[group] = new List<LevelObject>();
                     groups[group].Add(o);
-                });
+                }, false);
             void Production(string id, string group, ResourceType produces, params ResourceType[] requires) => Obj(id, group, 2, null, go =>
             {
                 var production = go.AddComponent<ProductionObject>().Set("_parameters", new ProductionObjectParameters
                     { ExitLength = 1, ProducingResource = produces, RequiredResources = requires });
-                Fill(production, go);
+                // Two animation clips: producing and idle.
+                Fill(production.Slots(2, "_clips"), go);
             });
             LevelObject City(string id, GameObject upgrade) => Obj(id, "Cities", 2, null, go =>
                 go.AddComponent<CityObject>().Set("_parameters", new CityObjectParameters { UpgradeCost = 5000 }).Set("_upgrade", upgrade));
@@ -87,7 +88,26 @@ namespace Host
                 return sprites;
             }
             var ui = new UIPrefabs().Set("_resourceIcons", Sprites(typeof(ResourceType), typeof(Utilities.ResourceIcon)))
-                .Set("_challengeIconsLight", Sprites(typeof(ChallengeType))).Set("_challengeIconsDark", Sprites(typeof(ChallengeType)));
+                .Set("_challengeIconsLight", Sprites(typeof(ChallengeType))).Set("_challengeIconsDark", Sprites(typeof(ChallengeType)))
+                // Panels with eight progress steps or colours, a city panel with three quests.
+                .Set("_productionVC", Prefab<UI.ViewControllers.ProductionVC>("ProductionVC", null, true, 8))
+                .Set("_colorStationVC", Prefab<UI.ViewControllers.ColorStationVC>("ColorStationVC", null, true, 8))
+                .Set("_trainVC", Prefab<UI.ViewControllers.TrainVC>("TrainVC", null, true, 8))
+                .Set("_cityVC", Prefab<UI.ViewControllers.CityVC>("CityVC", null, true, 3))
+                .Set("_drawbridgeVC", Prefab<UI.ViewControllers.DrawbridgeVC>("DrawbridgeVC", null, true, 8));
+
+            // The editor's gizmo: each axis has a renderer and a collider to hover.
+            LevelEditor.GizmoAxis Axis<T>(Component gizmo) where T : LevelEditor.GizmoAxis
+            {
+                var go = new GameObject(typeof(T).Name);
+                go.transform.SetParent(gizmo.transform, false);
+                go.AddComponent<BoxCollider>();
+                Art(go.AddComponent<MeshRenderer>());
+                return go.AddComponent<T>();
+            }
+            var levelEditor = new LevelEditorPrefabs().Set("_gizmo", Prefab<LevelEditor.GizmoObject>("Gizmo", g => g
+                .Set("_translateGizmo", Axis<LevelEditor.TranslateGizmoAxis>(g)).Set("_rotateGizmo", Axis<LevelEditor.RotateGizmoAxis>(g))
+                .Set("_scaleGizmo", Axis<LevelEditor.ScaleGizmoAxis>(g)).Set("_altitudeGizmo", Axis<LevelEditor.AltitudeGizmoAxis>(g))));
 
             var levelObjects = new List<GamePrefabs.LevelObjectGroup>();
             foreach (var g in groups) levelObjects.Add(new GamePrefabs.LevelObjectGroup { Name = g.Key, LevelObjects = g.Value });
@@ -99,6 +119,7 @@ namespace Host
                 .Set("_crater", crater)
                 .Set("_replicas", replicas)
                 .Set("_ui", ui)
+                .Set("_levelEditor", levelEditor)
                 .Set("_longNonControllableTrain", longTrain)
                 .Set("_shortNonControllableTrain", shortTrain)
                 .Set("_hogwartsExpress", hogwarts)

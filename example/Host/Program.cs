@@ -38,8 +38,15 @@ namespace Host
                     Name = file != null ? Path.GetFileNameWithoutExtension(file) : "Untitled",
                 });
             }
-            UnityHost.Frames(frames);
+            // Each frame starts with the gamepad's state, as the input plug-in reads it before the game's Update.
+            for (int i = 0; i < frames; i++)
+            {
+                Rewired.ReInput.NextFrame(UnityHost.FrameTime);
+                UnityHost.Frame();
+            }
             if (level) Console.WriteLine(Summary());
+            // The player ends its process on quit, whatever threads the game left running.
+            Environment.Exit(0);
             return 0;
         }
 

@@ -22,6 +22,7 @@ namespace Host
             dataFolder = dataFolder ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Path.GetTempPath(), "game-data");
             UnityHost.DataFolder = dataFolder;
             Steamworks.SteamStandIn.DataFolder = dataFolder;
+            Epic.OnlineServices.EosStandIn.DataFolder = dataFolder;
             // The installed game's bundle folder; the season bundles themselves are not here.
             Directory.CreateDirectory(LevelSelector.BundleRoot);
             // The music player the menus instantiate, with a one-track playlist of a blank clip.
@@ -51,7 +52,12 @@ namespace Host
             LevelLoader.LoadGame(parameters);
         }
 
-        public static void Load(string scene) => SceneManager.LoadScene(scene);
+        // Loads a scene by name, with the prefabs that the first scene would have loaded.
+        public static void Load(string scene)
+        {
+            if (scene != "Prefabs") PrefabsHolder.Check();
+            SceneManager.LoadScene(scene);
+        }
 
         static Camera MainCamera<T>() where T : Component
         {
@@ -63,10 +69,28 @@ namespace Host
         static void MainMenu()
         {
             MainCamera<MenuCamera>();
-            Add<MainManu>();
-            Add<BestFromWorkshop>();
+            var menu = Add<MainManu>();
+            var best = Add<BestFromWorkshop>();
             Add<PromoBanner>();
+            // The workshop page and its list items show ratings in rows of ten stars (five filled, five hollow).
+            var workshop = Add<Menu.Workshop.WorkshopMenu>(null, menu, false);
+            Stars(workshop).Set("_levelItemTemplate", Stars(Add<Menu.Workshop.WorkshopListItem>("LevelItemTemplate", workshop, false)));
+            best.Set("_bestFromWorkshopTemplate", Stars(Add<Menu.Workshop.WorkshopListItem>("BestFromWorkshopTemplate", best, false)));
+            Victory(null, false);
         }
+
+        // The victory screen: three charts of ten bars and twelve labels (ten buckets, this run, the best), two lines with
+        // a label on the time, funds and realtime charts; its challenge fail marks are labels.
+        static VictoryScreenVC Victory(Component parent, bool active)
+        {
+            var victory = Add<VictoryScreenVC>(null, parent, active).Slots(10, "_timeBars", "_fundsBars", "_realtimeBars")
+                .Slots(12, "_timeLabels", "_fundsLabels", "_realtimeLabels").Slots(6, "_barLines", "_barLabels");
+            return victory.Set("_challengeAFail", Add<UnityEngine.UI.Text>("ChallengeAFail", victory).gameObject)
+                .Set("_challengeBFail", Add<UnityEngine.UI.Text>("ChallengeBFail", victory).gameObject);
+        }
+
+        static T Stars<T>(T c) where T : Component => c.Set("_starsContainer", Add<Transform>("Stars", c).Children(10))
+            .Set("_scoreStarsContainer", Add<Transform>("ScoreStars", c).Children(10));
 
         static void LevelSelectorScene()
         {
@@ -76,12 +100,11 @@ namespace Host
             for (int i = 0; i < pickers.Length; i++)
             {
                 // One picker per era, with its nine variants.
-                pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage);
-                Fill(pickers[i], pickers[i].gameObject, 0, 9);
+                pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage).Arrays(9);
             }
-            garage.Set("_pickers", pickers);
             // An icon for every engine slot.
-            Fill(garage, garage.gameObject, 0, 60);
+            garage.Set("_pickers", pickers).Arrays(60);
+            Victory(null, false);
             Add<LevelSelector>().Set("_levelSelectorGarage", garage).Set("_garage", garage);
         }
 
@@ -98,7 +121,7 @@ namespace Host
             Add<DepotSelectorVC>(null, canvas);
             Add<ColorTrainsBarVC>(null, canvas);
             Add<VictoryScreenShowerVC>(null, canvas);
-            Add<VictoryScreenVC>(null, canvas);
+            Victory(canvas, true);
             Add<DefeatScreenVC>(null, canvas);
             Add<TooltipVC>(null, canvas);
             Add<UI.SafeArea>(null, canvas);
@@ -116,6 +139,8 @@ namespace Host
             Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor);
             Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor);
             Add<UI.Controllers.LevelEditor.GizmoController>(null, editor);
+            // The publish panel's loading animation shows five of its boards at a time.
+            Add<Menu.Workshop.WorkshopLoader>(null, editor, false).Children(12);
         }
     }
 }

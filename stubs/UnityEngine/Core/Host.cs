@@ -57,7 +57,7 @@ namespace UnityEngine
         public static bool IsEditor { get => Application.isEditor; set => Application.isEditor = value; }
         public static void Seed(int seed) => Random.rng = new System.Random(seed);
 
-        // Rewrites the host of http URLs: name -> "host:port" (also set by GAME_HOST_MAP=name=host:port,...).
+        // Rewrites the host of http URLs: name (a host, or host:port) -> "host:port" (also set by GAME_HOST_MAP=name=host:port,...).
         public static void MapHost(string name, string hostAndPort) => Web.hosts[name] = hostAndPort;
 
         public static readonly List<string> OpenedUrls = new List<string>();

@@ -199,6 +199,16 @@ namespace UnityEngine
             o.destroyed = true;
         }
 
+        // OnDisable on a whole object, as a scene unload does to all of its objects before their OnDestroy.
+        internal static void Disable(GameObject go)
+        {
+            var gos = new List<GameObject>();
+            Tree(go, gos);
+            foreach (GameObject g in gos)
+                foreach (Component c in g.comps.ToArray())
+                    if (c is Behaviour b && b.onEnabled) { b.onEnabled = false; if (b is MonoBehaviour m) Send(m, "OnDisable"); }
+        }
+
         internal static void DestroyPending()
         {
             while (toDestroy.Count > 0)

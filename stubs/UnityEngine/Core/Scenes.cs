@@ -66,8 +66,12 @@ namespace UnityEngine.SceneManagement
 
         static void Unload(Func<SceneRec, bool> which)
         {
+            var roots = new List<GameObject>();
             foreach (GameObject g in new List<GameObject>(Engine.objects))
-                if (!g.destroyed && g.transform._parent == null && g.scene != null && which(g.scene)) Engine.DestroyNow(g);
+                if (!g.destroyed && g.transform._parent == null && g.scene != null && which(g.scene)) roots.Add(g);
+            // As Unity unloads a scene: OnDisable on all of its objects first, then OnDestroy.
+            foreach (GameObject g in roots) Engine.Disable(g);
+            foreach (GameObject g in roots) Engine.DestroyNow(g);
         }
 
         // A single load destroys every object not kept by DontDestroyOnLoad, then builds the new scene.

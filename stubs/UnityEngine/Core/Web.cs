@@ -29,7 +29,7 @@ namespace UnityEngine
 
         internal static string Map(string url)
         {
-            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !hosts.TryGetValue(uri.Host, out string to)) return url;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !hosts.TryGetValue(uri.Authority, out string to) && !hosts.TryGetValue(uri.Host, out to)) return url;
             var b = new UriBuilder(uri);
             int colon = to.LastIndexOf(':');
             b.Host = colon > 0 ? to.Substring(0, colon) : to;

@@ -590,6 +590,8 @@ namespace Pellaren.Env.Epic
                     { "zh", "schinese" },
                     { "ja", "japanese" },
                     { "tr", "turkish" },
+                    { "ko", "koreana" },
+                    { "sv", "swedish" },
                 };
 
                 // The lookup is by exact key, so a code with a region suffix or different case

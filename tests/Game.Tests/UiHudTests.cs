@@ -1,0 +1,127 @@
+using System.Linq;
+using Client;
+using Shared.Model;
+using UI.ViewControllers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GameTests
+{
+    public class UiHudTests : UiTestBase
+    {
+        byte[] ForestLevel() => MakeLevel(() =>
+        {
+            Place("Forest", 10, 10);
+            CityWantingLogs(30, 30);
+            Change(m => m.GeneralModel.Funds.V = 50000);
+        });
+
+        // Depot: the buy button buys a locomotive for the era's price (a row appears for it); without the money
+        // nothing is bought.
+        [Fact]
+        public void DepotBuysLocomotiveForItsPriceAndRefusesWithoutMoney()
+        {
+            StartLevel(ForestLevel());
+            StartPlaying();
+            var depot = Find<DepotVC>();
+            int price = Field<int>(depot, "_trainPrice"), trains = Game.Model.TrainsModel.Trains.Count, money = Game.Model.GeneralModel.Money;
+            Assert.True(price > 0 && price <= money, price + " " + money);
+            depot.OnAddTrainButtonClick();
+            Frames(2);
+            Assert.Equal(trains + 1, Game.Model.TrainsModel.Trains.Count);
+            Assert.Equal(money - price, Game.Model.GeneralModel.Money);
+            Assert.Equal(trains + 1, Object.FindObjectsOfType<DepotTrainVC>().Length);
+
+            Change(m => m.GeneralModel.Money = price - 1);
+            depot.OnAddTrainButtonClick();
+            Frames(2);
+            Assert.Equal(trains + 1, Game.Model.TrainsModel.Trains.Count);
+            Assert.Equal(price - 1, Game.Model.GeneralModel.Money);
+            NoExceptions();
+        }
+
+        // Production panel: once the forest has produced, its dispatch button sends the next free train there.
+        [Fact]
+        public void ProductionDispatchButtonSendsNextTrain()
+        {
+            StartLevel(ForestLevel());
+            StartPlaying();
+            var production = Game.Model.LevelObjectsModel.Productions.Values.Single();
+            for (int i = 0; i < 3000 && production.ProducedResources.V == 0; i++) Frames(1);
+            Assert.True(production.ProducedResources.V > 0);
+            int train = Game.Model.TrainsModel.NextTrain.V;
+            Assert.True(train >= 0);
+            Find<ProductionVC>().OnDispatchButtonClick();
+            Frames(2);
+            Assert.True(Game.Model.TrainsModel.Trains[train].Engine.IsDispatched.V);
+            Assert.True(production.Blocked.V);
+            NoExceptions();
+        }
+
+        // Pause and 1x/2x/4x toggles of the HUD.
+        [Fact]
+        public void PauseAndSpeedTogglesSetGameStatus()
+        {
+            StartLevel(ForestLevel());
+            StartPlaying();
+            var hud = Find<InterfaceVC>();
+            Toggle pause = Field<Toggle>(hud, "_pauseToggle");
+            pause.SetIsOnWithoutNotify(true);
+            hud.OnPauseToggle(pause);
+            Frames(1);
+            Assert.True(Game.Model.GeneralModel.IsPaused.V);
+            float time = Game.Model.GeneralModel.LevelTime;
+            Frames(30);
+            Assert.Equal(time, Game.Model.GeneralModel.LevelTime);
+            hud.OnSpeed4XToggle(Field<Toggle>(hud, "_speed4XToggle"));
+            Frames(1);
+            Assert.False(Game.Model.GeneralModel.IsPaused.V);
+            Assert.Equal(4f, Game.Model.GeneralModel.Speed.V);
+            hud.OnSpeed2XToggle(Field<Toggle>(hud, "_speed2XToggle"));
+            Frames(1);
+            Assert.Equal(2f, Game.Model.GeneralModel.Speed.V);
+            NoExceptions();
+        }
+
+        // Victory: when the server declares the level won, the victory screen shows, the stars are stored and the
+        // next level opens.
+        [Fact]
+        public void VictoryStoresStarsAndUnlocksNextLevel()
+        {
+            byte[] level = ForestLevel();
+            InstallSeason("s1", "", level, level);
+            StartLevel(level, bundle: "s1");
+            StartPlaying();
+            Assert.False(SavedData.Load().IsAvailable("s1", 1));
+            Assert.False(Field<GameObject>(Find<VictoryScreenVC>(), "_screen").activeSelf);
+            Change(m => { m.GeneralModel.Won.V = true; m.GeneralModel.IsPaused.V = true; });
+            Frames(3);
+            var screen = Find<VictoryScreenVC>();
+            Assert.True(Field<GameObject>(screen, "_screen").activeSelf && Field<GameObject>(screen, "_victoryLabel").activeSelf);
+            var saved = SavedData.Load();
+            Assert.Equal(3, saved.GetTotalStarsCount("s1", 0));
+            Assert.True(saved.IsAvailable("s1", 1));
+            NoExceptions();
+        }
+
+        // Defeat: with every train broken and no money for a repair the level is lost and the defeat screen shows.
+        [Fact]
+        public void BankruptcyShowsDefeatScreen()
+        {
+            StartLevel(ForestLevel());
+            StartPlaying();
+            var defeat = Find<DefeatScreenVC>();
+            Assert.False(Field<GameObject>(defeat, "_screen").activeSelf);
+            Change(m =>
+            {
+                foreach (var t in m.TrainsModel.Trains.Values) t.IsBroken.V = true;
+                m.GeneralModel.Money = 0;
+            });
+            Frames(5);
+            Assert.Equal(DefeatReason.Bancrupcy, Game.Model.GeneralModel.DefeatReason.V);
+            Assert.True(Field<GameObject>(defeat, "_screen").activeSelf);
+            NoExceptions();
+        }
+    }
+}
