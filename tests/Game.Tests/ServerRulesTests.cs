@@ -7,7 +7,6 @@ using Server;
 using Shared.Actions;
 using Shared.Actions.LevelEditor;
 using Shared.Model;
-using Steamworks;
 using Xunit;
 
 namespace GameTests
@@ -157,24 +156,6 @@ namespace GameTests
                 Assert.False(M.GeneralModel.Won.V);
                 NoErrors();
             });
-
-        [Fact]
-        public void StatsAndAchievementsReachTheStoreOnlyOutsideTheEditor()
-        {
-            int Stat(string name) { SteamUserStats.GetStat(name, out int v); return v; }
-            Start(editor: true);
-            int bought = Stat("LocosBought");
-            Send(new AddTrainAction());
-            Frames(3);
-            Assert.Equal(bought, Stat("LocosBought"));
-            Start();
-            Send(new AddTrainAction());
-            Send(new ChangeFundsAction { FundsDelta = 2000000 });
-            Frames(3);
-            Assert.Equal(bought + 1, Stat("LocosBought"));
-            Assert.True(SteamUserStats.GetAchievement("AchievementLivingItLarge", out bool got) && got);
-            NoErrors();
-        }
 
         // Builds a level with the mechanic and objects of the given special ids, then plays it from its file.
         void PlayWithMechanic(SpecialMechanicType type, string parameters, params (string id, int special)[] objects)

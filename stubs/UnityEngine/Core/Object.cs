@@ -149,8 +149,22 @@ namespace UnityEngine
                 return transform;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Defaults(c);
             Attach(c);
             return c;
+        }
+
+        // As Unity's serializer does for a new component: a serialized field of a serializable class is never null.
+        static void Defaults(Component c)
+        {
+            for (Type k = c.GetType(); !Cloner.Standin(k); k = k.BaseType)
+                foreach (var f in k.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    Type t = f.FieldType;
+                    if (f.GetValue(c) == null && t.IsClass && !t.IsArray && !t.IsGenericType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+                        && Cloner.IsSerialized(f) && Cloner.IsSerializableType(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(c, Activator.CreateInstance(t));
+                }
         }
 
         public T GetComponent<T>()
