@@ -195,9 +195,9 @@ namespace Host
             GameObject go = New(t, name, owner);
             Component comp = go.GetComponent(t) ?? go.AddComponent(t);
             if (!game) return Art(comp);
-            // The game's own components stand in for objects the scene holds inactive until the code shows them.
+            // The game's own components stand in for objects the scene holds inactive until the code shows them; each
+            // reference gets its own.
             go.SetActive(false);
-            scene.Add(comp);
             FillAll(go, depth + 1);
             return comp;
         }

@@ -1,6 +1,6 @@
 // The prefab registry the Prefabs scene holds (Prefabs.GamePrefabs): placeholder prefabs, without art, that carry the
-// parameters a level needs: productions, a station, a city and its upgrade, decorations, a bridge and a tunnel, the
-// crater, engines in the garage slots (era * 10 + variant, 6 eras of 9), the special trains and wagons.
+// parameters a level needs: productions, a station, colour stations, gates, a city and its upgrade, decorations, a bridge
+// and a tunnel, the crater, engines in the garage slots (era * 10 + variant, 6 eras of 9), the special trains and wagons.
 using System;
 using System.Collections.Generic;
 using Prefabs;
@@ -26,13 +26,13 @@ namespace Host
                     if (!groups.ContainsKey(group)) groups[group] = new List<LevelObject>();
                     groups[group].Add(o);
                 }, false);
-            void Production(string id, string group, ResourceType produces, params ResourceType[] requires) => Obj(id, group, 2, null, go =>
+            ProductionObjectParameters Production(string id, string group, ResourceType produces, params ResourceType[] requires)
             {
-                var production = go.AddComponent<ProductionObject>().Set("_parameters", new ProductionObjectParameters
-                    { ExitLength = 1, ProducingResource = produces, RequiredResources = requires });
+                var parameters = new ProductionObjectParameters { ExitLength = 1, ProducingResource = produces, RequiredResources = requires };
                 // Two animation clips: producing and idle.
-                Fill(production.Slots(2, "_clips"), go);
-            });
+                Obj(id, group, 2, null, go => Fill(go.AddComponent<ProductionObject>().Set("_parameters", parameters).Slots(2, "_clips"), go));
+                return parameters;
+            }
             LevelObject City(string id, GameObject upgrade) => Obj(id, "Cities", 2, null, go =>
                 go.AddComponent<CityObject>().Set("_parameters", new CityObjectParameters { UpgradeCost = 5000 }).Set("_upgrade", upgrade));
 
@@ -41,6 +41,11 @@ namespace Host
             Production("CoalMine", "Productions", ResourceType.Coal);
             Production("PowerPlant", "Productions", ResourceType.Electricity, ResourceType.Coal);
             Production("Station", "Stations", ResourceType.Workers);
+            // Colour stations of three colours, and linked gates that a train drives through (open while producing).
+            foreach (ResourceType colour in new[] { ResourceType.ColorA, ResourceType.ColorB, ResourceType.ColorC })
+                Production("Station" + colour, "Stations", colour).SpecialMechanics = ProductionObjectSpecialMechanics.ColorStation;
+            ProductionObjectParameters gates = Production("Gates", "Stations", ResourceType.Workers);
+            (gates.SpecialMechanics, gates.ExitLength) = (ProductionObjectSpecialMechanics.Gates, 2);
             City("City", City("BigCity", null).gameObject);
             Obj("Tree", "Forest", 1, p => { p.Type = LevelObjectType.Tree; p.FreeRotation = true; p.PlacementTolerance = 0.5f; });
             Obj("Rock", "Rocks", 1);

@@ -1,0 +1,246 @@
+using System.Linq;
+using System.Reflection;
+using Client;
+using Menu;
+using Replicator.Implementation.View;
+using Shared.Model.Utils;
+using UI;
+using UI.Controllers.LevelEditor;
+using UI.LevelEditor;
+using UI.ViewControllers;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using World;
+using Xunit;
+
+namespace GameTests
+{
+    public class UiPanelTests : UiTestBase
+    {
+        // Settings screen: an option is stored as it changes and applied; a key rebound on its row is saved by name
+        // (the key leaves the action that had it) and InputManager reads it back, also from the saved file after the
+        // menu has set the default keys again.
+        [Fact]
+        public void SettingsSaveOptionsAndReboundKeys()
+        {
+            Load("MainMenu");
+            // As the screen holds it: the frame rate choices (unlimited, 24, 30, 60, 120, 144).
+            Field<Dropdown>(Field<SettingsVC>(Find<MainManu>(), "_settingsVCPrefab"), "_targetFPS").options =
+                Enumerable.Range(0, 6).Select(i => new Dropdown.OptionData { text = "" + i }).ToList();
+            Find<MainManu>().OnSettingsClick();
+            Frames(1);
+            var settings = Find<SettingsVC>();
+            Assert.True(Hotkey.Suspend);
+            Dropdown fps = Field<Dropdown>(settings, "_targetFPS");
+            fps.value = 3;
+            settings.OnTargetFpsChange(fps);
+            Assert.Equal(60, Application.targetFrameRate);
+
+            var pause = settings.GetComponentsInChildren<BindingSettingsVC>().Single(b => b.Key == "Pause");
+            Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
+            pause.OnPrimaryClick();
+            Key(KeyCode.Q);                                    // Q was the junction mode's key
+            Assert.Equal("Q", Field<Text>(pause, "_primaryText").text);
+            Assert.Equal(KeyCode.Q, InputManager.GetKeyCode("Pause", KeyCode.Space));
+            Assert.Equal(KeyCode.None, InputManager.GetKeyCode("Junctions", KeyCode.Q));
+            settings.OnCLoseButtonClick();
+            Assert.False(Hotkey.Suspend);
+
+            foreach (object holder in Pellaren.Vendors.DataHolders)
+                holder.GetType().GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(holder, null);
+            InputManager.ClearCaches();
+            Load("MainMenu");                                  // sets the default keys again, but only the unset ones
+            Assert.Equal(KeyCode.Q, InputManager.GetKeyCode("Pause", KeyCode.Space));
+            Assert.Equal(KeyCode.None, InputManager.GetKeyCode("Junctions", KeyCode.Q));
+            Assert.Equal(60, PersistentData.GetInt("Options:TargetFPS", -1));
+            NoExceptions();
+        }
+
+        // Object panel: selecting a production binds its fields to its model; ending an edit of one changes the model.
+        [Fact]
+        public void ObjectPanelBindsSelectedProductionAndEditsIt()
+        {
+            StartLevel(null, true);
+            string sawmill = Place("Sawmill", 10, 10);
+            var shell = Find<LevelEditorController>();
+            shell.OnModeChane(Field<Button>(shell, "_objectsMode"));
+            var runtime = Game.Runtime.LevelEditorRuntime;
+            var panel = Find<LevelEditorObjectVC>();
+            // The panel's own input for the time (the placeholders share one field among all of them).
+            var input = new GameObject("TimeToProduce", typeof(RectTransform)).AddComponent<InputField>();
+            input.transform.SetParent(panel.transform, false);
+            BindedField time = input.gameObject.AddComponent<BindedField>();
+            SetField(panel, "_timeToProduce", time);
+            // As a click on the object selects it.
+            runtime.SelectedLevelObject = Object.FindObjectsOfType<LevelObject>().Single(o => o.RuntimeId == sawmill);
+            runtime.NotifyChanged();
+            Frames(2);
+            var production = Game.Model.LevelObjectsModel.Productions[sawmill];
+            Assert.Equal(production.TimeToProduce.Name, time.PropertyName);
+            Assert.Equal(production.TimeToProduce.V.ToString(), time.GetComponent<InputField>().text);
+            time.GetComponent<InputField>().text = "7";
+            time.GetComponent<InputField>().onEndEdit.Invoke("7");
+            Frames(2);
+            Assert.Equal(7, production.TimeToProduce.V);
+            NoExceptions();
+        }
+
+        // Object panel's own fields: the selected object's cell shows in the cell fields and a typed cell moves it; a
+        // field that does not parse sends nothing; the Delete key deletes the selection.
+        [Fact]
+        public void ObjectPanelMovesAndDeletesSelectedObject()
+        {
+            StartLevel(null, true);
+            string rock = Place("Rock", 10, 12);
+            var shell = Find<LevelEditorController>();
+            shell.OnModeChane(Field<Button>(shell, "_objectsMode"));
+            var runtime = Game.Runtime.LevelEditorRuntime;
+            runtime.SelectedLevelObject = Object.FindObjectsOfType<LevelObject>().Single(o => o.RuntimeId == rock);
+            runtime.NotifyChanged();
+            Frames(2);
+            var panel = Find<LevelEditorObjectVC>();
+            InputField x = Field<InputField>(panel, "_objectCellX"), y = Field<InputField>(panel, "_objectCellY");
+            Assert.Equal(("10", "12"), (x.text, y.text));
+            var cell = Game.Model.LevelObjectsModel.Objects[rock].Cell;
+            x.text = "15";
+            panel.OnPositionChange();
+            Frames(1);
+            Assert.Equal(new Hull.Types.Vector2I(15, 12), cell.V);
+            y.text = "1-";
+            panel.OnPositionChange();
+            Frames(1);
+            Assert.Equal(new Hull.Types.Vector2I(15, 12), cell.V);
+
+            Key(KeyCode.Delete);
+            Assert.False(Game.Model.LevelObjectsModel.Objects.ContainsKey(rock));
+            Assert.Null(runtime.SelectedLevelObject);
+            NoExceptions();
+        }
+
+        // Terrain panel: a release raises the brushed vertices (Shift lowers them), paints the texture picked on the
+        // atlas; Randomize reseeds and the resize panel resizes.
+        [Fact]
+        public void TerrainPanelRaisesLowersPaintsRandomizesAndResizes()
+        {
+            StartLevel(null, true);
+            var shell = Find<LevelEditorController>();
+            var terrain = Find<TerrainEditorController>();
+            var model = Game.Model.TerrainModel;
+            var runtime = Game.Runtime.LevelEditorRuntime;
+            var up = new PointerEventData(null) { button = PointerEventData.InputButton.Left };
+            Find<UI.Controllers.CursorController>().enabled = false;
+            var cursor = Game.Runtime.CursorRuntime;
+            void Brush(int x, int y)
+            {
+                // The cursor over the terrain, as the cursor controller's raycast sets it.
+                cursor.PrevCursorPoint = cursor.CursorPoint;
+                cursor.CursorPoint = new Vector3(x + 0.5f, 0, y + 0.5f);
+                cursor.CursorCell = new Hull.Types.Vector2I(x, y);
+                cursor.CursorCellChanged = true;
+                Frames(1);
+            }
+
+            shell.OnModeChane(Field<Button>(shell, "_changeLevelMode"));
+            Brush(5, 5);
+            Assert.NotEmpty(runtime.SelectedVertices);
+            var v = runtime.SelectedVertices[0];
+            int level = model.GetLevel(v.X, v.Y);
+            terrain.OnPointerUp(up);
+            Assert.Equal(level + 1, model.GetLevel(v.X, v.Y));
+            UnityHost.SetKey(KeyCode.LeftShift, true);
+            terrain.OnPointerUp(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            UnityHost.SetKey(KeyCode.LeftShift, false);
+            Assert.Equal(level, model.GetLevel(v.X, v.Y));
+
+            shell.OnModeChane(Field<Button>(shell, "_paintMode"));
+            var atlas = Field<RawImage>(terrain, "_textureAtlas").GetComponent<RectTransform>();
+            atlas.sizeDelta = new Vector2(TerrainObject.TexturesCountX, TerrainObject.TexturesCountY);
+            terrain.OnAtlasClick(new PointerEventData(null) { pressPosition = new Vector2(2.5f, 0.5f) });
+            Assert.Equal(2, runtime.TextureIndex);
+            Brush(8, 8);
+            terrain.OnPointerUp(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            Frames(1);
+            var c = runtime.SelectedVertices[0];
+            Assert.Equal(2, model.TextureIndices[c.X + c.Y * model.Width.V]);
+
+            int seed = model.RandomSeed.V;
+            Frames(3);
+            terrain.OnRandomizeClick();
+            Assert.NotEqual(seed, model.RandomSeed.V);
+
+            var resize = Field<ResizeLevelEditorVC>(shell, "_resizeLevelEditorVC");
+            Field<Slider>(resize, "_size").maxValue = 200;      // as the panel's slider is set up
+            shell.OnResizeClick();
+            Field<Slider>(resize, "_size").value = model.Width.V + 10;
+            int width = model.Width.V;
+            resize.OnResizeClick();
+            Frames(2);
+            Assert.Equal(width + 10, model.Width.V);
+            Assert.False(resize.gameObject.activeSelf);
+            NoExceptions();
+        }
+
+        // Ratings popup: a level plate's Top button opens the results screen in ratings mode with the level's world
+        // histogram (bucket labels) and the player's best; a chart with no range shows "no data".
+        [Fact]
+        public void TopButtonShowsRatingsWithHistogramAndBest()
+        {
+            InstallSeason("s1", "", MakeLevel());
+            string id = HighScores.GetLevelId("s1", 0);
+            PersistentData.SetInt(id, 300);
+            // The histogram as the score server sent it.
+            var histograms = (System.Collections.Generic.Dictionary<string, HighScores.LevelHisto>)typeof(HighScores)
+                .GetField("Histograms", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            histograms[id] = new HighScores.LevelHisto { TimeHisto = new long[10], FundsHisto = new long[10], RealtimeHisto = new long[10], Mintime = 100, Maxtime = 1100 };
+            try
+            {
+                Load("LevelSelector");
+                Object.FindObjectsOfType<LevelPanel>().Single(p => p.LevelIndex == 0).OnTopClick();
+                Frames(1);
+                var screen = Find<VictoryScreenVC>();
+                Assert.True(Field<GameObject>(screen, "_screen").activeSelf);
+                Assert.True(Field<GameObject>(screen, "_worldPanel").activeSelf && Field<GameObject>(screen, "_resultsLabel").activeSelf);
+                Assert.False(Field<GameObject>(screen, "_userPanel").activeSelf);
+                Assert.True(Field<Button>(screen, "_closeButton").gameObject.activeSelf);
+                Text[] labels = Field<Text[]>(screen, "_timeLabels");
+                Assert.Equal(InterfaceVC.FormatTime(150), labels[0].text);
+                Assert.Equal(InterfaceVC.FormatTime(300), labels[11].text);
+                Assert.False(Field<GameObject>(screen, "_timeNoData").activeSelf);
+                Assert.True(Field<GameObject>(screen, "_fundsNoData").activeSelf);
+                screen.OnCloseButtonClick();
+                Frames(1);
+                Assert.False(Field<GameObject>(screen, "_screen").activeSelf);
+                NoExceptions();
+            }
+            finally { histograms.Remove(id); }
+        }
+
+        // Tutorial: the first level of the first season starts the scripted hints (the first with its buttons); closing
+        // one brings the next; Skip ends the tutorial.
+        [Fact]
+        public void FirstLevelTutorialShowsHintsUntilSkipped()
+        {
+            byte[] level = MakeLevel(() => { Place("Forest", 10, 10); CityWantingLogs(30, 30); });
+            InstallSeason("s1", "", level);
+            // The one-off hints were seen in earlier levels: only the scripted steps show.
+            foreach (string hint in new[] { "AddTrain", "BreakTrain", "UpgradeTrain", "BuildBridge", "BuildTunnel" })
+                PersistentData.SetInt("Tutorial:" + hint, 1);
+            StartLevel(level, bundle: "s1");
+            StartPlaying();
+            Frames(90);
+            Assert.True(MessageBoxVC.IsVisible);
+            var box = Find<MessageBoxVC>();
+            Assert.True(Field<GameObject>(box, "_buttons").activeSelf);
+            box.OnCloseButtonClick();
+            Frames(90);
+            Assert.True(MessageBoxVC.IsVisible);
+            box = Find<MessageBoxVC>();
+            Assert.False(Field<GameObject>(box, "_buttons").activeSelf);
+            box.OnSkipButtonClick();
+            Frames(180);
+            Assert.False(MessageBoxVC.IsVisible);
+            NoExceptions();
+        }
+    }
+}
