@@ -1,7 +1,6 @@
 // Stand-in for the Auth and Connect interfaces of the Epic Online Services C# SDK: the local
 // Epic account (see Eos.cs) signs in, and Connect gives it a product user.
 using System;
-using System.Collections.Generic;
 using Epic.OnlineServices.Logging;
 
 namespace Epic.OnlineServices.Auth
@@ -44,7 +43,7 @@ namespace Epic.OnlineServices.Auth
 
     public sealed class AuthInterface
     {
-        private readonly Dictionary<ulong, OnLoginStatusChangedCallback> _statusListeners = new Dictionary<ulong, OnLoginStatusChangedCallback>();
+        private readonly Listeners<OnLoginStatusChangedCallback> _statusListeners = new Listeners<OnLoginStatusChangedCallback>();
 
         /// <summary>
         /// A stored persistent login signs in (NotFound when there is none); an exchange code signs
@@ -71,16 +70,13 @@ namespace Epic.OnlineServices.Auth
                 LoggingInterface.Info("Auth login (" + c.Type + "): " + result);
                 completionDelegate(info);
                 if (result != Result.Success || wasSignedIn) return;
-                foreach (var l in new List<OnLoginStatusChangedCallback>(_statusListeners.Values))
-                    l(new LoginStatusChangedCallbackInfo { LocalUserId = info.LocalUserId, PrevStatus = LoginStatus.NotLoggedIn, CurrentStatus = LoginStatus.LoggedIn });
+                _statusListeners.Notify(l => l(new LoginStatusChangedCallbackInfo { LocalUserId = info.LocalUserId, PrevStatus = LoginStatus.NotLoggedIn, CurrentStatus = LoginStatus.LoggedIn }));
             });
         }
 
         public ulong AddNotifyLoginStatusChanged(AddNotifyLoginStatusChangedOptions options, object clientData, OnLoginStatusChangedCallback notification)
         {
-            var id = Eos.NextNotification();
-            _statusListeners[id] = notification;
-            return id;
+            return _statusListeners.Add(notification);
         }
 
         public void RemoveNotifyLoginStatusChanged(ulong inId) { _statusListeners.Remove(inId); }
@@ -145,7 +141,7 @@ namespace Epic.OnlineServices.Connect
     /// <summary>The local account's sessions do not expire, so no expiration is ever notified.</summary>
     public sealed class ConnectInterface
     {
-        private readonly Dictionary<ulong, OnLoginStatusChangedCallback> _statusListeners = new Dictionary<ulong, OnLoginStatusChangedCallback>();
+        private readonly Listeners<OnLoginStatusChangedCallback> _statusListeners = new Listeners<OnLoginStatusChangedCallback>();
 
         /// <summary>
         /// Takes the Auth access token of the signed-in Epic account: its product user signs in, or
@@ -204,15 +200,12 @@ namespace Epic.OnlineServices.Connect
 
         private void NotifySignedIn(ProductUserId user)
         {
-            foreach (var l in new List<OnLoginStatusChangedCallback>(_statusListeners.Values))
-                l(new LoginStatusChangedCallbackInfo { LocalUserId = user, PreviousStatus = LoginStatus.NotLoggedIn, CurrentStatus = LoginStatus.LoggedIn });
+            _statusListeners.Notify(l => l(new LoginStatusChangedCallbackInfo { LocalUserId = user, PreviousStatus = LoginStatus.NotLoggedIn, CurrentStatus = LoginStatus.LoggedIn }));
         }
 
         public ulong AddNotifyLoginStatusChanged(AddNotifyLoginStatusChangedOptions options, object clientData, OnLoginStatusChangedCallback notification)
         {
-            var id = Eos.NextNotification();
-            _statusListeners[id] = notification;
-            return id;
+            return _statusListeners.Add(notification);
         }
 
         public void RemoveNotifyLoginStatusChanged(ulong inId) { _statusListeners.Remove(inId); }

@@ -50,27 +50,24 @@ namespace Epic.OnlineServices
 
     public enum LoginStatus { NotLoggedIn, LoggedIn }
 
-    public sealed class EpicAccountId
+    /// <summary>An id the SDK hands out; two ids of one kind are equal when their values are.</summary>
+    public abstract class Handle
     {
         internal readonly string Value;
-        internal EpicAccountId(string value) { Value = value; }
+        internal Handle(string value) { Value = value; }
         public override string ToString() { return Value; }
-        public override bool Equals(object obj) { return obj is EpicAccountId o && o.Value == Value; }
+        public override bool Equals(object obj) { return obj is Handle o && o.GetType() == GetType() && o.Value == Value; }
         public override int GetHashCode() { return Value.GetHashCode(); }
-        public static bool operator ==(EpicAccountId a, EpicAccountId b) { return Equals(a, b); }
-        public static bool operator !=(EpicAccountId a, EpicAccountId b) { return !Equals(a, b); }
+        public static bool operator ==(Handle a, Handle b) { return Equals(a, b); }
+        public static bool operator !=(Handle a, Handle b) { return !Equals(a, b); }
     }
 
-    public sealed class ProductUserId
+    public sealed class EpicAccountId : Handle { internal EpicAccountId(string value) : base(value) { } }
+
+    public sealed class ProductUserId : Handle
     {
-        internal readonly string Value;
-        internal ProductUserId(string value) { Value = value; }
+        internal ProductUserId(string value) : base(value) { }
         public Result ToString(out string outBuffer) { outBuffer = Value; return Result.Success; }
-        public override string ToString() { return Value; }
-        public override bool Equals(object obj) { return obj is ProductUserId o && o.Value == Value; }
-        public override int GetHashCode() { return Value.GetHashCode(); }
-        public static bool operator ==(ProductUserId a, ProductUserId b) { return Equals(a, b); }
-        public static bool operator !=(ProductUserId a, ProductUserId b) { return !Equals(a, b); }
     }
 
     /// <summary>Lets Connect make a product user for the Epic account it was given for.</summary>
@@ -93,6 +90,15 @@ namespace Epic.OnlineServices
         public Dictionary<string, long> StatSums = new Dictionary<string, long>();
         public Dictionary<string, int> StatMaxima = new Dictionary<string, int>();
         public Dictionary<string, DateTime> Achievements = new Dictionary<string, DateTime>();
+    }
+
+    /// <summary>The callbacks an AddNotify call registered, by the id it gave them.</summary>
+    internal sealed class Listeners<T>
+    {
+        private readonly Dictionary<ulong, T> _all = new Dictionary<ulong, T>();
+        internal ulong Add(T callback) { var id = Eos.NextNotification(); _all[id] = callback; return id; }
+        internal void Remove(ulong id) { _all.Remove(id); }
+        internal void Notify(Action<T> call) { foreach (var l in new List<T>(_all.Values)) call(l); }
     }
 
     /// <summary>The local account, the signed-in sessions and the callbacks waiting for Tick.</summary>

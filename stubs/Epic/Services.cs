@@ -3,9 +3,7 @@
 // portal here to say how each stat aggregates, so every stat keeps both the sum and the largest
 // of the amounts ingested.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 namespace Epic.OnlineServices.UserInfo
 {
@@ -123,8 +121,7 @@ namespace Epic.OnlineServices.Achievements
             {
                 var file = Path.Combine(options.UserId.ToString(), "progress.json");
                 var progress = Eos.Load<ProgressFile>(file);
-                foreach (var id in options.AchievementIds.Where(a => !progress.Achievements.ContainsKey(a)))
-                    progress.Achievements[id] = DateTime.UtcNow;
+                foreach (var id in options.AchievementIds) progress.Achievements.TryAdd(id, DateTime.UtcNow);
                 Eos.Save(file, progress);
             }
             Eos.Queue(() => completionDelegate(new OnUnlockAchievementsCompleteCallbackInfo { ResultCode = ok ? Result.Success : Result.InvalidUser }));

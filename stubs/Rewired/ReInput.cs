@@ -31,7 +31,7 @@ namespace Rewired
 
         public Player GetPlayer(int playerId)
         {
-            if (!All.TryGetValue(playerId, out var p)) All[playerId] = p = new Player(playerId);
+            if (!All.TryGetValue(playerId, out var p)) All[playerId] = p = new Player();
             return p;
         }
     }
@@ -52,9 +52,7 @@ namespace Rewired
         private readonly Dictionary<string, float> _held = new Dictionary<string, float>();
         private Dictionary<string, float> _axes = new Dictionary<string, float>();
 
-        public int id { get; private set; }
-
-        internal Player(int id) { this.id = id; }
+        internal Player() { }
 
         public void SetButton(string actionName, bool down) { _setButtons[actionName] = down; }
 

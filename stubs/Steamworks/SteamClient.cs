@@ -13,7 +13,7 @@ namespace Steamworks
 
     public static class SteamUtils
     {
-        public static AppId_t GetAppID() { return new AppId_t(SteamStandIn.AppId); }
+        public static AppId_t GetAppID() { return new AppId_t(480); }
         public static string GetSteamUILanguage() { return SteamStandIn.UILanguage; }
     }
 

@@ -29,7 +29,6 @@ namespace Steamworks
             set { _dataFolder = value; Local.Unload(); }
         }
 
-        public static uint AppId = 480;
         public static string UILanguage = "english";
         /// <summary>The last page asked of the overlay (there is no overlay to show it).</summary>
         public static string LastOverlayPage;

@@ -26,29 +26,10 @@ namespace Steamworks
         public override string ToString() { return m_AppId.ToString(); }
     }
 
-    public struct SteamAPICall_t
-    {
-        public ulong m_SteamAPICall;
-        public SteamAPICall_t(ulong h) { m_SteamAPICall = h; }
-    }
-
-    public struct UGCQueryHandle_t
-    {
-        public ulong m_UGCQueryHandle;
-        public UGCQueryHandle_t(ulong h) { m_UGCQueryHandle = h; }
-    }
-
-    public struct UGCUpdateHandle_t
-    {
-        public ulong m_UGCUpdateHandle;
-        public UGCUpdateHandle_t(ulong h) { m_UGCUpdateHandle = h; }
-    }
-
-    public struct UGCFileWriteStreamHandle_t
-    {
-        public ulong m_UGCFileWriteStreamHandle;
-        public UGCFileWriteStreamHandle_t(ulong h) { m_UGCFileWriteStreamHandle = h; }
-    }
+    public readonly record struct SteamAPICall_t(ulong m_SteamAPICall);
+    public readonly record struct UGCQueryHandle_t(ulong m_UGCQueryHandle);
+    public readonly record struct UGCUpdateHandle_t(ulong m_UGCUpdateHandle);
+    public readonly record struct UGCFileWriteStreamHandle_t(ulong m_UGCFileWriteStreamHandle);
 
     public enum EResult
     {
@@ -151,17 +132,12 @@ namespace Steamworks
     /// <summary>A listener for one kind of callback, for as long as the process runs.</summary>
     public sealed class Callback<T> where T : struct
     {
-        private readonly Action<T> _func;
-
-        private Callback(Action<T> func) { _func = func; }
-
         public static Callback<T> Create(Action<T> func)
         {
-            var cb = new Callback<T>(func);
             if (!Dispatcher.Listeners.TryGetValue(typeof(T), out var list))
                 Dispatcher.Listeners[typeof(T)] = list = new List<Action<object>>();
-            list.Add(o => cb._func((T)o));
-            return cb;
+            list.Add(o => func((T)o));
+            return new Callback<T>();
         }
     }
 

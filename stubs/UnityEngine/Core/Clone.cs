@@ -10,7 +10,7 @@ namespace UnityEngine
     internal static class Cloner
     {
         static readonly object Skip = new object();
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        internal const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static bool Standin(Type t) => t.Assembly == typeof(Object).Assembly;
 

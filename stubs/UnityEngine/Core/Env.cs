@@ -22,8 +22,9 @@ namespace UnityEngine
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
             : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
-        public static void OpenURL(string url) => UnityHost.OpenedUrls.Add(url);
-        public static void Quit() => UnityHost.QuitRequested = true;
+        // No browser to open and no player to close on this host.
+        public static void OpenURL(string url) { }
+        public static void Quit() { }
     }
 
     public struct Resolution
@@ -49,12 +50,11 @@ namespace UnityEngine
         }
     }
 
-    // Keys, mouse buttons (as KeyCode.Mouse0 + n) and named buttons: held, and pressed/released during this frame.
+    // Keys and mouse buttons (as KeyCode.Mouse0 + n): held, and pressed/released during this frame.
     public static class Input
     {
         static readonly HashSet<object> held = new HashSet<object>(), down = new HashSet<object>(), up = new HashSet<object>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        internal static Vector3 mouse;
 
         internal static void Set(object key, bool pressed)
         {
@@ -63,7 +63,7 @@ namespace UnityEngine
 
         internal static void EndFrame() { down.Clear(); up.Clear(); }
 
-        public static Vector3 mousePosition => mouse;
+        public static Vector3 mousePosition => Vector3.zero; // no pointer on this host
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);

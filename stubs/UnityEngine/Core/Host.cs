@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the part only the host program and the tests use (no Unity counterpart). It runs
-// frames, registers scenes, asset bundles and resources, sets input, screen and the data folder, maps host names,
-// records what the game asked of the platform, and receives the log.
+// frames, registers scenes, asset bundles and resources, sets input and the data folder, maps host names, and
+// receives the log.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -45,23 +45,14 @@ namespace UnityEngine
 
         // Input: a change shows in GetKeyDown/GetKeyUp during the next frame.
         public static void SetKey(KeyCode key, bool pressed) => Input.Set(key, pressed);
-        public static void SetMouseButton(int button, bool pressed) => Input.Set(KeyCode.Mouse0 + button, pressed);
-        public static void SetButton(string name, bool pressed) => Input.Set(name, pressed);
         public static void SetAxis(string name, float value) => Input.axes[name] = value;
-        public static void SetMousePosition(Vector3 position) => Input.mouse = position;
-
-        public static void SetScreen(int width, int height) => Screen.SetResolution(width, height, Screen.fullScreen);
 
         // Root of Application's paths and of the PlayerPrefs file.
         public static string DataFolder { get => Application.root; set => Application.root = value; }
         public static bool IsEditor { get => Application.isEditor; set => Application.isEditor = value; }
-        public static void Seed(int seed) => Random.rng = new System.Random(seed);
 
         // Rewrites the host of http URLs: name (a host, or host:port) -> "host:port" (also set by GAME_HOST_MAP=name=host:port,...).
         public static void MapHost(string name, string hostAndPort) => Web.hosts[name] = hostAndPort;
-
-        public static readonly List<string> OpenedUrls = new List<string>();
-        public static bool QuitRequested { get; set; }
 
         // Debug output: (type, text) with type Log, Warning, Error or Exception; also written to the console.
         public static event Action<string, string> LogReceived;

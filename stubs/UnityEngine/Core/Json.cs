@@ -17,7 +17,7 @@ namespace UnityEngine
             var chain = new List<Type>();
             for (Type k = t; k != null && k != typeof(object) && k != typeof(ValueType); k = k.BaseType) chain.Insert(0, k);
             foreach (Type k in chain)
-                foreach (FieldInfo f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                foreach (FieldInfo f in k.GetFields(Cloner.Fields))
                     if (Cloner.IsSerialized(f) && Cloner.IsSerializableType(f.FieldType) && !typeof(Object).IsAssignableFrom(f.FieldType)) yield return f;
         }
 

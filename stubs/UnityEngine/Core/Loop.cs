@@ -22,9 +22,7 @@ namespace UnityEngine
         public static double realtimeSinceStartupAsDouble => realtime;
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal Coroutine() { }
         internal MonoBehaviour owner;
@@ -35,13 +33,13 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     // Polled once per frame through keepWaiting, as a nested enumerator.
     public abstract class CustomYieldInstruction : IEnumerator
@@ -70,11 +68,10 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         Action<AsyncOperation> _completed;
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
 
         // A handler added after completion runs at once.
         public event Action<AsyncOperation> completed
@@ -151,8 +148,15 @@ namespace UnityEngine
             }
             bool on = active && b._enabled;
             if (on && !b.onEnabled) { b.onEnabled = true; if (mb != null) Send(mb, "OnEnable"); }
-            else if (!on && b.onEnabled) { b.onEnabled = false; if (mb != null) Send(mb, "OnDisable"); }
+            else if (!on) Off(b);
             if (!active && mb != null) StopCoroutines(mb);
+        }
+
+        static void Off(Behaviour b)
+        {
+            if (!b.onEnabled) return;
+            b.onEnabled = false;
+            if (b is MonoBehaviour m) Send(m, "OnDisable");
         }
 
         internal static void RefreshTree(GameObject g)
@@ -186,8 +190,7 @@ namespace UnityEngine
             var gos = new List<GameObject>();
             if (o is GameObject go) { Tree(go, gos); foreach (GameObject g in gos) comps.AddRange(g.comps); }
             else if (o is Component c) comps.Add(c);
-            foreach (Component c in comps)
-                if (c is Behaviour b && b.onEnabled) { b.onEnabled = false; if (b is MonoBehaviour m) Send(m, "OnDisable"); }
+            foreach (Component c in comps) if (c is Behaviour b) Off(b);
             foreach (Component c in comps)
             {
                 if (c is MonoBehaviour m) { StopCoroutines(m); if (m.awoken) Send(m, "OnDestroy"); }
@@ -205,8 +208,7 @@ namespace UnityEngine
             var gos = new List<GameObject>();
             Tree(go, gos);
             foreach (GameObject g in gos)
-                foreach (Component c in g.comps.ToArray())
-                    if (c is Behaviour b && b.onEnabled) { b.onEnabled = false; if (b is MonoBehaviour m) Send(m, "OnDisable"); }
+                foreach (Component c in g.comps.ToArray()) if (c is Behaviour b) Off(b);
         }
 
         internal static void DestroyPending()

@@ -255,7 +255,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        internal static System.Random rng = new System.Random();
+        static readonly System.Random rng = new System.Random();
         public static float value => (float)rng.NextDouble();
         public static int Range(int min, int max) => min < max ? min + rng.Next(max - min) : min;
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
@@ -276,8 +276,8 @@ namespace UnityEngine
     {
         Vector3 _origin, _direction;
         public Ray(Vector3 origin, Vector3 direction) { _origin = origin; _direction = direction.normalized; }
-        public Vector3 origin { get => _origin; set => _origin = value; }
-        public Vector3 direction { get => _direction; set => _direction = value.normalized; }
+        public Vector3 origin => _origin;
+        public Vector3 direction => _direction;
         public Vector3 GetPoint(float distance) => _origin + _direction * distance;
         public override string ToString() => $"Origin: {_origin}, Dir: {_direction}";
     }
@@ -288,8 +288,6 @@ namespace UnityEngine
         float _distance;
         public Plane(Vector3 inNormal, Vector3 inPoint) { _normal = inNormal.normalized; _distance = -Vector3.Dot(_normal, inPoint); }
         public Plane(Vector3 inNormal, float d) { _normal = inNormal.normalized; _distance = d; }
-        public Vector3 normal { get => _normal; set => _normal = value; }
-        public float distance { get => _distance; set => _distance = value; }
         public bool Raycast(Ray ray, out float enter)
         {
             float vdot = Vector3.Dot(ray.direction, _normal);
@@ -304,12 +302,11 @@ namespace UnityEngine
     {
         Vector3 _center, _extents;
         public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
-        public Vector3 center { get => _center; set => _center = value; }
-        public Vector3 extents { get => _extents; set => _extents = value; }
-        public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
+        public Vector3 center => _center;
+        public Vector3 size => _extents * 2f;
         public Vector3 min { get => _center - _extents; set => SetMinMax(value, max); }
         public Vector3 max { get => _center + _extents; set => SetMinMax(min, value); }
-        public void SetMinMax(Vector3 min, Vector3 max) { _extents = (max - min) * 0.5f; _center = min + _extents; }
+        void SetMinMax(Vector3 min, Vector3 max) { _extents = (max - min) * 0.5f; _center = min + _extents; }
         public override string ToString() => $"Center: {_center}, Extents: {_extents}";
     }
 

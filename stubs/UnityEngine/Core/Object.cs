@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -47,18 +48,8 @@ namespace UnityEngine
             go.scene = SceneManager.ddol;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (Object o in Engine.Find(typeof(T), false)) return (T)o;
-            return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var r = new List<T>();
-            foreach (Object o in Engine.Find(typeof(T), false)) r.Add((T)o);
-            return r.ToArray();
-        }
+        public static T FindObjectOfType<T>() where T : Object => (T)Engine.Find(typeof(T), false).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find(typeof(T), false).Cast<T>().ToArray();
     }
 
     public class Component : Object
@@ -68,9 +59,7 @@ namespace UnityEngine
         public Transform transform => go?.transform;
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -81,7 +70,6 @@ namespace UnityEngine
             get => _enabled;
             set { if (_enabled != value) { _enabled = value; Engine.Refresh(this); } }
         }
-        public bool isActiveAndEnabled => _enabled && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -158,7 +146,7 @@ namespace UnityEngine
         static void Defaults(Component c)
         {
             for (Type k = c.GetType(); !Cloner.Standin(k); k = k.BaseType)
-                foreach (var f in k.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                foreach (var f in k.GetFields(Cloner.Fields))
                 {
                     Type t = f.FieldType;
                     if (f.GetValue(c) == null && t.IsClass && !t.IsArray && !t.IsGenericType && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
@@ -179,12 +167,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T[] all = GetComponentsInChildren<T>();
-            return all.Length > 0 ? all[0] : default;
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var r = new List<T>();
@@ -197,13 +179,6 @@ namespace UnityEngine
             if (!includeInactive && !g.activeInHierarchy) return;
             foreach (Component c in g.comps) if (c is T t) r.Add(t);
             foreach (Transform child in g.transform.children) Collect(child.go, r, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t._parent)
-                if (t.go.activeInHierarchy && t.go.GetComponent<T>() is T c && c != null) return c;
-            return default;
         }
     }
 
@@ -260,7 +235,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 

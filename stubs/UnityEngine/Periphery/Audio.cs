@@ -37,13 +37,10 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
     }
 
-    public class TrackedReference
+    public class AnimationState
     {
-        public static implicit operator bool(TrackedReference exists) => exists != null;
-    }
+        public static implicit operator bool(AnimationState exists) => exists != null;
 
-    public class AnimationState : TrackedReference
-    {
         public string name { get; internal set; }
         public float time { get; set; }
         public float normalizedTime { get; set; }

@@ -14,15 +14,8 @@ namespace UnityEngine.EventSystems
     {
         private static readonly List<EventSystem> s_Systems = new List<EventSystem>();
 
-        // The first enabled event system is the current one; setting it moves it to the front.
-        public static EventSystem current
-        {
-            get => s_Systems.Count > 0 ? s_Systems[0] : null;
-            set
-            {
-                if (s_Systems.Remove(value)) s_Systems.Insert(0, value);
-            }
-        }
+        // The first enabled event system is the current one.
+        public static EventSystem current => s_Systems.Count > 0 ? s_Systems[0] : null;
 
         public GameObject currentSelectedGameObject { get; internal set; }
 
@@ -30,15 +23,12 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() => s_Systems.Remove(this);
     }
 
-    public abstract class AbstractEventData
-    {
-        public bool used { get; private set; }
-        public void Use() => used = true;
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
+
+        public bool used { get; private set; }
+        public void Use() => used = true;
     }
 
     public class PointerEventData : BaseEventData

@@ -7,8 +7,8 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; }
-        public float distance { get; set; }
-        public Vector3 point { get; set; }
+        public float distance { get; }
+        public Vector3 point { get; }
     }
 
     public class Collider : Component

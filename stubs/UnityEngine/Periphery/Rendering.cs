@@ -74,17 +74,7 @@ namespace UnityEngine
 
         public void SetTriangles(List<int> triangles, int submesh) => m_Triangles[submesh] = triangles.ToArray();
 
-        public void RecalculateBounds()
-        {
-            if (m_Vertices.Length == 0) { bounds = new Bounds(Vector3.zero, Vector3.zero); return; }
-            Vector3 min = m_Vertices[0], max = m_Vertices[0];
-            foreach (var v in m_Vertices)
-            {
-                min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
-                max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
-            }
-            bounds = new Bounds((min + max) * 0.5f, max - min);
-        }
+        public void RecalculateBounds() => bounds = GeometryUtility.Around(m_Vertices);
 
         private void SetUV2(int channel, Vector2[] value) =>
             m_UVs[channel] = value.Select(v => new Vector4 { x = v.x, y = v.y }).ToList();
@@ -168,18 +158,14 @@ namespace UnityEngine
                 var mesh = filter ? filter.sharedMesh : null;
                 if (!mesh) return new Bounds(transform.position, Vector3.zero);
                 Bounds local = mesh.bounds;
-                Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
-                for (int i = 0; i < 8; i++)
+                return GeometryUtility.Around(Enumerable.Range(0, 8).Select(i =>
                 {
                     var corner = local.min;
                     if ((i & 1) != 0) corner.x = local.max.x;
                     if ((i & 2) != 0) corner.y = local.max.y;
                     if ((i & 4) != 0) corner.z = local.max.z;
-                    var p = transform.TransformPoint(corner);
-                    min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-                    max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
-                }
-                return new Bounds((min + max) * 0.5f, max - min);
+                    return transform.TransformPoint(corner);
+                }));
             }
         }
     }

@@ -12,19 +12,16 @@ namespace UnityEngine.UI
         [SerializeField] private Color m_Color = Color.white;
 
         public Color color { get => m_Color; set => m_Color = value; }
-        public virtual Texture mainTexture => null;
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] private string m_Text = "";
 
         public string text { get => m_Text; set => m_Text = value; }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public enum OriginHorizontal { Left, Right }
@@ -41,14 +38,14 @@ namespace UnityEngine.UI
         public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField] private Texture m_Texture;
         [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get => m_Texture; set => m_Texture = value; }
         public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
-        public override Texture mainTexture => m_Texture;
+        public Texture mainTexture => m_Texture;
     }
 
     [Serializable]
@@ -117,9 +114,7 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
 
-        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
@@ -149,14 +144,13 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
-        private SliderEvent m_OnValueChanged = new SliderEvent();
 
         // Changing a limit re-clamps the value, which notifies when the value moves.
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
         public float value { get => m_Value; set => Set(value, true); }
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
         public void SetValueWithoutNotify(float input) => Set(input, false);
 
@@ -166,7 +160,7 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) v = (float)Math.Round(v);
             if (m_Value == v) return;
             m_Value = v;
-            if (sendCallback) m_OnValueChanged.Invoke(v);
+            if (sendCallback) onValueChanged.Invoke(v);
         }
     }
 
@@ -194,11 +188,10 @@ namespace UnityEngine.UI
 
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private int m_Value;
-        private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         public List<OptionData> options { get => m_Options; set => m_Options = value; }
         public int value { get => m_Value; set => Set(value, true); }
-        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
 
         public void SetValueWithoutNotify(int input) => Set(input, false);
 
@@ -207,7 +200,7 @@ namespace UnityEngine.UI
         {
             if (input == m_Value || m_Options.Count == 0) return;
             m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
-            if (sendCallback) m_OnValueChanged.Invoke(m_Value);
+            if (sendCallback) onValueChanged.Invoke(m_Value);
         }
     }
 
@@ -220,15 +213,13 @@ namespace UnityEngine.UI
 
         [SerializeField] private string m_Text = "";
         [SerializeField] private ContentType m_ContentType;
-        private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public string text { get => m_Text; set => SetText(value, true); }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         // Nothing has the keyboard focus here.
         public bool isFocused => false;
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public SubmitEvent onEndEdit { get; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
 
         public void SetTextWithoutNotify(string input) => SetText(input, false);
 
@@ -236,7 +227,7 @@ namespace UnityEngine.UI
         {
             if (m_Text == value) return;
             m_Text = value ?? "";
-            if (sendCallback) m_OnValueChanged.Invoke(m_Text);
+            if (sendCallback) onValueChanged.Invoke(m_Text);
         }
     }
 

@@ -2,6 +2,7 @@
 // and transforms of the stand-in.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
@@ -23,6 +24,18 @@ namespace UnityEngine
                 new Plane(forward, origin + forward * camera.nearClipPlane),
                 new Plane(-forward, origin + forward * camera.farClipPlane)
             };
+        }
+
+        // The box around the points; empty at the origin when there are none.
+        internal static Bounds Around(IEnumerable<Vector3> points)
+        {
+            Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
+            foreach (var p in points)
+            {
+                min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
+                max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
+            }
+            return min.x > max.x ? new Bounds(Vector3.zero, Vector3.zero) : new Bounds((min + max) * 0.5f, max - min);
         }
     }
 
@@ -46,21 +59,12 @@ namespace UnityEngine
         // The box in root's space around the corners of child and every RectTransform below it.
         public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
         {
-            var rects = child.GetComponentsInChildren<RectTransform>();
-            if (rects.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
-            Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
-            var corners = new Vector3[4];
-            foreach (var rect in rects)
+            return GeometryUtility.Around(child.GetComponentsInChildren<RectTransform>().SelectMany(rect =>
             {
+                var corners = new Vector3[4];
                 rect.GetWorldCorners(corners);
-                foreach (var corner in corners)
-                {
-                    var p = root.InverseTransformPoint(corner);
-                    min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
-                    max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
-                }
-            }
-            return new Bounds((min + max) * 0.5f, max - min);
+                return corners.Select(corner => root.InverseTransformPoint(corner));
+            }));
         }
     }
 

@@ -14,7 +14,7 @@ namespace Client.Replicas
 	/// </summary>
 	public sealed class TerrainReplica : TVReplica<TerrainModel>
 	{
-		public const int ChunkSize = 16;
+		private const int ChunkSize = 16;
 
 		/// <summary>
 		/// TerrainObject.Rebuild draws this many random numbers per cell: one diagonal per

@@ -25,7 +25,6 @@ namespace UI.Gamepad {
 
 		private static readonly Dictionary<SelectionMode, List<ISelectableWithGamepad>> Selectables = new Dictionary<SelectionMode, List<ISelectableWithGamepad>>();
 		private static ISelectableWithGamepad _current;
-		private static SelectionMode _currentMode;
 		/// <summary>
 		/// Screen position of the last selection; a new selection starts from the target nearest
 		/// to it, so the selection stays in place when its target is replaced.
@@ -91,14 +90,13 @@ namespace UI.Gamepad {
 			if (!GamepadInfo.IsAlive || Hotkey.Suspend || LevelLoader.IsEditing)
 				return;
 			var candidates = new List<ISelectableWithGamepad>();
-			var modes = new List<SelectionMode>(ActiveModes);
-			foreach (var mode in modes)
+			foreach (var mode in ActiveModes)
 				candidates.AddRange(Get(mode));
 
 			if (_current != null && !candidates.Contains(_current)) {
 				// Bridge and tunnel targets replan the span on deselection, which the mode change
 				// has just cancelled, so they are only forgotten.
-				if (_currentMode == SelectionMode.Bridges || _currentMode == SelectionMode.Tunnels)
+				if (_current is UI.ViewControllers.BridgeSelectable)
 					_current = null;
 				else
 					Deselect();
@@ -117,7 +115,6 @@ namespace UI.Gamepad {
 					if (_current != null)
 						_current.Selected = false;
 					_current = next;
-					_currentMode = modes.Find(m => Get(m).Contains(next));
 					_current.Selected = true;
 				}
 			}

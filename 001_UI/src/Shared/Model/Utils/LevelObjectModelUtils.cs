@@ -19,7 +19,7 @@ namespace Shared.Model.Utils
 		/// Finds the grid cell for an object's lower-left corner and the leftover offset from that
 		/// cell's footprint centre, limited to the placement tolerance.
 		/// </summary>
-		public static void GetBestPosition(this TerrainModel model, LevelObjectParameters levelObject, Vector3 position, float rotation, bool adjustAltitude, out Vector2I cell, out Vector3 offset)
+		public static void GetBestPosition(TerrainModel model, LevelObjectParameters levelObject, Vector3 position, float rotation, bool adjustAltitude, out Vector2I cell, out Vector3 offset)
 		{
 			float width = levelObject.Width;
 			float height = levelObject.Height;
@@ -235,7 +235,7 @@ namespace Shared.Model.Utils
 		/// Rebuilds the flood cache from scratch; it must be cleared first so cells from moved or
 		/// removed objects are dropped.
 		/// </summary>
-		public static void RecalculateFloodedCells(this TVModel model, Server.TVController controller)
+		public static void RecalculateFloodedCells(TVModel model, Server.TVController controller)
 		{
 			Client.GameCaches.ClearFlood();
 			foreach (KeyValuePair<string, LevelObjectModel> entry in model.LevelObjectsModel.Objects)
@@ -254,7 +254,7 @@ namespace Shared.Model.Utils
 		/// Floods cells whose lowest corner is under the object's base level and removes their
 		/// rails.
 		/// </summary>
-		public static void MakeRailsFloodedUnderLevelObject(this TVModel model, LevelObjectParameters p, LevelObjectModel lo)
+		public static void MakeRailsFloodedUnderLevelObject(TVModel model, LevelObjectParameters p, LevelObjectModel lo)
 		{
 			// Heights are stored in half-unit levels, so y 1.2 gives level ceil(2.4) = 3.
 			int level = Mathf.CeilToInt(World.LevelObject.GetPosition(model.TerrainModel, p, lo.Cell.V, lo.Rotation.V, lo.Offset.V).y / 0.5f);

@@ -87,7 +87,7 @@ namespace Shared.Model.Utils
 		/// Returns the id of the production whose dispatch cell matches the cell, or null if none
 		/// does.
 		/// </summary>
-		public static string GetArrivedProduction(this TVModel model, Server.TVController controller, Vector2I cell)
+		public static string GetArrivedProduction(TVModel model, Server.TVController controller, Vector2I cell)
 		{
 			foreach (KeyValuePair<string, ProductionModel> entry in model.LevelObjectsModel.Productions)
 			{
@@ -105,7 +105,7 @@ namespace Shared.Model.Utils
 		/// <summary>
 		/// Returns the id of a cloning-facility production whose footprint holds the cell, or null.
 		/// </summary>
-		public static string GetCloningFacilitySideExitProduction(this TVModel model, Server.TVController controller, Vector2I cell)
+		public static string GetCloningFacilitySideExitProduction(TVModel model, Server.TVController controller, Vector2I cell)
 		{
 			int cellIndex = TerrainModelUtils.GetCellIndex(model.TerrainModel, cell);
 			foreach (KeyValuePair<string, ProductionModel> entry in model.LevelObjectsModel.Productions)

@@ -38,7 +38,7 @@ namespace Shared.Model.Utils
 		/// <summary>
 		/// The arrow is true when the chosen mask equals the first half of the split rail mask.
 		/// </summary>
-		public static void SetArrowDirection(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, DirectionMask mask)
+		public static void SetArrowDirection(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, DirectionMask mask)
 		{
 			int cellIndex = TerrainModelUtils.GetCellIndex(terrainModel, cell);
 			DirectionMask directionMask;
@@ -69,7 +69,7 @@ namespace Shared.Model.Utils
 		/// These are bounds-checked by index instead of by IsCellValid; out-of-range cells give
 		/// all-zero levels.
 		/// </summary>
-		public static Vector4I GetBridgeSurfaceLevels(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell)
+		public static Vector4I GetBridgeSurfaceLevels(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell)
 		{
 			int cellIndex = TerrainModelUtils.GetCellIndex(terrainModel, cell);
 			if (cellIndex < 0 || cellIndex >= railsModel.BridgeSurfaceLevels.Count)
@@ -79,7 +79,7 @@ namespace Shared.Model.Utils
 			return railsModel.BridgeSurfaceLevels[cellIndex];
 		}
 
-		public static DirectionMask GetTunnelMask(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell)
+		public static DirectionMask GetTunnelMask(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell)
 		{
 			if (!TerrainModelUtils.IsCellValid(terrainModel, cell))
 			{
@@ -88,7 +88,7 @@ namespace Shared.Model.Utils
 			return railsModel.Tunnels[TerrainModelUtils.GetCellIndex(terrainModel, cell)];
 		}
 
-		public static Vector4I GetTunnelSurfaceLevels(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell)
+		public static Vector4I GetTunnelSurfaceLevels(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell)
 		{
 			int cellIndex = TerrainModelUtils.GetCellIndex(terrainModel, cell);
 			if (cellIndex < 0 || cellIndex >= railsModel.TunnelSurfaceLevels.Count)
@@ -102,7 +102,7 @@ namespace Shared.Model.Utils
 		/// Plain rails come back as they are; a combined mask is split and the arrow picks one
 		/// half, and alternative picks the other half.
 		/// </summary>
-		public static DirectionMask GetSingleDirectionRails(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, bool alternative = false)
+		public static DirectionMask GetSingleDirectionRails(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, bool alternative = false)
 		{
 			if (!TerrainModelUtils.IsCellValid(terrainModel, cell))
 			{
@@ -140,7 +140,7 @@ namespace Shared.Model.Utils
 		/// Builds a cubic spline across the cell, from the edge the train enters by to the edge it
 		/// leaves by.
 		/// </summary>
-		public static BSpline3 GetSingleRailsCurve(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, Direction inDirection, DirectionMask mask, bool onBridge, bool inTunnel)
+		public static BSpline3 GetSingleRailsCurve(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, Direction inDirection, DirectionMask mask, bool onBridge, bool inTunnel)
 		{
 			Direction startDirection = mask.FirstDirection;
 			Direction endDirection = mask.Without(startDirection).FirstDirection;
@@ -192,7 +192,7 @@ namespace Shared.Model.Utils
 		/// The point on the cell's edge toward the direction, with height from the bridge, tunnel
 		/// or terrain corner levels times 0.5.
 		/// </summary>
-		public static Vector3 GetSurfacePoint(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, Direction direction, bool onBridge, bool inTunnel)
+		public static Vector3 GetSurfacePoint(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, Direction direction, bool onBridge, bool inTunnel)
 		{
 			// Bridge or tunnel heights are used only when this cell actually holds one, so
 			// neighbouring cells fall back to terrain.
@@ -223,7 +223,7 @@ namespace Shared.Model.Utils
 		/// New rails replace old ones only when they share a direction, the old track's other end
 		/// has no connected neighbour, and undeletable flags allow it.
 		/// </summary>
-		public static bool ShouldReplaceRails(this TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, DirectionMask oldRails, DirectionMask newRails)
+		public static bool ShouldReplaceRails(TerrainModel terrainModel, RailsModel railsModel, Vector2I cell, DirectionMask oldRails, DirectionMask newRails)
 		{
 			DirectionMask sharedMask = oldRails & newRails;
 			if (sharedMask.IsEmpty)

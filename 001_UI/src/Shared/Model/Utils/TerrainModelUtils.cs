@@ -18,7 +18,7 @@ namespace Shared.Model.Utils
             return terrainModel.Levels[GetVertexIndex(terrainModel, x, y)];
         }
 
-        public static int GetTextureIndex(this TerrainModel terrainModel, int x, int y)
+        public static int GetTextureIndex(TerrainModel terrainModel, int x, int y)
         {
             // Texture indices are stored per cell, so the clamp stops at Width-1 and Height-1. A
             // negative stored index is read as 0.
@@ -55,7 +55,7 @@ namespace Shared.Model.Utils
         /// <summary>
         /// The vertex row stride is Width+1. On width 10, vertex (3,2) maps to 3 + 2*11 = 25.
         /// </summary>
-        public static int GetVertexIndex(this TerrainModel terrainModel, int x, int y)
+        public static int GetVertexIndex(TerrainModel terrainModel, int x, int y)
         {
             return x + y*(terrainModel.Width.V + 1);
         }
@@ -122,7 +122,7 @@ namespace Shared.Model.Utils
             return new Hull.Types.Vector2I(index % terrainModel.Width.V, index / terrainModel.Width.V);
         }
 
-        public static bool IsCellValid(this TerrainModel terrainModel, Hull.Types.Vector2I cell)
+        public static bool IsCellValid(TerrainModel terrainModel, Hull.Types.Vector2I cell)
         {
             return cell.X >= 0 && cell.Y >= 0 && cell.X < terrainModel.Width.V && cell.Y < terrainModel.Height.V;
         }

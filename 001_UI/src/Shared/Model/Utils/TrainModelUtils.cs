@@ -13,7 +13,7 @@ namespace Shared.Model.Utils
         /// allowBroken is set. Returns -1 if none qualifies. trainId itself is never considered, so
         /// a single free train equal to trainId gives -1.
         /// </summary>
-        public static int NextTrainId(this TrainsModel model, int trainId, bool allowBroken = false)
+        public static int NextTrainId(TrainsModel model, int trainId, bool allowBroken = false)
         {
             int result = -1;
             int max = 0;
