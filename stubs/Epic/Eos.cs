@@ -181,7 +181,7 @@ namespace Epic.OnlineServices.Platform
     using Epic.OnlineServices.Stats;
     using Epic.OnlineServices.UserInfo;
 
-    /// <summary>The platform the native plugin made; the handle itself is not used here.</summary>
+    /// <summary>The local platform, whose handle the native plugin's stand-in (stubs/EpicNative) hands out.</summary>
     public sealed class PlatformInterface
     {
         private readonly AuthInterface _auth = new AuthInterface();

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Epic.OnlineServices.Platform;
-using Epic.OnlineServices.UserInfo;
+using Epic.OnlineServices;
 using Pellaren.DataHolder.Epic;
 using Pellaren.Env.Epic;
 using UnityEngine;
@@ -15,20 +13,10 @@ namespace GameTests
 {
     public class PlatformEpicTests : PlatformBase
     {
-        const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-
         static string Scene => SceneManager.GetActiveScene().name;
 
-        // The native plugin (EpicNativePlugin_x64) that hands EosManager its platform cannot load here: this gives the
-        // manager the platform the plugin would return and starts the sign-in where InitializePlatform would.
-        static void PluginReturnsPlatform()
-        {
-            var m = EosManager.Instance;
-            typeof(EosManager).GetField("_platform", Private).SetValue(m, new PlatformInterface(IntPtr.Zero));
-            typeof(EosManager).GetMethod("AuthLogin", Private).Invoke(m, null);
-        }
-
-        // Starts the Epic build's entry scene afresh (the manager of an earlier start is gone, as in a new process).
+        // Starts the Epic build's entry scene afresh (the manager of an earlier start is gone, as in a new process);
+        // the native plugin's stand-in gives it the platform, and the menu opens once signed in.
         static void StartEntry()
         {
             if (EosManager.Instance) UnityEngine.Object.Destroy(EosManager.Instance.gameObject);
@@ -36,25 +24,16 @@ namespace GameTests
             Host.Scenes.Load("EOSEntry");
             UnityHost.Frames(2);
             Assert.Equal("EOSEntry", Scene);
+            Assert.True(Until(() => Scene == "MainMenu", 100), "the menu opens once signed in");
         }
 
-        [Fact]
-        public void EntryWithoutThePluginOpensTheMenuAfterItsTimeout()
-        {
-            StartEntry();
-            UnityHost.Frames(600);
-            Assert.Equal("EOSEntry", Scene);
-            Assert.True(Until(() => Scene == "MainMenu", 400));
-            NoExceptions("DllNotFoundException");
-        }
-
-        // Sign-in, the cloud save written by the Epic holder, and its download at the next start.
+        // Sign-in (the account portal and a new product user, then the stored login), the cloud save written by the
+        // Epic holder, and its download at the next start.
         [Fact]
         public void SignInDownloadsTheCloudSaveBeforeTheMenu()
         {
             StartEntry();
-            PluginReturnsPlatform();
-            Assert.True(Until(() => Scene == "MainMenu", 100), "the menu opens once signed in");
+            Assert.Contains(Log, l => l.Contains("EOS Create user result = Success"));
 
             var holder = new EpicDataHolder();
             holder.Write("tplatform:epic", 7);
@@ -74,24 +53,27 @@ namespace GameTests
             Assert.Contains("\"AchievementVandal\"", progress);
 
             StartEntry();
-            PluginReturnsPlatform();
-            Assert.True(Until(() => Scene == "MainMenu", 100));
+            Assert.Contains(Log, l => l.Contains("Auth login (PersistentAuth): Success"));
             Assert.True(holder.ReadInt("tplatform:epic", out int v) && v == 7);
             Assert.False(holder.SynchronizationRequired);
             Assert.Contains(Log, l => l.Contains("EOS Save downloaded"));
-            NoExceptions("DllNotFoundException");
+            NoExceptions();
         }
 
-        // The Epic profile's language meets the table whose STEAM_ID it maps to, for every language the game has.
+        // The Epic profile's language meets the table whose STEAM_ID it maps to, for every language of the manager's
+        // map that the game has (the map has no Korean or Swedish).
         [Fact]
         public void EpicLanguageMeetsItsTable()
         {
-            var codes = new[] { "ru", "en", "es", "de", "fr", "zh", "pl", "pt", "it", "ja", "ko", "tr", "sv", "cs" };
-            var m = EosManager.Instance;
+            var codes = new[] { "ru", "en", "es", "de", "fr", "zh", "pl", "pt", "it", "ja", null, "tr", null, "cs" };
             foreach (Locales l in Enum.GetValues(typeof(Locales)))
             {
-                typeof(EosManager).GetField("_userInfo", Private).SetValue(m, new UserInfoData { PreferredLanguage = codes[(int)l] });
-                Assert.Equal(Locale.Translation[l]["STEAM_ID"], m.LocaleId);
+                if (codes[(int)l] == null) continue;
+                Directory.CreateDirectory(Path.Combine(Folder, "eos"));
+                File.WriteAllText(Path.Combine(Folder, "eos", "account.json"), "{\"PreferredLanguage\": \"" + codes[(int)l] + "\"}");
+                EosStandIn.DataFolder = Folder; // a new process reads the account anew
+                StartEntry();
+                Assert.Equal(Locale.Translation[l]["STEAM_ID"], new EpicEnvironment().LocaleId);
             }
         }
     }

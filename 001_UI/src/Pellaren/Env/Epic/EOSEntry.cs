@@ -30,7 +30,7 @@ namespace Pellaren.Env.Epic
 
             // A missing file or a failed Init still moves on, so startup continues without the
             // cloud save.
-            EosManager.Instance.DownloadFile(Pellaren.DataHolder.Epic.EpicDataHolder.FileName, data =>
+            EosManager.Instance.DownloadFile("train-valley-2-data.txt", data =>
             {
                 if (data != null)
                 {

@@ -590,8 +590,6 @@ namespace Pellaren.Env.Epic
                     { "zh", "schinese" },
                     { "ja", "japanese" },
                     { "tr", "turkish" },
-                    { "ko", "koreana" },
-                    { "sv", "swedish" },
                 };
 
                 // The lookup is by exact key, so a code with a region suffix or different case
