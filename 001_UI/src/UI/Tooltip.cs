@@ -1,4 +1,3 @@
-using System.Linq;
 using Client;
 using Hull.Extensions;
 using Hull.Unity.Types;

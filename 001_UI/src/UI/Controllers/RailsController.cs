@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Client;
 using Client.Runtime;
 using Client.Runtime.Utils;

@@ -19,7 +19,7 @@ namespace UI.Gamepad {
 		protected override GameObject MarkerPrefab => PrefabsHolder.Prefabs.DestroyMarker;
 
 		public override void OnGamepadAction(bool alternative) {
-			var levelObject = alternative ? null : Game.Model.GetObjectsOnCell(Game.Controller, Cell).FirstOrDefault(o => !o.GetParameters(Game.Controller).IsPermanentChecked(o));
+			var levelObject = alternative ? null : LevelObjectModelUtils.GetObjectsOnCell(Game.Model, Game.Controller, Cell).FirstOrDefault(o => !o.GetParameters(Game.Controller).IsPermanentChecked(o));
 			if (levelObject == null) {
 				TerrainController.DestroyRailsSafe(Cell);
 				return;

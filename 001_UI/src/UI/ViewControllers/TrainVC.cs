@@ -1,4 +1,3 @@
-using System.Linq;
 using Client;
 using Hull.Extensions;
 using Replicator.Interface.Interaction;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Client;
 using Client.Runtime;
 using Client.Runtime.Utils;

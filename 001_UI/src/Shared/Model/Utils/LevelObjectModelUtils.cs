@@ -176,7 +176,7 @@ namespace Shared.Model.Utils
 			return result;
 		}
 
-		public static IEnumerable<LevelObjectModel> GetObjectsOnCell(this TVModel model, Server.TVController controller, Vector2I cell)
+		public static IEnumerable<LevelObjectModel> GetObjectsOnCell(TVModel model, Server.TVController controller, Vector2I cell)
 		{
 			List<LevelObjectModel> result = new List<LevelObjectModel>();
 			foreach (KeyValuePair<string, LevelObjectModel> entry in model.LevelObjectsModel.Objects)

@@ -90,7 +90,7 @@ namespace Shared.Model.Utils
         /// Splits a row-major cell index into its coordinates using the cell stride Width, not the
         /// vertex stride.
         /// </summary>
-        public static Hull.Types.Vector4I GetSurfaceLevels(this TerrainModel terrainModel, int index)
+        public static Hull.Types.Vector4I GetSurfaceLevels(TerrainModel terrainModel, int index)
         {
             int width = terrainModel.Width.V;
             return GetSurfaceLevels(terrainModel, new Hull.Types.Vector2I(index % width, index / width));

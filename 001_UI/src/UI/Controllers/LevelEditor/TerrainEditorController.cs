@@ -1,4 +1,3 @@
-using System.Linq;
 using Client;
 using Replicator.Interface.Model;
 using static Client.Runtime.LevelEditorRuntime;
