@@ -139,6 +139,9 @@ namespace Host
             Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor);
             Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor);
             Add<UI.Controllers.LevelEditor.GizmoController>(null, editor);
+            // The custom-object panel, and the publish panel (hidden until its button opens it).
+            Add<UI.LevelEditor.LevelEditorWorkshopObjectVC>(null, editor);
+            Add<UI.LevelEditor.PublishLevelEditorVC>(null, editor, false);
             // The publish panel's loading animation shows five of its boards at a time.
             Add<Menu.Workshop.WorkshopLoader>(null, editor, false).Children(12);
         }

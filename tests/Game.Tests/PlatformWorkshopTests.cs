@@ -25,19 +25,14 @@ namespace GameTests
             base.Dispose();
         }
 
-        // Publishes the running editor level through the publish panel, as its Publish button does.
+        // Publishes the running editor level through the editor's publish panel, as its Publish button does.
         ulong PublishFromEditor(string title)
         {
-            var go = new GameObject("PublishPanel", typeof(RectTransform));
-            go.SetActive(false);
-            var panel = go.AddComponent<PublishLevelEditorVC>();
-            panel.Set("_controller", UnityEngine.Object.FindObjectOfType<LevelEditorController>());
-            Fill(panel, go);
-            go.SetActive(true);
-            var titleField = (InputField)typeof(PublishLevelEditorVC).GetField("_title", Flags).GetValue(panel);
-            titleField.text = title;
+            UnityEngine.Object.FindObjectOfType<LevelEditorController>().OnPublishLevelClick();
+            var panel = UnityEngine.Object.FindObjectOfType<PublishLevelEditorVC>();
+            ((InputField)typeof(PublishLevelEditorVC).GetField("_title", Flags).GetValue(panel)).text = title;
             panel.OnPublishClick();
-            Assert.True(Until(() => !go.activeSelf), "the panel closes once the item is published");
+            Assert.True(Until(() => !panel.gameObject.activeSelf), "the panel closes once the item is published");
             return Game.Model.GeneralModel.PublishedFileId.V;
         }
 
@@ -170,6 +165,36 @@ namespace GameTests
             ulong id = PublishFromEditor("Lost Line");
             Assert.NotEqual(999ul, id);
             Assert.Equal("Lost Line", Find(id).Title);
+            NoExceptions();
+        }
+
+        // The workshop menu lists levels in the order chosen: the better rated first, then the newer first.
+        [Fact]
+        public void WorkshopListFollowsTheChosenOrder()
+        {
+            File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, "screenshot.png"), new byte[64]);
+            var ids = new System.Collections.Generic.List<ulong>();
+            foreach (string title in new[] { "Older", "Newer" })
+            {
+                System.Threading.Thread.Sleep(1000);              // items are dated to the second
+                Vendors.Workshop.UpdateItem(0, Folder, new string[0], title, "", new[] { "level" }, (i, e, n) => ids.Add(i), true);
+                Assert.True(Until(() => ids.Count == (title == "Older" ? 1 : 2)));
+            }
+            bool voted = false;
+            Find(ids[0]).UserVote.SetVote(Vote.Positive, v => voted = true);
+            Assert.True(Until(() => voted));
+            Find(0);
+            Host.Scenes.Load("MainMenu");
+            UnityHost.Frames(3);
+            UnityEngine.Object.FindObjectOfType<Menu.MainManu>().OnEditorClick();
+            var menu = UnityEngine.Object.FindObjectOfType<WorkshopMenu>();
+            var order = (Dropdown)typeof(WorkshopMenu).GetField("_orderDropdown", Flags).GetValue(menu);
+            foreach (var (choice, first) in new[] { (0, "Older"), (1, "Newer") })
+            {
+                order.value = choice;
+                menu.OnOrderChange();
+                Assert.Equal(new[] { first, first == "Older" ? "Newer" : "Older" }, menu.GetComponentsInChildren<WorkshopListItem>().Select(i => i.WorkshopLevel.Title));
+            }
             NoExceptions();
         }
 

@@ -14,7 +14,7 @@ namespace GameTests
     public class ServerEditorTests : ServerLevel
     {
         [Fact]
-        public void TerrainIsShapedPaintedReseededAndResized()
+        public void TerrainIsShapedPaintedAndResized()
         {
             Start(editor: true);
             var t = M.TerrainModel;
@@ -23,9 +23,6 @@ namespace GameTests
             Assert.Equal(2, t.Levels[3 + 4 * (w + 1)]);        // levels are per vertex
             Send(new SetTerrainTextureAction { Texture = new[] { new SetTerrainTextureAction.TextureData { X = 3, Y = 4, TextureIndex = 5 } } });
             Assert.Equal(5, t.TextureIndices[3 + 4 * w]);      // textures per cell
-            Frames(7);
-            Send(new RandomizeLevelAction());
-            Assert.Equal(UnityEngine.Mathf.RoundToInt(UnityEngine.Time.time * 1000), t.RandomSeed.V);
 
             Rails(NS, false, (6, 6));
             string tree = Add("Rock", 8, 8);

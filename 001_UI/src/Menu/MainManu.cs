@@ -348,7 +348,7 @@ namespace Menu
 			{
 			}
 			// -1 leaves the frame rate to the platform default.
-			Application.targetFrameRate = PlayerPrefs.GetInt("Options:TargetFPS", -1);
+			Application.targetFrameRate = PersistentData.GetInt("Options:TargetFPS", -1);
 			SettingsChanged();
 		}
 
@@ -380,7 +380,7 @@ namespace Menu
 
 		private void SettingsChanged()
 		{
-			float num = Mathf.Clamp(PlayerPrefs.GetFloat("Options:InterfaceScale", 1f), 0.5f, 1.5f);
+			float num = Mathf.Clamp(PersistentData.GetFloat("Options:InterfaceScale", 1f), 0.5f, 1.5f);
 			// Scale is relative to a 2880-pixel-high reference; e.g. option 1.0 on a 1080-high
 			// screen gives 0.375.
 			_scaler.scaleFactor = num * (float)Screen.height / 2880f;

@@ -117,6 +117,10 @@ namespace UI.LevelEditor
                 foreach (var file in files)
                 {
                     var extension = Path.GetExtension(file).ToLower();
+                    if (extension == ".obj" || extension == ".fbx")
+                    {
+                        _modelDropdown.options.Add(new Dropdown.OptionData {text = file.Substring(_rootDirectory.text.Length)});
+                    }
                 }
 
                 PlayerPrefs.SetString("WorkshopObjects:RootDirectory", _rootDirectory.text);
@@ -225,6 +229,10 @@ namespace UI.LevelEditor
 
             if (!_model && File.Exists(modelName))
             {
+                // The model importer is outside code: a blank object stands in for the model.
+                _model = new GameObject(Path.GetFileName(modelName));
+                _model.AddComponent<LevelObject>().Parameters = GetParameters(modelName, new Bounds());
+                _modelName = modelName;
             }
 
             if (_model)

@@ -53,7 +53,6 @@ namespace UI.LevelEditor
 		{
 			if (Pellaren.Vendors.Workshop.Available)
 			{
-				_loader.gameObject.SetActive(true);
 				Game.Model.BeginUpdate();
 				Game.Model.GeneralModel.Title.V = _title.text;
 				Game.Model.GeneralModel.Description.V = _description.text;
@@ -62,6 +61,7 @@ namespace UI.LevelEditor
 
 				if (Game.Model.GeneralModel.Title.V != "")
 				{
+					_loader.gameObject.SetActive(true);
 					// Runs on Game.Instance because this panel deactivates itself at the end,
 					// which would stop a coroutine it owned.
 					Game.Instance.StartCoroutine(TakeScreenshotAndPublish());

@@ -180,7 +180,7 @@ namespace UI.ViewControllers
 		private void SettingsChanged()
 		{
 			// The saved interface scale is clamped to 0.5 to 1.5 before use.
-			float scale = Mathf.Clamp(PlayerPrefs.GetFloat("Options:InterfaceScale", 1), 0.5f, 1.5f);
+			float scale = Mathf.Clamp(Client.PersistentData.GetFloat("Options:InterfaceScale", 1), 0.5f, 1.5f);
 			
 			// The 2880 px reference height: at 1440 px tall with setting 1, the scale factor is
 			// 0.5.

@@ -79,13 +79,18 @@ namespace Pellaren.Workshop.Steam
             _updateCallback = updatedCallback;
             _files = files;
             _directory = dir;
-            // An id of 0 means no existing item. _republish then blocks the auto-create fallback
-            // in OnSubmitItem, so create runs at most once per update.
+            // An id of 0 means no existing item: with autoCreate it is created first and then
+            // updated, as LevelPublisher does.
             _republish = id == 0;
             _title = title;
             _description = description;
             _tags = tags;
             _autoCreate = autoCreate;
+            if (_republish && _autoCreate)
+            {
+                CreateItem(Republish);
+                return;
+            }
 
             var publishedFileId = new PublishedFileId_t(id);
 

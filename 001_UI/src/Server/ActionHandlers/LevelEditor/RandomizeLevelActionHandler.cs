@@ -7,13 +7,14 @@ using UnityEngine;
 namespace Server.ActionHandlers.LevelEditor
 {
 	/// <summary>
-	/// Seeds from elapsed game time in milliseconds, e.g. 12.3456 s gives 12346.
+	/// Seeds from real time since startup in milliseconds, which runs on while the editor is paused,
+	/// e.g. 12.3456 s gives 12346.
 	/// </summary>
 	public class RandomizeLevelActionHandler : IActionHandler<TVController, TVModel, RandomizeLevelAction, TVClient>
 	{
 		public IEnumerator HandleAction(TVModel model, RandomizeLevelAction action, TVClient client, TVController controller)
 		{
-			model.TerrainModel.RandomSeed.V = Mathf.RoundToInt(Time.time * 1000f);
+			model.TerrainModel.RandomSeed.V = Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f);
 			return null;
 		}
 	}

@@ -32,6 +32,8 @@ namespace Hull.Unity.Pooling
                         Originals.Remove(reused);
                         continue;
                     }
+                    // Back without a parent, as a new clone is, so the caller's SetParent puts it last.
+                    reused.transform.SetParent(null, false);
                     reused.SetActive(true);
                     return original is GameObject ? reused as T : reused.GetComponent(original.GetType()) as T;
                 }
