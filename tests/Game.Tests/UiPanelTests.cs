@@ -57,6 +57,25 @@ namespace GameTests
             NoExceptions();
         }
 
+        // Settings with -force-cloud (the Steam cloud the only store): the interface scale applied on the settings screen
+        // reaches the menu. The flag is read once per run, so the game runs here as a second copy started with it.
+        [Fact]
+        public void SettingsApplyWithForceCloud()
+        {
+            var run = new SecondRun();
+            run.Call("Flag", "SetFlag", "force-cloud", "");
+            run.Call("Host.Scenes", "RegisterAll", System.IO.Path.Combine(Folder, "cloud"));
+            run.Call("Host.Scenes", "Load", "MainMenu");
+            run.Call("UnityEngine.UnityHost", "Frames", 5);
+            dynamic menu = run.Find("Menu.MainManu");
+            menu.OnSettingsClick();
+            dynamic settings = run.Find("UI.ViewControllers.SettingsVC");
+            Field<dynamic>(settings, "_interfaceScaleSlider").value = 0.75f;
+            settings.OnApplyButtonClick(null);
+            settings.OnSaveButtonClick();
+            Assert.Equal(0.75f * Screen.height / 2880f, (float)Field<dynamic>(menu, "_scaler").scaleFactor);
+        }
+
         // Object panel: selecting a production binds its fields to its model; ending an edit of one changes the model.
         [Fact]
         public void ObjectPanelBindsSelectedProductionAndEditsIt()
@@ -241,6 +260,24 @@ namespace GameTests
             Frames(180);
             Assert.False(MessageBoxVC.IsVisible);
             NoExceptions();
+        }
+
+        // The game's assemblies loaded once more, with statics of their own.
+        sealed class SecondRun : System.Runtime.Loader.AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name)
+            {
+                string path = System.IO.Path.Combine(System.AppContext.BaseDirectory, name.Name + ".dll");
+                return System.IO.File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+
+            public System.Type Get(string type) => new[] { "Assembly-CSharp", "Host", "UnityEngine" }
+                .Select(a => LoadFromAssemblyName(new AssemblyName(a)).GetType(type)).First(t => t != null);
+
+            public object Find(string type) => Get("UnityEngine.Object").GetMethod("FindObjectOfType").MakeGenericMethod(Get(type)).Invoke(null, null);
+
+            public object Call(string type, string method, params object[] args) =>
+                Get(type).GetMethods().First(m => m.Name == method && !m.IsGenericMethod && m.GetParameters().Length == args.Length).Invoke(null, args);
         }
     }
 }
