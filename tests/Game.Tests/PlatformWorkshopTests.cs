@@ -10,7 +10,6 @@ using UI.LevelEditor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Host.Placeholders;
 
 namespace GameTests
 {
@@ -176,7 +175,7 @@ namespace GameTests
             var ids = new System.Collections.Generic.List<ulong>();
             foreach (string title in new[] { "Older", "Newer" })
             {
-                System.Threading.Thread.Sleep(1000);              // items are dated to the second
+                if (ids.Count > 0) System.Threading.Thread.Sleep(1000);   // items are dated to the second
                 Vendors.Workshop.UpdateItem(0, Folder, new string[0], title, "", new[] { "level" }, (i, e, n) => ids.Add(i), true);
                 Assert.True(Until(() => ids.Count == (title == "Older" ? 1 : 2)));
             }
