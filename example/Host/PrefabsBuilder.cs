@@ -46,12 +46,57 @@ namespace Host
                 Production("Station" + colour, "Stations", colour).SpecialMechanics = ProductionObjectSpecialMechanics.ColorStation;
             ProductionObjectParameters gates = Production("Gates", "Stations", ResourceType.Workers);
             (gates.SpecialMechanics, gates.ExitLength) = (ProductionObjectSpecialMechanics.Gates, 2);
+            // A production for every other mechanic, named after it; the drivethroughs span two cells of track.
+            ProductionObjectParameters Special(ProductionObjectSpecialMechanics mechanics, int exit, ResourceType produces, params ResourceType[] requires)
+            {
+                ProductionObjectParameters p = Production(mechanics.ToString(), exit > 1 ? "Stations" : "Productions", produces, requires);
+                (p.SpecialMechanics, p.ExitLength) = (mechanics, exit);
+                return p;
+            }
+            foreach (ProductionObjectSpecialMechanics m in new[] { ProductionObjectSpecialMechanics.LongNonControllableTrain,
+                ProductionObjectSpecialMechanics.ShortNonControllableTrain, ProductionObjectSpecialMechanics.KingsCross,
+                ProductionObjectSpecialMechanics.Hogwarts, ProductionObjectSpecialMechanics.Ushuaia, ProductionObjectSpecialMechanics.Hyperloop1,
+                ProductionObjectSpecialMechanics.Hyperloop2, ProductionObjectSpecialMechanics.Hyperloop3, ProductionObjectSpecialMechanics.Hyperloop4 })
+                Special(m, 1, ResourceType.Workers, ResourceType.Workers);
+            foreach (ProductionObjectSpecialMechanics m in new[] { ProductionObjectSpecialMechanics.Customs, ProductionObjectSpecialMechanics.ExplodingMountain,
+                ProductionObjectSpecialMechanics.PaidDrivethrough, ProductionObjectSpecialMechanics.OneWayDrivethrough,
+                ProductionObjectSpecialMechanics.EmbargoStation, ProductionObjectSpecialMechanics.CountedDrivethrough, ProductionObjectSpecialMechanics.FastTrack,
+                ProductionObjectSpecialMechanics.IncrementalPaidDrivethrough, ProductionObjectSpecialMechanics.CloningFacility })
+                Special(m, 2, ResourceType.Goods);
+            Special(ProductionObjectSpecialMechanics.Market, 1, ResourceType.Goods);
+            Special(ProductionObjectSpecialMechanics.Warehouse, 1, ResourceType.Goods, ResourceType.Goods);
+            Special(ProductionObjectSpecialMechanics.CustomRequirements, 1, ResourceType.Goods, ResourceType.Logs);
+            Special(ProductionObjectSpecialMechanics.TimeFreeze, 1, ResourceType.Workers, ResourceType.Workers);
+            Special(ProductionObjectSpecialMechanics.Booster, 1, ResourceType.Workers, ResourceType.Workers);
+            // The decompositor's products and input are set in the editor (a candy input by default).
+            Special(ProductionObjectSpecialMechanics.Decompositor, 1, ResourceType.Chocolate).AllowChangeProducingResources = true;
+            // A production that works on a timer, and one that needs power.
+            Production("OilWell", "Productions", ResourceType.Oil).TimeBasedProduction = true;
+            Production("Factory", "Productions", ResourceType.Goods, ResourceType.Boards, ResourceType.Electricity);
             City("City", City("BigCity", null).gameObject);
             Obj("Tree", "Forest", 1, p => { p.Type = LevelObjectType.Tree; p.FreeRotation = true; p.PlacementTolerance = 0.5f; });
             Obj("Rock", "Rocks", 1);
+            Obj("Cow", "Animals", 1, p => p.Type = LevelObjectType.Animal);
+            Obj("Crane", "Industrial", 1, p => p.Type = LevelObjectType.ConstructionEquipment);
+            // Water (its colour in the object's metadata), and rocks that glow while a meteorite is down.
+            Obj("Lake", "Water", 2, p => p.MetaKey = MetaKey.WaterColor, go => Fill(go.AddComponent<WaterObject>(), go));
+            Obj("MeteoriteRock", "Rocks", 1, null, go => Fill(go.AddComponent<MeteoriteRock>(), go));
+            // Objects that the special mechanics trigger (by their special id): a rise ("height;duration" in the
+            // object's arguments), a charge that destroys itself, hidden ground, and a meteorite that falls in water.
+            void Activated(string id, LevelObjectActivatorType type, Action<LevelObjectParameters> setup = null, Action<GameObject> add = null) =>
+                Obj(id, "Activable", 1, setup, go =>
+                {
+                    add?.Invoke(go);
+                    Fill(go.AddComponent<LevelObjectActivator>().Set("_type", type).Set("_delta", Vector3.down).Set("_duration", 1f).Set("_activeTime", 5f), go);
+                });
+            Activated("Lift", LevelObjectActivatorType.Move);
+            Activated("Charge", LevelObjectActivatorType.DestroyObject);
+            Activated("HiddenGround", LevelObjectActivatorType.Hidden);
+            Activated("Meteorite", LevelObjectActivatorType.Meteorite, p => p.MetaKey = MetaKey.WaterColor, go => Fill(go.AddComponent<WaterObject>(), go));
             LevelObject crater = Obj("Crater", "Rocks", 1, p => p.IsPermanent = true);
             LevelObject bridgeEnd = Obj("BridgeEnd", "Bridges", 1, p => p.IsBridge = true);
             LevelObject bridgeSection = Obj("BridgeSection", "Bridges", 1, p => p.IsBridge = true);
+            LevelObject stoneEnd = Obj("StoneBridgeEnd", "Bridges", 1, p => p.IsBridge = true);
             LevelObject tunnelEnd = Obj("TunnelEnd", "Bridges", 1, p => { p.IsBridge = true; p.IsTunnel = true; });
             BridgeObject Bridge(string id, bool tunnel, int price, LevelObject end, LevelObject section) => Prefab<BridgeObject>(id, b =>
                 b.Set("_id", id).Set("_isTunnel", tunnel).Set("_pricePerCell", price).Set("_entrance", end).Set("_mainSection", section).Set("_fillSection", section));
@@ -112,7 +157,18 @@ namespace Host
             }
             var levelEditor = new LevelEditorPrefabs().Set("_gizmo", Prefab<LevelEditor.GizmoObject>("Gizmo", g => g
                 .Set("_translateGizmo", Axis<LevelEditor.TranslateGizmoAxis>(g)).Set("_rotateGizmo", Axis<LevelEditor.RotateGizmoAxis>(g))
-                .Set("_scaleGizmo", Axis<LevelEditor.ScaleGizmoAxis>(g)).Set("_altitudeGizmo", Axis<LevelEditor.AltitudeGizmoAxis>(g))));
+                .Set("_scaleGizmo", Axis<LevelEditor.ScaleGizmoAxis>(g)).Set("_altitudeGizmo", Axis<LevelEditor.AltitudeGizmoAxis>(g))))
+                // A palette group opens on a click: its pending indicator and its list start hidden.
+                .Set("_objectsGroupUI", Prefab<UI.LevelEditor.ObjectsGroupUI>("ObjectsGroupUI", g =>
+                {
+                    foreach (string part in new[] { "_pendingIndicator", "_content" })
+                    {
+                        var go = new GameObject(part.TrimStart('_'), typeof(RectTransform));
+                        go.transform.SetParent(g.transform, false);
+                        go.SetActive(false);
+                        g.Set(part, go);
+                    }
+                }));
 
             var levelObjects = new List<GamePrefabs.LevelObjectGroup>();
             foreach (var g in groups) levelObjects.Add(new GamePrefabs.LevelObjectGroup { Name = g.Key, LevelObjects = g.Value });
@@ -120,8 +176,11 @@ namespace Host
                 .Set("_levelObjects", levelObjects.ToArray())
                 .Set("_engineObjects", engines)
                 .Set("_vagonObjects", vagons.ToArray())
-                .Set("_bridgeObjects", new[] { Bridge("Bridge", false, 100, bridgeEnd, bridgeSection), Bridge("Tunnel", true, 150, tunnelEnd, tunnelEnd) })
+                .Set("_bridgeObjects", new[] { Bridge("Bridge", false, 100, bridgeEnd, bridgeSection),
+                    Bridge("StoneBridge", false, 200, stoneEnd, stoneEnd), Bridge("Tunnel", true, 150, tunnelEnd, tunnelEnd) })
                 .Set("_crater", crater)
+                // The scaffold that plays the building of a production: an animation with one (blank) clip.
+                .Set("_construction", Prefab<Animation>("Construction", a => a.clip = new AnimationClip { name = "Construct" }).gameObject)
                 .Set("_replicas", replicas)
                 .Set("_ui", ui)
                 .Set("_levelEditor", levelEditor)

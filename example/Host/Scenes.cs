@@ -113,6 +113,9 @@ namespace Host
         {
             var game = Add<Game>();
             Camera camera = MainCamera<CameraVC>();
+            // The level camera's narrow view, which frames the playable part of the map (the safe area, whose cells
+            // are buildable) across the screen.
+            camera.fieldOfView = 20f;
             Add<CameraSettings>(camera.gameObject);
             var canvas = Add<GameCanvasVC>("GameCanvas");
             game.Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
@@ -133,11 +136,11 @@ namespace Host
             var editor = Add<Transform>("LevelEditorCanvas", canvas, false);
             canvas.Set("_levelEdtitorCanvas", editor.gameObject);
             Add<UI.Controllers.LevelEditor.LevelEditorController>(null, editor);
-            Add<UI.Views.LevelEditor.LevelEditorView>(null, editor);
+            Add<UI.Views.LevelEditor.LevelEditorView>(null, editor).Set("_settingsPanel", EditorPanels.SettingsPanel(editor));
             Add<UI.Controllers.LevelEditor.TerrainEditorController>(null, editor);
             Add<UI.Controllers.LevelEditor.LevelEditorCursorController>(null, editor);
             Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor);
-            Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor);
+            EditorPanels.ObjectPanel(Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor));
             Add<UI.Controllers.LevelEditor.GizmoController>(null, editor);
             // The publish panel's loading animation shows five of its boards at a time.
             Add<Menu.Workshop.WorkshopLoader>(null, editor, false).Children(12);
