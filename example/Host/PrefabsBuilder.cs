@@ -62,7 +62,7 @@ namespace Host
                 ProductionObjectSpecialMechanics.PaidDrivethrough, ProductionObjectSpecialMechanics.OneWayDrivethrough,
                 ProductionObjectSpecialMechanics.EmbargoStation, ProductionObjectSpecialMechanics.CountedDrivethrough, ProductionObjectSpecialMechanics.FastTrack,
                 ProductionObjectSpecialMechanics.IncrementalPaidDrivethrough, ProductionObjectSpecialMechanics.CloningFacility })
-                Special(m, 2, ResourceType.Goods);
+                Special(m, 2, ResourceType.Goods, ResourceType.Goods);
             Special(ProductionObjectSpecialMechanics.Market, 1, ResourceType.Goods);
             Special(ProductionObjectSpecialMechanics.Warehouse, 1, ResourceType.Goods, ResourceType.Goods);
             Special(ProductionObjectSpecialMechanics.CustomRequirements, 1, ResourceType.Goods, ResourceType.Logs);
@@ -70,9 +70,9 @@ namespace Host
             Special(ProductionObjectSpecialMechanics.Booster, 1, ResourceType.Workers, ResourceType.Workers);
             // The decompositor's products and input are set in the editor (a candy input by default).
             Special(ProductionObjectSpecialMechanics.Decompositor, 1, ResourceType.Chocolate).AllowChangeProducingResources = true;
-            // A production that works on a timer, and one that needs power.
-            Production("OilWell", "Productions", ResourceType.Oil).TimeBasedProduction = true;
-            Production("Factory", "Productions", ResourceType.Goods, ResourceType.Boards, ResourceType.Electricity);
+            // A generator that works on a timer, and a factory that needs its power.
+            Production("Generator", "Productions", ResourceType.Electricity).TimeBasedProduction = true;
+            Production("Factory", "Productions", ResourceType.Goods, ResourceType.Electricity);
             City("City", City("BigCity", null).gameObject);
             Obj("Tree", "Forest", 1, p => { p.Type = LevelObjectType.Tree; p.FreeRotation = true; p.PlacementTolerance = 0.5f; });
             Obj("Rock", "Rocks", 1);

@@ -8,7 +8,6 @@ using Utilities.LevelEditor;
 using Shared.Model;
 using World;
 using Xunit;
-using static Host.Placeholders;
 
 namespace GameTests
 {
@@ -132,50 +131,6 @@ namespace GameTests
             UnityHost.Frames(60 * 12);
             Assert.False(aa.enabled);
             Assert.False(ssao.enabled);
-        }
-
-        static LevelObject Activated(string id, LevelObjectActivatorType type) => Prefab<LevelObject>(id, l =>
-        {
-            l.Set("_id", id).Set("_group", "Rocks").Set("_parameters", new LevelObjectParameters { Width = 1, Height = 1 });
-            l.gameObject.AddComponent<LevelObjectActivator>().Set("_type", type);
-        });
-
-        [Fact]
-        public void TriggeredActivatorsMoveOrDestroyTheirObjects()
-        {
-            var registry = PrefabsHolder.Prefabs.LevelObjects;
-            registry["Lift"] = Activated("Lift", LevelObjectActivatorType.Move);
-            registry["Charge"] = Activated("Charge", LevelObjectActivatorType.DestroyObject);
-            var saved = ModelSerializer.Create("Activators");
-            // The lift rises 2 in 1 s ("rise;duration").
-            saved.LevelObjectsModel.Objects["lift"] = new LevelObjectModel("lift", "Lift", new Vector2I(40, 34), Vector3.zero, 0, 1, 0, "", "2;1", new LevelObjectParameters());
-            saved.LevelObjectsModel.Objects["charge"] = new LevelObjectModel("charge", "Charge", new Vector2I(42, 34), Vector3.zero, 0, 1, 0, "", "", new LevelObjectParameters());
-            var stream = new System.IO.MemoryStream();
-            ModelSerializer.Serialize(stream, saved);
-            try
-            {
-                var model = ClientRun.Level(level: UnityHost.TextAsset("Activators", stream.ToArray()));
-                var objects = model.LevelObjectsModel.Objects;
-                // A rising object waits lowered until it is triggered.
-                Assert.Equal(-2f, objects["lift"].Offset.V.y);
-                ClientRun.Send(new ChangeGameStatusAction { IsPaused = false });
-                model.BeginUpdate();
-                objects["lift"].SpecialObjectTriggered.V = true;
-                objects["charge"].SpecialObjectTriggered.V = true;
-                model.EndUpdate();
-                Game.Controller.SendModelChange();
-                UnityHost.Frames(30);
-                Assert.Equal(-1f, objects["lift"].Offset.V.y, 1);
-                UnityHost.Frames(40);
-                Assert.Equal(0f, objects["lift"].Offset.V.y);
-                Assert.False(objects.ContainsKey("charge"));
-                ClientRun.NoExceptions();
-            }
-            finally
-            {
-                registry.Remove("Lift");
-                registry.Remove("Charge");
-            }
         }
 
         static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);

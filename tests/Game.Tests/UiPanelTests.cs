@@ -67,11 +67,7 @@ namespace GameTests
             shell.OnModeChane(Field<Button>(shell, "_objectsMode"));
             var runtime = Game.Runtime.LevelEditorRuntime;
             var panel = Find<LevelEditorObjectVC>();
-            // The panel's own input for the time (the placeholders share one field among all of them).
-            var input = new GameObject("TimeToProduce", typeof(RectTransform)).AddComponent<InputField>();
-            input.transform.SetParent(panel.transform, false);
-            BindedField time = input.gameObject.AddComponent<BindedField>();
-            SetField(panel, "_timeToProduce", time);
+            BindedField time = Field<BindedField>(panel, "_timeToProduce");
             // As a click on the object selects it.
             runtime.SelectedLevelObject = Object.FindObjectsOfType<LevelObject>().Single(o => o.RuntimeId == sawmill);
             runtime.NotifyChanged();
