@@ -213,8 +213,13 @@ namespace GameTests
             Assert.True(Game.Model.LevelObjectsModel.Productions[generator].IsProducing.V);
             Assert.True(power.IsProducing.V);
             Assert.Equal(0f, power.ProductionTime.V);
-            Game.ActionSender.SendAction(new SetRailsAction { InitiatedByUser = true, Rails = new[] { 39, 40 }.Select(y =>
-                new SetRailsAction.RailsData { X = 21, Y = y, RailsMask = Hull.Types.Direction.N | Hull.Types.Direction.S }).ToArray() });
+            // The player lays a track from the generator's exit to the factory's, across the view's cells.
+            var hud = Find<InterfaceVC>();
+            hud.OnModeToggle(Field<Button>(hud, "_railsToggle"));
+            var rails = Find<UI.Controllers.RailsController>();
+            rails.StartPainting(new Hull.Types.Vector2I(21, 41));
+            Utilities.RailsPainter.GetPainter(false).MoveTo(Game.Model, 21, 39);
+            rails.AcceptPainting();
             for (int i = 0; i < 100 && power.ProductionTime.V == 0; i++) { Frames(1); System.Threading.Thread.Sleep(5); }
             Assert.True(power.IsEnergized.V);
             Assert.True(power.ProductionTime.V > 0);
