@@ -1,6 +1,8 @@
 // The prefab registry the Prefabs scene holds (Prefabs.GamePrefabs): placeholder prefabs, without art, that carry the
-// parameters a level needs: productions, a station, colour stations, gates, a city and its upgrade, decorations, a bridge
-// and a tunnel, the crater, engines in the garage slots (era * 10 + variant, 6 eras of 9), the special trains and wagons.
+// parameters a level needs: productions (one for each special mechanic, a timed generator and a factory that needs its
+// power), a station, colour stations, gates, a city and its upgrade, decorations, animals and equipment, water, objects
+// that the special mechanics trigger, two bridges and a tunnel, the crater and the construction scaffold, engines in the
+// garage slots (era * 10 + variant, 6 eras of 9), the special trains and wagons.
 using System;
 using System.Collections.Generic;
 using Prefabs;
@@ -46,10 +48,13 @@ namespace Host
                 Production("Station" + colour, "Stations", colour).SpecialMechanics = ProductionObjectSpecialMechanics.ColorStation;
             ProductionObjectParameters gates = Production("Gates", "Stations", ResourceType.Workers);
             (gates.SpecialMechanics, gates.ExitLength) = (ProductionObjectSpecialMechanics.Gates, 2);
-            // A production for every other mechanic, named after it; the drivethroughs span two cells of track.
+            // A production for every other mechanic, named after it (the hyperloops share their first one's value with
+            // the flag); the drivethroughs span two cells of track.
             ProductionObjectParameters Special(ProductionObjectSpecialMechanics mechanics, int exit, ResourceType produces, params ResourceType[] requires)
             {
-                ProductionObjectParameters p = Production(mechanics.ToString(), exit > 1 ? "Stations" : "Productions", produces, requires);
+                string id = (mechanics & ProductionObjectSpecialMechanics.HyperloopFlag) != 0
+                    ? "Hyperloop" + ((int)(mechanics & ProductionObjectSpecialMechanics.HyperloopMask) + 1) : mechanics.ToString();
+                ProductionObjectParameters p = Production(id, exit > 1 ? "Stations" : "Productions", produces, requires);
                 (p.SpecialMechanics, p.ExitLength) = (mechanics, exit);
                 return p;
             }

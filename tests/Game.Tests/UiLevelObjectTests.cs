@@ -65,7 +65,9 @@ namespace GameTests
             StartLevel(level);
             StartPlaying();
             Frames(120);
-            Assert.Contains(Game.Model.LevelObjectsModel.Objects.Values, o => o.PrefabId.V == "Hyperloop4");
+            var productions = Game.Controller.Configuration.ProductionObjectParameters;
+            var mechanics = Game.Model.LevelObjectsModel.Productions.Keys.Select(id => productions[Game.Model.LevelObjectsModel.Objects[id].PrefabId.V].SpecialMechanics);
+            Assert.Empty(System.Enum.GetValues<ProductionObjectSpecialMechanics>().Except(mechanics).Except(new[] { ProductionObjectSpecialMechanics.HyperloopMask }));
             NoExceptions();
         }
 
