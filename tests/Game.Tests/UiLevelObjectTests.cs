@@ -209,14 +209,14 @@ namespace GameTests
             });
             StartLevel(level);
             StartPlaying();
-            Find<InterfaceVC>().OnSpeed4XToggle(Field<Toggle>(Find<InterfaceVC>(), "_speed4XToggle"));
+            var hud = Find<InterfaceVC>();
+            hud.OnSpeed4XToggle(Field<Toggle>(hud, "_speed4XToggle"));
             Frames(200);
             var power = Game.Model.LevelObjectsModel.Productions[factory];
             Assert.True(Game.Model.LevelObjectsModel.Productions[generator].IsProducing.V);
             Assert.True(power.IsProducing.V);
             Assert.Equal(0f, power.ProductionTime.V);
             // The player lays a track from the generator's exit to the factory's, across the view's cells.
-            var hud = Find<InterfaceVC>();
             hud.OnModeToggle(Field<Button>(hud, "_railsToggle"));
             var rails = Find<UI.Controllers.RailsController>();
             rails.StartPainting(new Hull.Types.Vector2I(21, 41));
