@@ -243,11 +243,15 @@ namespace GameTests
             StartPlaying();
             var production = Game.Model.LevelObjectsModel.Productions[sawmill];
             Assert.True(production.Incomplete.V);
-            Assert.False(Object.FindObjectsOfType<Client.Replicas.LevelObjectReplica>().Single(r => r.LevelObject && r.LevelObject.RuntimeId == sawmill).LevelObject.gameObject.activeSelf);
+            GameObject building = Object.FindObjectsOfType<Client.Replicas.LevelObjectReplica>().Single(r => r.LevelObject && r.LevelObject.RuntimeId == sawmill).LevelObject.gameObject;
+            Assert.False(building.activeSelf);
             Object.FindObjectsOfType<ProductionVC>().Single(p => p.ProductionId == sawmill).OnBuidButtonClick();
-            Frames(5);
+            Frames(2);
             Assert.False(production.Incomplete.V);
             Assert.Contains(Object.FindObjectsOfType<Animation>(), a => a.clip && a.clip.name == "Construct");
+            // The scaffold's clip runs its course: the finished building stands in its place.
+            Frames(10);
+            Assert.True(building.activeSelf);
             NoExceptions();
         }
     }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: audio and animation components that store what is set; nothing
-// sounds or moves, so nothing is ever playing.
+// Stand-in for the Unity engine: audio and animation components that store what is set; nothing sounds or moves, but
+// an animation's clip state advances with game time while it plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -37,24 +37,47 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
     }
 
+    // A clip's state in an Animation: while playing it advances with game time (a blank clip, of length 0, is over in
+    // one frame); a clip that doesn't loop stops at its end.
     public class AnimationState
     {
         public static implicit operator bool(AnimationState exists) => exists != null;
 
+        internal AnimationClip clip;
+        internal bool playing;
+        float m_Normalized, m_Speed = 1f, m_Since;
+
         public string name { get; internal set; }
-        public float time { get; set; }
-        public float normalizedTime { get; set; }
-        public float speed { get; set; } = 1f;
+        public float time { get => normalizedTime * Length; set => normalizedTime = Length > 0f ? value / Length : value; }
+        public float normalizedTime { get { Advance(); return m_Normalized; } set { Advance(); m_Normalized = value; } }
+        public float speed { get => m_Speed; set { Advance(); m_Speed = value; } }
         public WrapMode wrapMode { get; set; }
+
+        float Length => clip ? clip.length : 0f;
+
+        internal void Play() { if (!playing) normalizedTime = 0f; playing = true; }
+
+        internal void Advance()
+        {
+            float now = Time.time;
+            if (playing && now > m_Since && m_Speed != 0f)
+            {
+                m_Normalized = Length > 0f ? m_Normalized + (now - m_Since) * m_Speed / Length : 1f;
+                bool loop = (wrapMode != WrapMode.Default ? wrapMode : clip ? clip.wrapMode : WrapMode.Default) == WrapMode.Loop;
+                if (!loop && m_Normalized >= 1f) (m_Normalized, playing) = (1f, false);
+            }
+            m_Since = now;
+        }
     }
 
+    // The legacy animation component: plays its clip when enabled (as with playAutomatically), one state at a time.
     public class Animation : Behaviour
     {
         [SerializeField] private AnimationClip m_Animation;
         private List<AnimationState> m_States = new List<AnimationState>();
 
         public AnimationClip clip { get => m_Animation; set => m_Animation = value; }
-        public bool isPlaying => false;
+        public bool isPlaying => m_States.Exists(s => { s.Advance(); return s.playing; });
 
         // The state of the clip with this name, made on first use.
         public AnimationState this[string name]
@@ -62,18 +85,24 @@ namespace UnityEngine
             get
             {
                 var state = m_States.Find(s => s.name == name);
-                if (state == null) m_States.Add(state = new AnimationState { name = name });
+                if (state == null) m_States.Add(state = new AnimationState { name = name, clip = clip && clip.name == name ? clip : null });
                 return state;
             }
         }
 
-        public bool Play() => false;
-        public bool Play(string animation) => false;
-        public void Rewind() { foreach (var state in m_States) state.time = state.normalizedTime = 0f; }
-        public void Rewind(string name) => this[name].time = this[name].normalizedTime = 0f;
+        public bool Play() => clip && Play(clip.name);
+        public bool Play(string animation)
+        {
+            AnimationState state = this[animation];
+            foreach (var s in m_States) if (s != state) Stop(s.name);
+            state.Play();
+            return true;
+        }
+        public void Rewind() { foreach (var state in m_States) state.normalizedTime = 0f; }
+        public void Rewind(string name) => this[name].normalizedTime = 0f;
         public void Sample() { }
-        public void Stop() { }
-        public void Stop(string name) { }
+        public void Stop() { foreach (var state in m_States) Stop(state.name); }
+        public void Stop(string name) { this[name].playing = false; this[name].normalizedTime = 0f; }
     }
 
     // A curve that holds no keys evaluates to 0.
