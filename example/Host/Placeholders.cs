@@ -195,9 +195,9 @@ namespace Host
             GameObject go = New(t, name, owner);
             Component comp = go.GetComponent(t) ?? go.AddComponent(t);
             if (!game) return Art(comp);
-            // The game's own components stand in for objects the scene holds inactive until the code shows them; each
-            // reference gets its own.
-            go.SetActive(false);
+            // The game's own components stand in for objects the scene holds inactive until the code shows them (a label
+            // shows with its panel); each reference gets its own.
+            if (!(comp is UI.Localized)) go.SetActive(false);
             FillAll(go, depth + 1);
             return comp;
         }

@@ -41,6 +41,8 @@ namespace Host
             Production("CoalMine", "Productions", ResourceType.Coal);
             Production("PowerPlant", "Productions", ResourceType.Electricity, ResourceType.Coal);
             Production("Station", "Stations", ResourceType.Workers);
+            // A city's station: cargo unloaded there goes to the quests of the cities beside it.
+            Production("CityStation", "Stations", ResourceType.Workers).AcceptsCityGoods = true;
             // Colour stations of three colours, and linked gates that a train drives through (open while producing).
             foreach (ResourceType colour in new[] { ResourceType.ColorA, ResourceType.ColorB, ResourceType.ColorC })
                 Production("Station" + colour, "Stations", colour).SpecialMechanics = ProductionObjectSpecialMechanics.ColorStation;
@@ -49,6 +51,8 @@ namespace Host
             City("City", City("BigCity", null).gameObject);
             Obj("Tree", "Forest", 1, p => { p.Type = LevelObjectType.Tree; p.FreeRotation = true; p.PlacementTolerance = 0.5f; });
             Obj("Rock", "Rocks", 1);
+            // The rocket whose launch ends the last level and opens the credits.
+            Obj("Rocket", "Rocks", 2, null, go => go.AddComponent<Utilities.Rocket>());
             LevelObject crater = Obj("Crater", "Rocks", 1, p => p.IsPermanent = true);
             LevelObject bridgeEnd = Obj("BridgeEnd", "Bridges", 1, p => p.IsBridge = true);
             LevelObject bridgeSection = Obj("BridgeSection", "Bridges", 1, p => p.IsBridge = true);

@@ -1,7 +1,7 @@
 // The start: `dotnet run --project example/Host -- <scene> [level file] [frames]` registers the scenes, loads the named
-// one (EOSEntry, MainMenu, LevelSelector, WorkshopFetcher, Prefabs; LevelLoader plays a level, Editor edits one, from
-// the file or else a new untitled level), runs the frames (default 600) and prints what the game logs and, for a
-// level, a summary of the model.
+// one (EOSEntry, MainMenu, LevelSelector as the menu's Play opens it, WorkshopFetcher, Prefabs; LevelLoader plays a
+// level as the editor's test play does, Editor edits one, from the file or else a new untitled level), runs the frames
+// (default 600) and prints what the game logs and, for a level, a summary of the model.
 using System;
 using System.IO;
 using Client;
@@ -25,6 +25,8 @@ namespace Host
 
             Scenes.RegisterAll();
             bool level = args[0] == "LevelLoader" || args[0] == "Editor";
+            // The base game's seasons, as the menu's Play opens them.
+            Menu.LevelSelector.DLCName = "";
             if (!level) Scenes.Load(args[0]);
             else
             {
@@ -32,9 +34,10 @@ namespace Host
                 bool edit = args[0] == "Editor";
                 Scenes.StartLevel(new GameRunParameters
                 {
-                    Level = bytes != null && !edit ? UnityHost.TextAsset(Path.GetFileNameWithoutExtension(file), bytes) : null,
-                    SavedLevel = bytes != null && edit ? new MemoryStream(bytes) : null,
-                    IsEditor = edit,
+                    // A loose level file plays as the editor's test play (a level of no season).
+                    SavedLevel = bytes != null ? new MemoryStream(bytes) : null,
+                    IsEditor = true,
+                    IsPreview = !edit,
                     Name = file != null ? Path.GetFileNameWithoutExtension(file) : "Untitled",
                 });
             }

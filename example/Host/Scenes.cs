@@ -1,12 +1,14 @@
 // The scenes the game loads by name, as Unity would build them from scene files: the root objects whose Awake/Start
 // drive each scene or that the code finds, with blank placeholders where the scene would hold art.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Client;
 using Menu;
 using UI.ViewControllers;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using static Host.Placeholders;
 
 namespace Host
@@ -23,11 +25,15 @@ namespace Host
             UnityHost.DataFolder = dataFolder;
             Steamworks.SteamStandIn.DataFolder = dataFolder;
             Epic.OnlineServices.EosStandIn.DataFolder = dataFolder;
-            // The installed game's bundle folder; the season bundles themselves are not here.
+            // The installed game's bundle folder (add-on bundles are never installed: an add-on stays unbought).
             Directory.CreateDirectory(LevelSelector.BundleRoot);
             // The music player the menus instantiate, with a one-track playlist of a blank clip.
             UsePrefab(Prefab<Music>("Music", m => m.Set("_playlist", new[] { "Theme" })));
             UnityHost.RegisterResource("Music/Theme", new AudioClip { name = "Theme" });
+            UsePrefab(Settings());
+            UsePrefab(HintBox());
+            // The depot's train tile is a button (its hotkey clicks it).
+            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", Art(d.gameObject.AddComponent<Button>()))));
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
             Register("MainMenu", MainMenu);
             Register("LevelSelector", LevelSelectorScene);
@@ -35,13 +41,58 @@ namespace Host
             Register("LevelLoader", () => Add<LevelLoader>());
             Register("Editor", Editor);
             Register("Prefabs", () => Add<PrefabsHolder>().Set("_prefabs", PrefabsBuilder.Build()));
+            // The prefabs load with the first scene, as the menu loads them; the seasons' levels are made of them.
+            if (!PrefabsHolder.Check()) UnityHost.Frame();
+            Seasons.Install();
         }
 
+        // Every scene but the prefab registry has its event system (the selected control).
         static void Register(string name, Action build) => UnityHost.RegisterScene(name, () =>
         {
             NewScene();
+            if (name != "Prefabs") Add<UnityEngine.EventSystems.EventSystem>();
             build();
             FillScene();
+        });
+
+        // The settings screen: a row for the gamepad on each control, six frame-rate choices (unlimited, 24, 30, 60,
+        // 120, 144), the interface scale from 0.5 to 1.5.
+        static SettingsVC Settings() => Prefab<SettingsVC>("SettingsVC", s =>
+        {
+            var rows = new List<SettingsItemVC>();
+            T Row<T>(string field) where T : Selectable
+            {
+                var row = Add<SettingsItemVC>(field.TrimStart('_') + "Row", s);
+                var control = (T)Art(Add<T>(row.gameObject));
+                s.Set(field, control);
+                rows.Add(row.Set("_" + typeof(T).Name.ToLowerInvariant(), control));
+                return control;
+            }
+            Row<Dropdown>("_languageDropdown");
+            foreach (string slider in new[] { "_soundSlider", "_musicSlider", "_resolutionSlider", "_qualitySlider", "_scrollSpeedSlider" })
+                Row<Slider>(slider);
+            foreach (string toggle in new[] { "_fullscreenCheckbox", "_antiAliasingCheckbox", "_invertZoomCheckbox", "_cameraMoveCheckbox",
+                "_startPaused", "_gamepadInputCheckbox", "_returnToSwitchModeAutomatically" })
+                Row<Toggle>(toggle);
+            Dropdown fps = Row<Dropdown>("_targetFPS");
+            foreach (string choice in new[] { "Unlimited", "24", "30", "60", "120", "144" }) fps.options.Add(new Dropdown.OptionData(choice));
+            Slider scale = Row<Slider>("_interfaceScaleSlider");
+            (scale.minValue, scale.maxValue, scale.value) = (0.5f, 1.5f, 1f);
+            s.Set("_settingsItems", rows.ToArray());
+        });
+
+        // The tutorial's hint box: a panel with its label for each placement (bottom left, bottom right, top left,
+        // top right, centre).
+        static MessageBoxVC HintBox() => Prefab<MessageBoxVC>("MessageBoxVC", box =>
+        {
+            var panels = new GameObject[5];
+            var labels = new UI.Localized[5];
+            for (int i = 0; i < panels.Length; i++)
+            {
+                panels[i] = Add<RectTransform>("Panel" + i, box, false).gameObject;
+                labels[i] = Add<UI.Localized>(Add<Text>("Label" + i, panels[i].transform).gameObject);
+            }
+            box.Set("_panels", panels).Set("_labels", labels);
         });
 
         // Starts a level the way the game does: the prefabs (which the menu loads), the run parameters, then the
@@ -70,6 +121,12 @@ namespace Host
         {
             MainCamera<MenuCamera>();
             var menu = Add<MainManu>();
+            // The shipped add-ons, not installed.
+            Add<AddonsMenu>(null, menu, false).Set("_items", new[]
+            {
+                new AddonsMenu.AddonItem { Key = "dlc1", NumLevels = 10, Shipped = true, UrlSteam = "https://store.example/dlc1" },
+                new AddonsMenu.AddonItem { Key = "dlc2", NumLevels = 10, Shipped = true, UrlSteam = "https://store.example/dlc2" },
+            });
             var best = Add<BestFromWorkshop>();
             Add<PromoBanner>();
             // The workshop page and its list items show ratings in rows of ten stars (five filled, five hollow).
@@ -116,7 +173,7 @@ namespace Host
             Add<CameraSettings>(camera.gameObject);
             var canvas = Add<GameCanvasVC>("GameCanvas");
             game.Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
-            Add<InterfaceVC>(null, canvas);
+            var hud = Add<InterfaceVC>(null, canvas);
             Add<DepotVC>(null, canvas);
             Add<DepotSelectorVC>(null, canvas);
             Add<ColorTrainsBarVC>(null, canvas);
@@ -126,7 +183,19 @@ namespace Host
             Add<TooltipVC>(null, canvas);
             Add<UI.SafeArea>(null, canvas);
             Add<UI.Views.GameRailsPainerVC>(null, canvas);
-            Add<TutorialVC>(null, canvas);
+            // The tutorial points at the HUD's mode buttons and pause toggle and names their hotkeys.
+            var tutorial = Add<TutorialVC>(null, canvas);
+            foreach (var (mode, key, control, hint) in new[] { ("Rails", "R", "_railsToggle", "_buildMode"), ("Destroy", "E", "_destroyToggle", "_destroyMode"),
+                ("Bridge", "B", "_bridgeToggle", "_bridgeMode"), ("Tunnel", "T", "_tunnelToggle", "_tunelMode"), ("Pause", "Space", "_pauseToggle", "_pause") })
+            {
+                Component c = mode == "Pause" ? Art(Add<Toggle>(mode, hud)) : Art(Add<Button>(mode + "Mode", hud));
+                var hotkey = Add<UI.Hotkey>(c.gameObject);
+                (hotkey.Name, hotkey.Default) = (mode, key);
+                hud.Set(control, c);
+                tutorial.Set(hint.Replace("tunel", "tunnel") + "Button", c.transform).Set(hint + "Hotkey", hotkey);
+            }
+            // The credits after the last level's rocket.
+            Add<CreditsVC>(null, canvas, false);
             Add<UI.Controllers.RailsController>();
             Add<UI.Controllers.CursorController>();
             // The editor canvas: shown by Game when a level is edited.

@@ -15,11 +15,8 @@ namespace GameTests
         [Fact]
         public void StarsAreKeptAndTheNextLevelUnlocked()
         {
+            // The host's season s1 (two levels).
             ClientRun.Level(bundle: "s1", index: 1);
-            // The season's info bundle, with two levels, as the installed game holds it.
-            var info = new GameObject("info");
-            info.AddComponent<SeasonBundleInfo>().Set("_levels", new SeasonBundleItem[2]);
-            UnityHost.RegisterBundle(Path.Combine(LevelSelector.BundleRoot, "s1", "info"), UnityHost.Prefab(info));
 
             SavedData.Reset();
             var data = SavedData.Load();

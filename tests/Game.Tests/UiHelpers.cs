@@ -119,29 +119,6 @@ namespace GameTests
             Frames(2);
         }
 
-        // Installs a season bundle (info and levels) in the game's bundle folder, as the installer would.
-        protected static void InstallSeason(string bundle, string dlc, params byte[][] levels)
-        {
-            string dir = Path.Combine(Menu.LevelSelector.BundleRoot, bundle);
-            Directory.CreateDirectory(dir);
-            var items = new Menu.SeasonBundleItem[levels.Length];
-            var assets = new TextAsset[levels.Length];
-            GameObject icon = Host.Placeholders.Prefab<Transform>("Icon").gameObject;
-            for (int i = 0; i < levels.Length; i++)
-            {
-                items[i] = new Menu.SeasonBundleItem { LevelName = bundle + "-" + i, IconPrefab = icon, Author = "" };
-                assets[i] = UnityHost.TextAsset("level" + i, levels[i]);
-            }
-            foreach (string name in new[] { "info", "levels" })
-            {
-                File.WriteAllText(Path.Combine(dir, name), "");
-                Component asset = name == "info"
-                    ? Host.Placeholders.Prefab<Menu.SeasonBundleInfo>(name, b => b.Set("_levels", items).Set("_dlcName", dlc).Set("_name", bundle))
-                    : Host.Placeholders.Prefab<Menu.SeaonBundleLevels>(name, b => b.Set("_levels", assets));
-                UnityHost.RegisterBundle(Path.Combine(dir, name), asset.gameObject);
-            }
-        }
-
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
         // A serialized (often private) field, as the scene holds it.

@@ -84,27 +84,6 @@ namespace GameTests
             NoExceptions();
         }
 
-        // Victory: when the server declares the level won, the victory screen shows, the stars are stored and the
-        // next level opens.
-        [Fact]
-        public void VictoryStoresStarsAndUnlocksNextLevel()
-        {
-            byte[] level = ForestLevel();
-            InstallSeason("s1", "", level, level);
-            StartLevel(level, bundle: "s1");
-            StartPlaying();
-            Assert.False(SavedData.Load().IsAvailable("s1", 1));
-            Assert.False(Field<GameObject>(Find<VictoryScreenVC>(), "_screen").activeSelf);
-            Change(m => { m.GeneralModel.Won.V = true; m.GeneralModel.IsPaused.V = true; });
-            Frames(3);
-            var screen = Find<VictoryScreenVC>();
-            Assert.True(Field<GameObject>(screen, "_screen").activeSelf && Field<GameObject>(screen, "_victoryLabel").activeSelf);
-            var saved = SavedData.Load();
-            Assert.Equal(3, saved.GetTotalStarsCount("s1", 0));
-            Assert.True(saved.IsAvailable("s1", 1));
-            NoExceptions();
-        }
-
         // Defeat: with every train broken and no money for a repair the level is lost and the defeat screen shows.
         [Fact]
         public void BankruptcyShowsDefeatScreen()

@@ -20,11 +20,8 @@ namespace GameTests
             StartPlaying();
             var hud = Find<InterfaceVC>();
             Toggle pause = Field<Toggle>(hud, "_pauseToggle");
-            // As the scene holds it: the toggle calls the HUD and carries its hotkey.
+            // As the scene holds it: the toggle (which carries its hotkey) calls the HUD.
             pause.onValueChanged.AddListener(_ => hud.OnPauseToggle(pause));
-            var hotkey = pause.gameObject.AddComponent<Hotkey>();
-            hotkey.Name = "Pause";
-            hotkey.Default = "Space";
             Frames(1);
             Key(KeyCode.Space);
             Assert.True(Game.Model.GeneralModel.IsPaused.V);

@@ -1,7 +1,10 @@
 using System.IO;
 using System.Linq;
 using Client;
+using Hull.Types;
 using Menu;
+using Shared.Actions;
+using Shared.Model;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,61 +13,66 @@ namespace GameTests
 {
     public class UiMenuTests : UiTestBase
     {
-        // Main menu Play -> level selector of the base game -> a level plate's Play -> the level runs.
+        // Main menu Play -> the base game's seasons (two levels each, stars, only the first open) -> a plate's Play -> the
+        // level is played and won (rails laid, a train dispatched to the city's station) -> its stars are kept and the
+        // next level opens in the selector.
         [Fact]
-        public void MainMenuPlayOpensLevelSelectorAndPlatePlaysLevel()
+        public void PlayedLevelIsWonItsStarsKeptAndNextLevelOpens()
         {
-            byte[] level = MakeLevel(() => Change(m => m.GeneralModel.Funds.V = 1234));
-            InstallSeason("s1", "", level, level);
             Load("MainMenu");
             Find<MainManu>().OnGameClick();
             Frames(5);
-            var panels = Object.FindObjectsOfType<LevelPanel>().OrderBy(p => p.LevelIndex).ToArray();
-            Assert.Equal(2, panels.Length);
-            Assert.True(panels[0].Active);
-            Assert.False(panels[1].Active);
-            panels[0].OnPanelClick();
+            LevelPanel[] Panels() => Object.FindObjectsOfType<LevelPanel>().OrderBy(p => p.SeasonBundle + p.LevelIndex).ToArray();
+            Assert.Equal(new[] { "s1", "s1", "s2", "s2" }, Panels().Select(p => p.SeasonBundle));
+            Assert.Equal(new[] { true, false, false, false }, Panels().Select(p => p.Active));
+            Assert.Equal(new[] { -1, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
+            Assert.Equal(new[] { "Industrial Age", "Steam Age" }, Object.FindObjectsOfType<EpochItem>().Select(e => Field<UI.Localized>(e, "_localized").Label.text).OrderBy(t => t));
+            Panels()[0].OnPanelClick();
             Frames(10);
-            Assert.True(Game.Instantinated);
-            Assert.Equal("s1", LevelLoader.CurrentParameters.Bundle);
-            Assert.Equal(1234, Game.Model.GeneralModel.Funds.V);
+            Assert.Equal(("s1", 0), (LevelLoader.CurrentParameters.Bundle, LevelLoader.CurrentParameters.LevelIndex));
+            StartPlaying();
+            Game.ActionSender.SendAction(new SetRailsAction { InitiatedByUser = true, Rails = Enumerable.Range(16, 4)
+                .Select(y => new SetRailsAction.RailsData { X = 11, Y = y, RailsMask = Direction.N | Direction.S }).ToArray() });
+            var forest = Object.FindObjectsOfType<UI.ViewControllers.ProductionVC>().Single(p => p.ProductionModel.ProducingResource.V == ResourceType.Logs);
+            for (int i = 0; i < 3000 && !Game.Model.GeneralModel.Won.V; i++)
+            {
+                if (UI.ViewControllers.MessageBoxVC.IsVisible) Find<UI.ViewControllers.MessageBoxVC>().OnSkipButtonClick();
+                if (forest.ProductionModel.ProducedResources.V > 0) forest.OnDispatchButtonClick();
+                Frames(1);
+            }
+            Assert.True(Game.Model.GeneralModel.Won.V);
+            Frames(3);
+            var victory = Find<UI.ViewControllers.VictoryScreenVC>();
+            Assert.True(Field<GameObject>(victory, "_victoryLabel").activeInHierarchy);
+            victory.OnDoneButtonClick();
+            Frames(10);
+            Assert.Equal(new[] { 3, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
+            Assert.Equal(new[] { true, true, false, false }, Panels().Select(p => p.Active));
             NoExceptions();
         }
-    
-        // Add-ons: a pack counts as bought only when its first bundle is installed. An installed pack runs (its own
-        // seasons in the level selector); one that is not offers only the store page and loads nothing.
+
+        // Add-ons: the shipped packs are listed; neither is installed, so both offer Buy, which opens the pack's store
+        // page and loads nothing. With a gamepad, Confirm does what the selected row's button does.
         [Fact]
-        public void AddonIsBoughtOnlyWhenItsBundleIsInstalled()
+        public void UnboughtAddonsOfferTheStorePageByClickAndGamepad()
         {
-            InstallSeason("s1", "", MakeLevel());
-            InstallSeason("dlc1s1", "dlc1", MakeLevel());
             Load("MainMenu");
             AddonsMenu addons = Field<AddonsMenu>(Find<MainManu>(), "_addonsMenu");
-            SetField(addons, "_items", new[]
-            {
-                new AddonsMenu.AddonItem { Key = "dlc1", Shipped = true, UrlSteam = "https://store.example/dlc1" },
-                new AddonsMenu.AddonItem { Key = "dlc2", Shipped = true, UrlSteam = "https://store.example/dlc2" },
-                new AddonsMenu.AddonItem { Key = "dlc3", Shipped = false },
-            });
-            Assert.Equal(1, addons.NewAddonsCount);
+            Assert.Equal(2, addons.NewAddonsCount);
             Find<MainManu>().OnAddonsClick();
             Frames(1);
             Assert.Equal(0, addons.NewAddonsCount);
-            var rows = addons.GetComponentsInChildren<AddonsMenuItem>().ToDictionary(i => i.Key);
-            Assert.Equal(new[] { "dlc1", "dlc2" }, rows.Keys.OrderBy(k => k));
-            Assert.True(Field<Button>(rows["dlc1"], "_runButton").gameObject.activeSelf);
-            Assert.False(Field<Button>(rows["dlc2"], "_runButton").gameObject.activeSelf);
-            Assert.True(Field<Button>(rows["dlc2"], "_buyButton").gameObject.activeSelf);
-
-            rows["dlc2"].OnClick();
+            var rows = addons.GetComponentsInChildren<AddonsMenuItem>().OrderBy(i => i.Key).ToArray();
+            Assert.Equal(new[] { "dlc1", "dlc2" }, rows.Select(r => r.Key));
+            Assert.All(rows, r => Assert.True(!Field<Button>(r, "_runButton").gameObject.activeSelf && Field<Button>(r, "_buyButton").gameObject.activeSelf));
+            Gamepad(true);
+            Press("Confirm");                                  // the first row is selected
+            Frames(3);
+            Assert.Equal("https://store.example/dlc1", Steamworks.SteamStandIn.LastOverlayPage);
+            rows[1].OnClick();
             Frames(3);
             Assert.Equal("https://store.example/dlc2", Steamworks.SteamStandIn.LastOverlayPage);
             Assert.Null(Find<LevelSelector>());
-
-            rows["dlc1"].OnClick();
-            Frames(5);
-            Assert.Equal("dlc1", LevelSelector.DLCName);
-            Assert.Equal(new[] { "dlc1s1" }, Object.FindObjectsOfType<LevelPanel>().Select(p => p.SeasonBundle).ToArray());
             NoExceptions();
         }
 
@@ -74,7 +82,6 @@ namespace GameTests
         public void GarageUnlocksVariantsByStarsAndPickedEngineIsUsedInLevel()
         {
             byte[] level = MakeLevel();
-            InstallSeason("s1", "", level, level);
             var data = SavedData.Load();
             data.SetStarsAmount("s1", 0, 3, true, true);
             data.SetStarsAmount("s1", 1, 3, true, true);

@@ -186,7 +186,6 @@ namespace GameTests
         [Fact]
         public void TopButtonShowsRatingsWithHistogramAndBest()
         {
-            InstallSeason("s1", "", MakeLevel());
             string id = HighScores.GetLevelId("s1", 0);
             PersistentData.SetInt(id, 300);
             // The histogram as the score server sent it.
@@ -196,7 +195,7 @@ namespace GameTests
             try
             {
                 Load("LevelSelector");
-                Object.FindObjectsOfType<LevelPanel>().Single(p => p.LevelIndex == 0).OnTopClick();
+                Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).OnTopClick();
                 Frames(1);
                 var screen = Find<VictoryScreenVC>();
                 Assert.True(Field<GameObject>(screen, "_screen").activeSelf);
@@ -221,22 +220,25 @@ namespace GameTests
         [Fact]
         public void FirstLevelTutorialShowsHintsUntilSkipped()
         {
-            byte[] level = MakeLevel(() => { Place("Forest", 10, 10); CityWantingLogs(30, 30); });
-            InstallSeason("s1", "", level);
             // The one-off hints were seen in earlier levels: only the scripted steps show.
             foreach (string hint in new[] { "AddTrain", "BreakTrain", "UpgradeTrain", "BuildBridge", "BuildTunnel" })
                 PersistentData.SetInt("Tutorial:" + hint, 1);
-            StartLevel(level, bundle: "s1");
+            Load("LevelSelector");
+            Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).OnPanelClick();
+            Frames(10);
             StartPlaying();
             Frames(90);
             Assert.True(MessageBoxVC.IsVisible);
             var box = Find<MessageBoxVC>();
             Assert.True(Field<GameObject>(box, "_buttons").activeSelf);
+            // The hint's text shows in the label of the panel placed for it (one of five); the next names the mode's key.
+            Assert.Equal(Localized.Localize("Tutorial0"), box.GetComponentsInChildren<Localized>().Single().Label.text);
             box.OnCloseButtonClick();
             Frames(90);
             Assert.True(MessageBoxVC.IsVisible);
             box = Find<MessageBoxVC>();
             Assert.False(Field<GameObject>(box, "_buttons").activeSelf);
+            Assert.Equal(Localized.Localize("Tutorial1", KeyCode.R), box.GetComponentsInChildren<Localized>().Single().Label.text);
             box.OnSkipButtonClick();
             Frames(180);
             Assert.False(MessageBoxVC.IsVisible);

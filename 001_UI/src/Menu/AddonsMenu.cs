@@ -212,8 +212,7 @@ namespace Menu
 			}
 			if (player.GetButtonDown("Confirm"))
 			{
-				// The run callback is used even for packs that are not installed.
-				OnRunClick(_instances[num].Key);
+				_instances[num].OnClick();
 			}
 			if (player.GetButtonDown("Cancel"))
 			{

@@ -19,11 +19,12 @@ namespace UnityEngine
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public float pitch { get => m_Pitch; set => m_Pitch = value; }
         public float time { get; set; }
-        public bool isPlaying => false;
+        // Playing from Play() until Stop(); no sound is made.
+        public bool isPlaying { get; private set; }
 
-        public void Play() { }
+        public void Play() => isPlaying = true;
         public void PlayOneShot(AudioClip clip) { }
-        public void Stop() { }
+        public void Stop() => isPlaying = false;
     }
 
     public class AudioListener : Behaviour
