@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using Client;
-using Menu;
 using UnityEngine;
 using Xunit;
-using static Host.Placeholders;
 
 namespace GameTests
 {

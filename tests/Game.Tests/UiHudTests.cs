@@ -1,6 +1,7 @@
 using System.Linq;
 using Client;
 using Shared.Model;
+using UI;
 using UI.ViewControllers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -81,6 +82,23 @@ namespace GameTests
             hud.OnSpeed2XToggle(Field<Toggle>(hud, "_speed2XToggle"));
             Frames(1);
             Assert.Equal(2f, Game.Model.GeneralModel.Speed.V);
+            NoExceptions();
+        }
+
+        // Credits: Done on the victory screen of a level with the rocket launches it and rolls the credits (ten
+        // headers, each with its names).
+        [Fact]
+        public void DoneInARocketLevelRollsTheCredits()
+        {
+            StartLevel(MakeLevel(() => { Place("Rocket", 20, 20); CityWantingLogs(30, 30); }), bundle: "s2");
+            StartPlaying();
+            Change(m => { m.GeneralModel.Won.V = true; m.GeneralModel.IsPaused.V = true; });
+            Frames(3);
+            Find<VictoryScreenVC>().OnDoneButtonClick();
+            Frames(2);
+            var lines = Find<CreditsVC>().GetComponentsInChildren<Localized>();
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => Localized.Localize("Credits" + i)), lines.Select(l => l.Label.text));
+            Assert.False(Game.Model.GeneralModel.IsPaused.V);
             NoExceptions();
         }
 

@@ -18,16 +18,13 @@ namespace GameTests
 {
     public class UiPanelTests : UiTestBase
     {
-        // Settings screen: an option is stored as it changes and applied; a key rebound on its row is saved by name
-        // (the key leaves the action that had it) and InputManager reads it back, also from the saved file after the
-        // menu has set the default keys again.
+        // Settings screen: an option is stored as it changes and applied; another language shows at once in the open
+        // labels; a key rebound on its row is saved by name (the key leaves the action that had it) and InputManager
+        // reads it back, also from the saved file after the menu has set the default keys again.
         [Fact]
         public void SettingsSaveOptionsAndReboundKeys()
         {
             Load("MainMenu");
-            // As the screen holds it: the frame rate choices (unlimited, 24, 30, 60, 120, 144).
-            Field<Dropdown>(Field<SettingsVC>(Find<MainManu>(), "_settingsVCPrefab"), "_targetFPS").options =
-                Enumerable.Range(0, 6).Select(i => new Dropdown.OptionData { text = "" + i }).ToList();
             Find<MainManu>().OnSettingsClick();
             Frames(1);
             var settings = Find<SettingsVC>();
@@ -38,6 +35,14 @@ namespace GameTests
             Assert.Equal(60, Application.targetFrameRate);
 
             var pause = settings.GetComponentsInChildren<BindingSettingsVC>().Single(b => b.Key == "Pause");
+            Localized label = Field<Localized>(pause, "_label");
+            Assert.Equal(Locale.Translation[Locale.Locales.English]["HotkeyPause"], label.Label.text);
+            Dropdown language = Field<Dropdown>(settings, "_languageDropdown");
+            language.value = (int)Locale.Locales.Russian;
+            settings.OnLanguageChange(language);
+            Assert.Equal(Locale.Translation[Locale.Locales.Russian]["HotkeyPause"], label.Label.text);
+            language.value = (int)Locale.Locales.English;
+            settings.OnLanguageChange(language);
             Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
             pause.OnPrimaryClick();
             Key(KeyCode.Q);                                    // Q was the junction mode's key
