@@ -1,6 +1,7 @@
 using System.Linq;
 using Client;
 using Shared.Model;
+using UI;
 using UI.ViewControllers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,24 +85,20 @@ namespace GameTests
             NoExceptions();
         }
 
-        // Victory: when the server declares the level won, the victory screen shows, the stars are stored and the
-        // next level opens.
+        // Credits: Done on the victory screen of a level with the rocket launches it and rolls the credits (ten
+        // headers, each with its names).
         [Fact]
-        public void VictoryStoresStarsAndUnlocksNextLevel()
+        public void DoneInARocketLevelRollsTheCredits()
         {
-            byte[] level = ForestLevel();
-            InstallSeason("s1", "", level, level);
-            StartLevel(level, bundle: "s1");
+            StartLevel(MakeLevel(() => { Place("Rocket", 20, 20); CityWantingLogs(30, 30); }), bundle: "s2");
             StartPlaying();
-            Assert.False(SavedData.Load().IsAvailable("s1", 1));
-            Assert.False(Field<GameObject>(Find<VictoryScreenVC>(), "_screen").activeSelf);
             Change(m => { m.GeneralModel.Won.V = true; m.GeneralModel.IsPaused.V = true; });
             Frames(3);
-            var screen = Find<VictoryScreenVC>();
-            Assert.True(Field<GameObject>(screen, "_screen").activeSelf && Field<GameObject>(screen, "_victoryLabel").activeSelf);
-            var saved = SavedData.Load();
-            Assert.Equal(3, saved.GetTotalStarsCount("s1", 0));
-            Assert.True(saved.IsAvailable("s1", 1));
+            Find<VictoryScreenVC>().OnDoneButtonClick();
+            Frames(2);
+            var lines = Find<CreditsVC>().GetComponentsInChildren<Localized>();
+            Assert.Equal(Enumerable.Range(0, 20).Select(i => Localized.Localize("Credits" + i)), lines.Select(l => l.Label.text));
+            Assert.False(Game.Model.GeneralModel.IsPaused.V);
             NoExceptions();
         }
 

@@ -18,16 +18,13 @@ namespace GameTests
 {
     public class UiPanelTests : UiTestBase
     {
-        // Settings screen: an option is stored as it changes and applied; a key rebound on its row is saved by name
-        // (the key leaves the action that had it) and InputManager reads it back, also from the saved file after the
-        // menu has set the default keys again.
+        // Settings screen: an option is stored as it changes and applied; another language shows at once in the open
+        // labels; a key rebound on its row is saved by name (the key leaves the action that had it) and InputManager
+        // reads it back, also from the saved file after the menu has set the default keys again.
         [Fact]
         public void SettingsSaveOptionsAndReboundKeys()
         {
             Load("MainMenu");
-            // As the screen holds it: the frame rate choices (unlimited, 24, 30, 60, 120, 144).
-            Field<Dropdown>(Field<SettingsVC>(Find<MainManu>(), "_settingsVCPrefab"), "_targetFPS").options =
-                Enumerable.Range(0, 6).Select(i => new Dropdown.OptionData { text = "" + i }).ToList();
             Find<MainManu>().OnSettingsClick();
             Frames(1);
             var settings = Find<SettingsVC>();
@@ -38,6 +35,14 @@ namespace GameTests
             Assert.Equal(60, Application.targetFrameRate);
 
             var pause = settings.GetComponentsInChildren<BindingSettingsVC>().Single(b => b.Key == "Pause");
+            Localized label = Field<Localized>(pause, "_label");
+            Assert.Equal(Locale.Translation[Locale.Locales.English]["HotkeyPause"], label.Label.text);
+            Dropdown language = Field<Dropdown>(settings, "_languageDropdown");
+            language.value = (int)Locale.Locales.Russian;
+            settings.OnLanguageChange(language);
+            Assert.Equal(Locale.Translation[Locale.Locales.Russian]["HotkeyPause"], label.Label.text);
+            language.value = (int)Locale.Locales.English;
+            settings.OnLanguageChange(language);
             Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
             pause.OnPrimaryClick();
             Key(KeyCode.Q);                                    // Q was the junction mode's key
@@ -201,7 +206,6 @@ namespace GameTests
         [Fact]
         public void TopButtonShowsRatingsWithHistogramAndBest()
         {
-            InstallSeason("s1", "", MakeLevel());
             string id = HighScores.GetLevelId("s1", 0);
             PersistentData.SetInt(id, 300);
             // The histogram as the score server sent it.
@@ -211,7 +215,7 @@ namespace GameTests
             try
             {
                 Load("LevelSelector");
-                Object.FindObjectsOfType<LevelPanel>().Single(p => p.LevelIndex == 0).OnTopClick();
+                Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).OnTopClick();
                 Frames(1);
                 var screen = Find<VictoryScreenVC>();
                 Assert.True(Field<GameObject>(screen, "_screen").activeSelf);
@@ -236,22 +240,25 @@ namespace GameTests
         [Fact]
         public void FirstLevelTutorialShowsHintsUntilSkipped()
         {
-            byte[] level = MakeLevel(() => { Place("Forest", 10, 10); CityWantingLogs(30, 30); });
-            InstallSeason("s1", "", level);
             // The one-off hints were seen in earlier levels: only the scripted steps show.
             foreach (string hint in new[] { "AddTrain", "BreakTrain", "UpgradeTrain", "BuildBridge", "BuildTunnel" })
                 PersistentData.SetInt("Tutorial:" + hint, 1);
-            StartLevel(level, bundle: "s1");
+            Load("LevelSelector");
+            Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).OnPanelClick();
+            Frames(10);
             StartPlaying();
             Frames(90);
             Assert.True(MessageBoxVC.IsVisible);
             var box = Find<MessageBoxVC>();
             Assert.True(Field<GameObject>(box, "_buttons").activeSelf);
+            // The hint's text shows in the label of the panel placed for it (one of five); the next names the mode's key.
+            Assert.Equal(Localized.Localize("Tutorial0"), box.GetComponentsInChildren<Localized>().Single().Label.text);
             box.OnCloseButtonClick();
             Frames(90);
             Assert.True(MessageBoxVC.IsVisible);
             box = Find<MessageBoxVC>();
             Assert.False(Field<GameObject>(box, "_buttons").activeSelf);
+            Assert.Equal(Localized.Localize("Tutorial1", KeyCode.R), box.GetComponentsInChildren<Localized>().Single().Label.text);
             box.OnSkipButtonClick();
             Frames(180);
             Assert.False(MessageBoxVC.IsVisible);
