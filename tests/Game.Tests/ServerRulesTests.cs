@@ -98,35 +98,24 @@ namespace GameTests
             NoErrors();
         }
 
-        // The placeholder station stands for a station of another kind while the run lasts.
-        static void WithStation(Action<ProductionObjectParameters> set, Action run)
-        {
-            if (!PrefabsHolder.Check()) Frames(1);
-            var p = Game.Prefabs.LevelObjects["Station"].GetComponent<World.ProductionObject>().Parameters;
-            var (cities, mechanics) = (p.AcceptsCityGoods, p.SpecialMechanics);
-            set(p);
-            try { run(); } finally { p.AcceptsCityGoods = cities; p.SpecialMechanics = mechanics; }
-        }
-
         // A forest whose logs reach a city's station (beside a city with the given quests for logs), then the level
         // as a file plays.
-        void CityLine(int[] quests, SpecialMechanicType mechanic, string parameters, (string prefab, int special)[] objects, Action<string, string> play) =>
-            WithStation(p => p.AcceptsCityGoods = true, () =>
-            {
-                Start();
-                string forest = Add("Forest", 10, 20, 180);
-                Add("Station", 11, 14, 0);
-                string city = Add("City", 13, 14);
-                for (int i = 0; i < quests.Length; i++) Send(new SetQuestAction { CityId = city, Index = i, Count = quests[i], ResourceType = ResourceType.Logs });
-                Send(default(RestartLevelAction));
-                Rails(NS, true, (11, 16), (11, 17), (11, 18), (11, 19));
-                var ids = objects.Select((o, i) => (o.prefab == "City" ? city : Add(o.prefab, 30 + 2 * i, 30), o.special)).ToArray();
-                PlayWithMechanic(mechanic, parameters, ids);
-                var f = M.LevelObjectsModel.Productions[forest];
-                Assert.True(Run(() => f.ProducedResources.V > 0, 1200));
-                Send(new DispatchTrainAction { ProductionId = forest });
-                play(forest, city);
-            });
+        void CityLine(int[] quests, SpecialMechanicType mechanic, string parameters, (string prefab, int special)[] objects, Action<string, string> play)
+        {
+            Start();
+            string forest = Add("Forest", 10, 20, 180);
+            Add("CityStation", 11, 14, 0);
+            string city = Add("City", 13, 14);
+            for (int i = 0; i < quests.Length; i++) Send(new SetQuestAction { CityId = city, Index = i, Count = quests[i], ResourceType = ResourceType.Logs });
+            Send(default(RestartLevelAction));
+            Rails(NS, true, (11, 16), (11, 17), (11, 18), (11, 19));
+            var ids = objects.Select((o, i) => (o.prefab == "City" ? city : Add(o.prefab, 30 + 2 * i, 30), o.special)).ToArray();
+            PlayWithMechanic(mechanic, parameters, ids);
+            var f = M.LevelObjectsModel.Productions[forest];
+            Assert.True(Run(() => f.ProducedResources.V > 0, 1200));
+            Send(new DispatchTrainAction { ProductionId = forest });
+            play(forest, city);
+        }
 
         [Fact]
         public void DeliveringTheLastQuestWinsTheLevel() => CityLine(new[] { 1 }, SpecialMechanicType.None, "", new (string, int)[0], (forest, city) =>

@@ -132,8 +132,6 @@ namespace GameTests
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
-        protected static void SetField(object target, string name, object value) => Host.Placeholders.Set(target, name, value);
-
         readonly HashSet<string> pressed = new HashSet<string>();
 
         // A gamepad connected (or not) with the Rewired stand-in's buttons as the host sets them.
