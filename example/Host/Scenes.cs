@@ -186,12 +186,15 @@ namespace Host
             Add<TooltipVC>(null, canvas);
             Add<UI.SafeArea>(null, canvas);
             Add<UI.Views.GameRailsPainerVC>(null, canvas);
-            // The tutorial points at the HUD's mode buttons and pause toggle and names their hotkeys.
+            // The HUD's mode buttons and pause toggle, with their hotkeys; the tutorial points at them and names the keys.
             var tutorial = Add<TutorialVC>(null, canvas);
             foreach (var (mode, key, control, hint) in new[] { ("Rails", "R", "_railsToggle", "_buildMode"), ("Destroy", "E", "_destroyToggle", "_destroyMode"),
                 ("Bridge", "B", "_bridgeToggle", "_bridgeMode"), ("Tunnel", "T", "_tunnelToggle", "_tunelMode"), ("Pause", "Space", "_pauseToggle", "_pause") })
             {
                 Component c = mode == "Pause" ? Art(Add<Toggle>(mode, hud)) : Art(Add<Button>(mode + "Mode", hud));
+                // The controls call the HUD, as the scene wires them.
+                if (c is Toggle t) t.onValueChanged.AddListener(_ => hud.OnPauseToggle(t));
+                else ((Button)c).onClick.AddListener(() => hud.OnModeToggle((Button)c));
                 var hotkey = Add<UI.Hotkey>(c.gameObject);
                 (hotkey.Name, hotkey.Default) = (mode, key);
                 hud.Set(control, c);

@@ -30,7 +30,6 @@ namespace GameTests
             // The game's data is read once per run: forget what an earlier test's folder held.
             foreach (object holder in Pellaren.Vendors.DataHolders)
                 holder.GetType().GetField("_data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.SetValue(holder, null);
-            if (!PrefabsHolder.Check()) UnityHost.Frame();
             return dir;
         }
 

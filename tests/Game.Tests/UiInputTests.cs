@@ -18,10 +18,6 @@ namespace GameTests
         {
             StartLevel(ForestLevel());
             StartPlaying();
-            var hud = Find<InterfaceVC>();
-            Toggle pause = Field<Toggle>(hud, "_pauseToggle");
-            // As the scene holds it: the toggle (which carries its hotkey) calls the HUD.
-            pause.onValueChanged.AddListener(_ => hud.OnPauseToggle(pause));
             Frames(1);
             Key(KeyCode.Space);
             Assert.True(Game.Model.GeneralModel.IsPaused.V);

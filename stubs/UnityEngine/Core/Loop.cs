@@ -147,7 +147,7 @@ namespace UnityEngine
                 active = b.go.activeInHierarchy;
             }
             bool on = active && b._enabled;
-            if (on && !b.onEnabled) { b.onEnabled = true; if (mb != null) Send(mb, "OnEnable"); else if (b is Animation a) a.Play(); }
+            if (on && !b.onEnabled) { b.onEnabled = true; b.Enabled(); if (mb != null) Send(mb, "OnEnable"); }
             else if (!on) Off(b);
             if (!active && mb != null) StopCoroutines(mb);
         }

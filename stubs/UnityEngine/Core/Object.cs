@@ -70,6 +70,9 @@ namespace UnityEngine
             get => _enabled;
             set { if (_enabled != value) { _enabled = value; Engine.Refresh(this); } }
         }
+
+        // An engine component's own work when it becomes enabled (a script gets OnEnable instead).
+        internal virtual void Enabled() { }
     }
 
     public class MonoBehaviour : Behaviour

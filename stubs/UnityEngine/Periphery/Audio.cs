@@ -57,6 +57,7 @@ namespace UnityEngine
         float Length => clip ? clip.length : 0f;
 
         internal void Play() { if (!playing) normalizedTime = 0f; playing = true; }
+        internal void Stop() { playing = false; normalizedTime = 0f; }
 
         internal void Advance()
         {
@@ -78,6 +79,7 @@ namespace UnityEngine
         private List<AnimationState> m_States = new List<AnimationState>();
 
         public AnimationClip clip { get => m_Animation; set => m_Animation = value; }
+        internal override void Enabled() => Play();
         public bool isPlaying => m_States.Exists(s => { s.Advance(); return s.playing; });
 
         // The state of the clip with this name, made on first use.
@@ -95,15 +97,15 @@ namespace UnityEngine
         public bool Play(string animation)
         {
             AnimationState state = this[animation];
-            foreach (var s in m_States) if (s != state) Stop(s.name);
+            foreach (var s in m_States) if (s != state) s.Stop();
             state.Play();
             return true;
         }
         public void Rewind() { foreach (var state in m_States) state.normalizedTime = 0f; }
         public void Rewind(string name) => this[name].normalizedTime = 0f;
         public void Sample() { }
-        public void Stop() { foreach (var state in m_States) Stop(state.name); }
-        public void Stop(string name) { this[name].playing = false; this[name].normalizedTime = 0f; }
+        public void Stop() { foreach (var state in m_States) state.Stop(); }
+        public void Stop(string name) => this[name].Stop();
     }
 
     // A curve that holds no keys evaluates to 0.
