@@ -1,7 +1,7 @@
 // The start: `dotnet run --project example/Host -- <scene> [level file] [frames]` registers the scenes, loads the named
 // one (EOSEntry, MainMenu, LevelSelector as the menu's Play opens it, WorkshopFetcher, Prefabs; LevelLoader plays a
 // level as the editor's test play does, Editor edits one, from the file or else a new untitled level), runs the frames
-// (default 600) and prints what the game logs and, for a level, a summary of the model.
+// (default 600) and prints what the game logs and, for a level, a summary of the model, else the active scene's name.
 using System;
 using System.IO;
 using Client;
@@ -25,8 +25,6 @@ namespace Host
 
             Scenes.RegisterAll();
             bool level = args[0] == "LevelLoader" || args[0] == "Editor";
-            // The base game's seasons, as the menu's Play opens them.
-            Menu.LevelSelector.DLCName = "";
             if (!level) Scenes.Load(args[0]);
             else
             {
@@ -48,6 +46,7 @@ namespace Host
                 UnityHost.Frame();
             }
             if (level) Console.WriteLine(Summary());
+            else Console.WriteLine("Active scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             // The player ends its process on quit, whatever threads the game left running.
             Environment.Exit(0);
             return 0;

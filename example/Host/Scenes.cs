@@ -32,6 +32,9 @@ namespace Host
             UnityHost.RegisterResource("Music/Theme", new AudioClip { name = "Theme" });
             UsePrefab(Settings());
             UsePrefab(HintBox());
+            // An add-on row: its title, and its level count under the XLevels key.
+            UsePrefab(Prefab<AddonsMenuItem>("AddonsMenuItem", i => i.Set("_titles", new[] { Label(i, "Title", "") })
+                .Set("_levels", new[] { Label(i, "Levels", "XLevels") })));
             // The depot's train tile is a button (its hotkey clicks it).
             UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", Art(d.gameObject.AddComponent<Button>()))));
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
@@ -78,6 +81,9 @@ namespace Host
             foreach (string choice in new[] { "Unlimited", "24", "30", "60", "120", "144" }) fps.options.Add(new Dropdown.OptionData(choice));
             Slider scale = Row<Slider>("_interfaceScaleSlider");
             (scale.minValue, scale.maxValue, scale.value) = (0.5f, 1.5f, 1f);
+            // The Keep button (shown while applied settings count down) and its label.
+            var save = (Button)Art(Add<Button>("SaveButton", s, false));
+            s.Set("_saveButton", save).Set("_saveButtonLabel", Label(save, "SaveLabel", "SaveSettings"));
             s.Set("_settingsItems", rows.ToArray());
         });
 
@@ -94,6 +100,13 @@ namespace Host
             }
             box.Set("_panels", panels).Set("_labels", labels);
         });
+
+        // A label that shows the text of its locale key (its own, not one that other references find).
+        static UI.Localized Label(Component parent, string name, string key)
+        {
+            Text text = Add<Text>(name, parent);
+            return text.gameObject.AddComponent<UI.Localized>().Set("_label", text).Set("_key", key);
+        }
 
         // Starts a level the way the game does: the prefabs (which the menu loads), the run parameters, then the
         // loader scene; both load in the next frame.
@@ -176,6 +189,10 @@ namespace Host
             Add<CameraSettings>(camera.gameObject);
             var canvas = Add<GameCanvasVC>("GameCanvas");
             game.Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
+            // The menu button's hotkey reacts before the HUD's menu (so the key that closes the menu doesn't reopen it).
+            var menu = (Button)Art(Add<Button>("MenuButton", canvas));
+            var menuKey = Add<UI.Hotkey>(menu.gameObject);
+            (menuKey.Name, menuKey.Default) = ("Menu", "Escape");
             var hud = Add<InterfaceVC>(null, canvas);
             Add<DepotVC>(null, canvas);
             Add<DepotSelectorVC>(null, canvas);
@@ -200,6 +217,9 @@ namespace Host
                 hud.Set(control, c);
                 tutorial.Set(hint.Replace("tunel", "tunnel") + "Button", c.transform).Set(hint + "Hotkey", hotkey);
             }
+            // The level's menu, hidden until the menu button (Escape) opens it.
+            hud.Set("_menuScreen", Add<RectTransform>("MenuScreen", hud, false).gameObject);
+            menu.onClick.AddListener(hud.OnMenuClick);
             // The credits after the last level's rocket.
             Add<CreditsVC>(null, canvas, false);
             Add<UI.Controllers.RailsController>();

@@ -2,7 +2,8 @@
 // bundle (SeasonBundleInfo: the levels' names, icons and authors, the season's index and name, "" as the add-on name of
 // the base game) and a `levels` bundle (SeaonBundleLevels: the level files in the same order), each a file on disk and
 // its assets. The levels are made here in the plainest playable form: a forest whose exit faces a city's station three
-// cells of rails away, the city beside the station wanting one load of logs, one train and the funds of a new level.
+// cells of rails away, the city beside the station wanting one load of logs, one train and the funds of a new level;
+// its challenges (no crashed train, no bridge) are met by a plain run.
 using System.IO;
 using Client;
 using Hull.Types;
@@ -62,11 +63,15 @@ namespace Host
                 return id;
             }
             model.BeginUpdate();
-            Place("Forest", 10, 20, 180);
-            Place("CityStation", 11, 14, 0);
+            // Inside the level camera's view (its buildable cells).
+            Place("Forest", 30, 40, 180);
+            Place("CityStation", 31, 34, 0);
             var city = new CityModel();
             city.Quests.Add(new CityQuest { ResourceType = ResourceType.Logs, Count = 1 });
-            objects.Cities[Place("City", 13, 14, 180)] = city;
+            objects.Cities[Place("City", 33, 34, 180)] = city;
+            // Challenges that a plain run delivering the logs meets, so the level can give five stars.
+            model.GeneralModel.ChallengeA.Type.V = ChallengeType.DoNotCrashTrains;
+            model.GeneralModel.ChallengeB.Type.V = ChallengeType.DoNotBuildBridges;
             model.EndUpdate();
             var stream = new MemoryStream();
             ModelSerializer.Serialize(stream, model);

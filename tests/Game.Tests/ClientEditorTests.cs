@@ -125,6 +125,8 @@ namespace GameTests
             Get<UnityEngine.UI.Toggle>(settings, "_antiAliasingCheckbox").isOn = true;
             Get<UnityEngine.UI.Slider>(settings, "_qualitySlider").value = 2;
             settings.OnApplyButtonClick(null);
+            UnityHost.Frames(3);
+            Assert.Equal("Save (10)", Get<UI.Localized>(settings, "_saveButtonLabel").Label.text);
             Assert.True(aa.enabled);
             Assert.True(ssao.enabled);
             // Not saved within the countdown: the old settings come back.

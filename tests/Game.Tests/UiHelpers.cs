@@ -28,7 +28,6 @@ namespace GameTests
             foreach (object holder in Pellaren.Vendors.DataHolders)
                 holder.GetType().GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(holder, null);
             UI.InputManager.ClearCaches();
-            Menu.LevelSelector.DLCName = "";
             Menu.AddonsMenu.WasVisible = false;
         }
 

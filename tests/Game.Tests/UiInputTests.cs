@@ -31,6 +31,21 @@ namespace GameTests
             NoExceptions();
         }
 
+        // Escape opens the level's menu (pausing the game) and closes it again (resuming).
+        [Fact]
+        public void EscapeOpensAndClosesTheLevelMenu()
+        {
+            StartLevel(ForestLevel());
+            StartPlaying();
+            var menu = Field<GameObject>(Find<InterfaceVC>(), "_menuScreen");
+            Key(KeyCode.Escape);
+            Assert.True(menu.activeSelf && Game.Model.GeneralModel.IsPaused.V);
+            Frames(10);
+            Key(KeyCode.Escape);
+            Assert.Equal((false, false), (menu.activeSelf, Game.Model.GeneralModel.IsPaused.V));
+            NoExceptions();
+        }
+
         // Gamepad: with a pad connected the HUD selects a station; Confirm on it dispatches the next train.
         [Fact]
         public void GamepadSelectsStationAndConfirmDispatches()

@@ -14,11 +14,16 @@ namespace GameTests
     public class UiMenuTests : UiTestBase
     {
         // Main menu Play -> the base game's seasons (two levels each, stars, only the first open) -> a plate's Play -> the
-        // level is played and won (rails laid, a train dispatched to the city's station) -> its stars are kept and the
-        // next level opens in the selector.
+        // player lays the track through the HUD's rails mode and dispatches the logs to the city's station -> the level is
+        // won with five stars (three for time, both challenges) -> the stars are kept, the next level opens, the run is
+        // posted to the score server and its histogram comes back on the plate's ratings.
         [Fact]
-        public void PlayedLevelIsWonItsStarsKeptAndNextLevelOpens()
+        public void SeasonLevelWonWithFiveStarsIsKeptPostedAndNextLevelOpens()
         {
+            string kept = Path.Combine(Folder, "scores.json");
+            using var server = new ScoreServer.ScoreBackend(0, kept);
+            server.Start();
+            UnityHost.MapHost("scores.backend.example:8080", "127.0.0.1:" + server.Port);
             Load("MainMenu");
             Find<MainManu>().OnGameClick();
             Frames(5);
@@ -31,8 +36,14 @@ namespace GameTests
             Frames(10);
             Assert.Equal(("s1", 0), (LevelLoader.CurrentParameters.Bundle, LevelLoader.CurrentParameters.LevelIndex));
             StartPlaying();
-            Game.ActionSender.SendAction(new SetRailsAction { InitiatedByUser = true, Rails = Enumerable.Range(16, 4)
-                .Select(y => new SetRailsAction.RailsData { X = 11, Y = y, RailsMask = Direction.N | Direction.S }).ToArray() });
+            var hud = Find<UI.ViewControllers.InterfaceVC>();
+            Field<Button>(hud, "_railsToggle").onClick.Invoke();
+            var rails = Find<UI.Controllers.RailsController>();
+            rails.StartPainting(new Vector2I(31, 39));
+            Utilities.RailsPainter.GetPainter(false).MoveTo(Game.Model, 31, 36);
+            rails.AcceptPainting();
+            Frames(2);
+            Assert.All(Enumerable.Range(36, 4), y => Assert.Equal(Direction.N | Direction.S, Game.Model.RailsModel.Rails[y * Game.Model.TerrainModel.Width.V + 31]));
             var forest = Object.FindObjectsOfType<UI.ViewControllers.ProductionVC>().Single(p => p.ProductionModel.ProducingResource.V == ResourceType.Logs);
             for (int i = 0; i < 3000 && !Game.Model.GeneralModel.Won.V; i++)
             {
@@ -46,8 +57,19 @@ namespace GameTests
             Assert.True(Field<GameObject>(victory, "_victoryLabel").activeInHierarchy);
             victory.OnDoneButtonClick();
             Frames(10);
-            Assert.Equal(new[] { 3, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
+            Assert.Equal(new[] { 5, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
             Assert.Equal(new[] { true, true, false, false }, Panels().Select(p => p.Active));
+            Assert.True(ClientRun.Until(() => File.Exists(kept) && File.ReadAllText(kept).Contains("s1/0")));
+            // Back to the menu, which loads the histograms; the plate's Top shows this run among the world's results.
+            Find<LevelSelector>().OnBackButtonClick();
+            Frames(5);
+            Assert.True(ClientRun.Until(() => HighScores.GetHistogram("s1/0") != null));
+            Assert.Equal((1L, (long)HighScores.GetBest("s1/0").Time), (HighScores.GetHistogram("s1/0").TimeHisto.Sum(), HighScores.GetHistogram("s1/0").Mintime));
+            Find<MainManu>().OnGameClick();
+            Frames(5);
+            Panels()[0].OnTopClick();
+            Frames(1);
+            Assert.True(Field<GameObject>(Find<UI.ViewControllers.VictoryScreenVC>(), "_worldPanel").activeSelf);
             NoExceptions();
         }
 
@@ -64,6 +86,7 @@ namespace GameTests
             Assert.Equal(0, addons.NewAddonsCount);
             var rows = addons.GetComponentsInChildren<AddonsMenuItem>().OrderBy(i => i.Key).ToArray();
             Assert.Equal(new[] { "dlc1", "dlc2" }, rows.Select(r => r.Key));
+            Assert.Equal(("Passenger Flow", "10 levels"), (Field<UI.Localized[]>(rows[0], "_titles")[0].Label.text, Field<UI.Localized[]>(rows[0], "_levels")[0].Label.text));
             Assert.All(rows, r => Assert.True(!Field<Button>(r, "_runButton").gameObject.activeSelf && Field<Button>(r, "_buyButton").gameObject.activeSelf));
             Gamepad(true);
             Press("Confirm");                                  // the first row is selected

@@ -338,7 +338,7 @@ namespace Menu
             SceneManager.LoadScene("MainMenu");
         }
 
-        public static string DLCName;
+        public static string DLCName = "";
 
         public void ScrollToLevel(int index)
         {
