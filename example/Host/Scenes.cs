@@ -193,8 +193,8 @@ namespace Host
             {
                 Component c = mode == "Pause" ? Art(Add<Toggle>(mode, hud)) : Art(Add<Button>(mode + "Mode", hud));
                 // The controls call the HUD, as the scene wires them.
-                if (c is Toggle t) t.onValueChanged.AddListener(_ => hud.OnPauseToggle(t));
-                else ((Button)c).onClick.AddListener(() => hud.OnModeToggle((Button)c));
+                if (c is Toggle t) UnityHost.Wire(t.onValueChanged, hud, nameof(hud.OnPauseToggle), t);
+                else UnityHost.Wire(((Button)c).onClick, hud, nameof(hud.OnModeToggle), c);
                 var hotkey = Add<UI.Hotkey>(c.gameObject);
                 (hotkey.Name, hotkey.Default) = (mode, key);
                 hud.Set(control, c);

@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine: the part only the host program and the tests use (no Unity counterpart). It runs
-// frames, registers scenes, asset bundles and resources, sets input and the data folder, maps host names, and
-// receives the log.
+// frames, registers scenes, asset bundles and resources, wires events, sets input and the data folder, maps host
+// names, and receives the log.
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -42,6 +43,12 @@ namespace UnityEngine
         }
 
         public static void RegisterResource(string path, Object asset) => Resources.registry[path] = asset;
+
+        // The scene's own wiring: a persistent call of the event to the target's method (public or not), with the scene's
+        // argument (an Object, int, float, string or bool) or none (then the event's argument if the method takes one,
+        // else no parameters). Kept in the event's serialized data, so Instantiate copies it pointing into the clone;
+        // Invoke calls it before the runtime listeners. Throws if the target has no such method.
+        public static void Wire(UnityEventBase e, Object target, string method, object argument = null) => e.AddPersistentCall(target, method, argument);
 
         // Input: a change shows in GetKeyDown/GetKeyUp during the next frame.
         public static void SetKey(KeyCode key, bool pressed) => Input.Set(key, pressed);
