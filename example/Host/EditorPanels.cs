@@ -1,8 +1,11 @@
-// The editor's object panel and level-settings panel as the Editor scene holds them: the controls that the code binds
-// to the model or reads are shown children of their panels (so they bind when their panel shows), with as many rows
-// as the code indexes; the rest is filled with blank placeholders like any scene object.
+// The editor's object, level-settings, terrain, resize and custom-object panels as the Editor scene holds them: the
+// controls that the code binds to the model or reads are shown children of their panels (so they bind when their panel
+// shows), with as many rows as the code indexes and the ranges the code uses; the rest is filled with blank
+// placeholders like any scene object.
 using Replicator.Implementation.View;
+using UI.Controllers.LevelEditor;
 using UI.LevelEditor;
+using UI.Views.LevelEditor;
 using UI.ViewControllers.LevelEditor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,6 +15,10 @@ namespace Host
 {
     static class EditorPanels
     {
+        // The level sizes the resize panel offers: from one terrain chunk (TerrainReplica's 16 cells) to eight, holding
+        // the small, medium (70 to 80 cells, LevelPublisher's tags) and large levels and the new level's 72.
+        const int MinLevelSize = 16, MaxLevelSize = 128;
+
         // A control (with the art a control shows) on its own object under the parent.
         static T Control<T>(Component parent, string name) where T : Component
         {
@@ -86,6 +93,10 @@ namespace Host
             Transform radius = Panel(vc, "_radiusSliderPanel", production);
             Controls<BindedSlider>(vc, radius, "_radiusSlider");
             Controls<BindedText>(vc, radius, "_radiusText");
+            // The booster's reach in whole cells (the distance between object cells, ProductionsUpdater), up to the
+            // largest level's side; a new production's radius is 20.
+            var radiusSlider = radius.GetComponentsInChildren<Slider>(true)[0];
+            (radiusSlider.wholeNumbers, radiusSlider.minValue, radiusSlider.maxValue) = (true, 1, MaxLevelSize);
 
             Transform requirements = Panel(vc, "_productionRequirementPanel", vc);
             Rows<Toggle>(vc, requirements, "_productionRequirementToggle");
@@ -93,6 +104,59 @@ namespace Host
             Rows<Text>(vc, requirements, "_requiresLabels");
             Controls<Text>(vc, requirements, "_producesLabel");
             Controls<Toggle>(vc, requirements, "_requiresElecticityToggle", "_requiresWorkersToggle");
+        }
+
+        // The terrain modes' panels. The view shows the runtime's values on the same controls that the terrain
+        // controller reads: one brush-size slider, one target-level slider and one texture atlas, each held by both.
+        // Moving a slider calls the controller.
+        public static void TerrainPanels(LevelEditorView view, TerrainEditorController terrain)
+        {
+            var fresh = new Client.Runtime.LevelEditorRuntime(null);
+            // The runtime's brush sizes, starting at a new editor's size.
+            var brushSize = Control<Slider>(Panel(view, "_brushPanel", view), "BrushSize");
+            (brushSize.wholeNumbers, brushSize.minValue, brushSize.maxValue, brushSize.value) =
+                (true, Client.Runtime.LevelEditorRuntime.MinBrushSize, Client.Runtime.LevelEditorRuntime.MaxBrushSize, fresh.BrushSize);
+            brushSize.onValueChanged.AddListener(_ => terrain.OnBrushSizeChane());
+            view.Set("_brushSizeSlider", brushSize);
+            terrain.Set("_brushSizeSlider", brushSize);
+            // Whole levels from the ground of new and resized terrain (level 0) up to the terrain's highest point
+            // (TerrainObject.MaxHeight, at TerrainModel.LevelHeight a level).
+            var targetLevel = Control<Slider>(Panel(view, "_setLevelPanel", view), "TargetLevel");
+            (targetLevel.wholeNumbers, targetLevel.minValue, targetLevel.maxValue, targetLevel.value) =
+                (true, 0, World.TerrainObject.MaxHeight / Shared.Model.TerrainModel.LevelHeight, fresh.TargetLevel);
+            targetLevel.onValueChanged.AddListener(_ => terrain.OnTargetLevelChane());
+            view.Set("_targetLevelSlider", targetLevel);
+            terrain.Set("_targetLevelSlider", targetLevel);
+            // The atlas of the terrain's 8 x 8 texture tiles, 32 pixels a tile, its origin (pivot) at its bottom-left corner
+            // where the click counts tiles from.
+            var atlas = Control<RawImage>(Panel(view, "_paintPanel", view), "TextureAtlas");
+            atlas.GetComponent<RectTransform>().pivot = Vector2.zero;
+            atlas.GetComponent<RectTransform>().sizeDelta = new Vector2(World.TerrainObject.TexturesCountX, World.TerrainObject.TexturesCountY) * 32;
+            view.Set("_textureAtlas", atlas);
+            terrain.Set("_textureAtlas", atlas);
+        }
+
+        // The resize panel's size slider over the level sizes; moving it shows the size.
+        public static void ResizePanel(ResizeLevelEditorVC panel)
+        {
+            var size = Control<Slider>(panel, "Size");
+            (size.wholeNumbers, size.minValue, size.maxValue) = (true, MinLevelSize, MaxLevelSize);
+            size.onValueChanged.AddListener(_ => panel.OnSizeChange());
+            panel.Set("_size", size);
+        }
+
+        // The custom-object panel's parameter sliders over LevelObjectParameters' ranges (a footprint of 1 to 32 whole
+        // cells, a placement tolerance of 0 to 0.75); moving one applies the parameters.
+        public static void WorkshopObjectPanel(LevelEditorWorkshopObjectVC vc)
+        {
+            Transform parameters = Panel(vc, "_parametersPanel", vc);
+            foreach (var (field, min, max, whole) in new[] { ("_width", 1f, 32f, true), ("_height", 1f, 32f, true), ("_placementTolerance", 0f, 0.75f, false) })
+            {
+                var slider = Control<Slider>(parameters, field.TrimStart('_'));
+                (slider.wholeNumbers, slider.minValue, slider.maxValue) = (whole, min, max);
+                slider.onValueChanged.AddListener(_ => vc.OnParametersChange());
+                vc.Set(field, slider);
+            }
         }
 
         // The level-settings panel (hidden until the editor's settings mode): fields and choices bound to the

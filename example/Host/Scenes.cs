@@ -208,14 +208,16 @@ namespace Host
             var editor = Add<Transform>("LevelEditorCanvas", canvas, false);
             canvas.Set("_levelEdtitorCanvas", editor.gameObject);
             Add<UI.Controllers.LevelEditor.LevelEditorController>(null, editor);
-            Add<UI.Views.LevelEditor.LevelEditorView>(null, editor).Set("_settingsPanel", EditorPanels.SettingsPanel(editor));
-            Add<UI.Controllers.LevelEditor.TerrainEditorController>(null, editor);
+            // The resize panel, hidden until its button opens it.
+            EditorPanels.ResizePanel(Add<UI.LevelEditor.ResizeLevelEditorVC>(null, editor, false));
+            EditorPanels.TerrainPanels(Add<UI.Views.LevelEditor.LevelEditorView>(null, editor).Set("_settingsPanel", EditorPanels.SettingsPanel(editor)),
+                Add<UI.Controllers.LevelEditor.TerrainEditorController>(null, editor));
             Add<UI.Controllers.LevelEditor.LevelEditorCursorController>(null, editor);
             Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor);
             EditorPanels.ObjectPanel(Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor));
             Add<UI.Controllers.LevelEditor.GizmoController>(null, editor);
             // The custom-object panel, and the publish panel (hidden until its button opens it).
-            Add<UI.LevelEditor.LevelEditorWorkshopObjectVC>(null, editor);
+            EditorPanels.WorkshopObjectPanel(Add<UI.LevelEditor.LevelEditorWorkshopObjectVC>(null, editor));
             Add<UI.LevelEditor.PublishLevelEditorVC>(null, editor, false);
             // The publish panel's loading animation shows five of its boards at a time.
             Add<Menu.Workshop.WorkshopLoader>(null, editor, false).Children(12);

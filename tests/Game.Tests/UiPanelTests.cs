@@ -174,9 +174,9 @@ namespace GameTests
             Assert.Equal(level, model.GetLevel(v.X, v.Y));
 
             shell.OnModeChane(Field<Button>(shell, "_paintMode"));
+            // A click on the atlas's third tile of its bottom row.
             var atlas = Field<RawImage>(terrain, "_textureAtlas").GetComponent<RectTransform>();
-            atlas.sizeDelta = new Vector2(TerrainObject.TexturesCountX, TerrainObject.TexturesCountY);
-            terrain.OnAtlasClick(new PointerEventData(null) { pressPosition = new Vector2(2.5f, 0.5f) });
+            terrain.OnAtlasClick(new PointerEventData(null) { pressPosition = atlas.position + new Vector3(atlas.rect.width * 2.5f / TerrainObject.TexturesCountX, atlas.rect.height * 0.5f / TerrainObject.TexturesCountY, 0) });
             Assert.Equal(2, runtime.TextureIndex);
             Brush(8, 8);
             terrain.OnPointerUp(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
@@ -190,7 +190,6 @@ namespace GameTests
             Assert.NotEqual(seed, model.RandomSeed.V);
 
             var resize = Field<ResizeLevelEditorVC>(shell, "_resizeLevelEditorVC");
-            Field<Slider>(resize, "_size").maxValue = 200;      // as the panel's slider is set up
             shell.OnResizeClick();
             Field<Slider>(resize, "_size").value = model.Width.V + 10;
             int width = model.Width.V;
