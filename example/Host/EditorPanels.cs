@@ -116,15 +116,15 @@ namespace Host
             var brushSize = Control<Slider>(Panel(view, "_brushPanel", view), "BrushSize");
             (brushSize.wholeNumbers, brushSize.minValue, brushSize.maxValue, brushSize.value) =
                 (true, Client.Runtime.LevelEditorRuntime.MinBrushSize, Client.Runtime.LevelEditorRuntime.MaxBrushSize, fresh.BrushSize);
-            brushSize.onValueChanged.AddListener(_ => terrain.OnBrushSizeChane());
+            UnityHost.Wire(brushSize.onValueChanged, terrain, nameof(terrain.OnBrushSizeChane));
             view.Set("_brushSizeSlider", brushSize);
             terrain.Set("_brushSizeSlider", brushSize);
-            // Whole levels from the ground of new and resized terrain (level 0) up to the terrain's highest point
-            // (TerrainObject.MaxHeight, at TerrainModel.LevelHeight a level).
+            // Whole levels from the ground of new and resized terrain (level 0) up to the level camera's lowest height
+            // (CameraVC's 10 units, at TerrainModel.LevelHeight a level).
             var targetLevel = Control<Slider>(Panel(view, "_setLevelPanel", view), "TargetLevel");
             (targetLevel.wholeNumbers, targetLevel.minValue, targetLevel.maxValue, targetLevel.value) =
-                (true, 0, World.TerrainObject.MaxHeight / Shared.Model.TerrainModel.LevelHeight, fresh.TargetLevel);
-            targetLevel.onValueChanged.AddListener(_ => terrain.OnTargetLevelChane());
+                (true, 0, 10 / Shared.Model.TerrainModel.LevelHeight, fresh.TargetLevel);
+            UnityHost.Wire(targetLevel.onValueChanged, terrain, nameof(terrain.OnTargetLevelChane));
             view.Set("_targetLevelSlider", targetLevel);
             terrain.Set("_targetLevelSlider", targetLevel);
             // The atlas of the terrain's 8 x 8 texture tiles, 32 pixels a tile, its origin (pivot) at its bottom-left corner
@@ -141,7 +141,7 @@ namespace Host
         {
             var size = Control<Slider>(panel, "Size");
             (size.wholeNumbers, size.minValue, size.maxValue) = (true, MinLevelSize, MaxLevelSize);
-            size.onValueChanged.AddListener(_ => panel.OnSizeChange());
+            UnityHost.Wire(size.onValueChanged, panel, nameof(panel.OnSizeChange));
             panel.Set("_size", size);
         }
 
@@ -154,7 +154,7 @@ namespace Host
             {
                 var slider = Control<Slider>(parameters, field.TrimStart('_'));
                 (slider.wholeNumbers, slider.minValue, slider.maxValue) = (whole, min, max);
-                slider.onValueChanged.AddListener(_ => vc.OnParametersChange());
+                UnityHost.Wire(slider.onValueChanged, vc, nameof(vc.OnParametersChange));
                 vc.Set(field, slider);
             }
         }

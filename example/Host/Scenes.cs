@@ -219,7 +219,7 @@ namespace Host
             }
             // The level's menu, hidden until the menu button (Escape) opens it.
             hud.Set("_menuScreen", Add<RectTransform>("MenuScreen", hud, false).gameObject);
-            menu.onClick.AddListener(hud.OnMenuClick);
+            UnityHost.Wire(menu.onClick, hud, nameof(hud.OnMenuClick));
             // The credits after the last level's rocket.
             Add<CreditsVC>(null, canvas, false);
             Add<UI.Controllers.RailsController>();
