@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Client;
 using Menu;
 using UI.ViewControllers;
@@ -35,8 +36,8 @@ namespace Host
             // An add-on row: its title, and its level count under the XLevels key.
             UsePrefab(Prefab<AddonsMenuItem>("AddonsMenuItem", i => i.Set("_titles", new[] { Label(i, "Title", "") })
                 .Set("_levels", new[] { Label(i, "Levels", "XLevels") })));
-            // The depot's train tile is a button (its hotkey clicks it).
-            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", Art(d.gameObject.AddComponent<Button>()))));
+            // The depot's train tile is a button (its hotkey clicks it) that selects its train, as the prefab wires it.
+            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", Wired(d.gameObject.AddComponent<Button>(), d, nameof(d.OnSelectButtonClick)))));
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
             Register("MainMenu", MainMenu);
             Register("LevelSelector", LevelSelectorScene);
@@ -149,14 +150,27 @@ namespace Host
             Victory(null, false);
         }
 
-        // The victory screen: three charts of ten bars and twelve labels (ten buckets, this run, the best), two lines with
-        // a label on the time, funds and realtime charts; its challenge fail marks are labels.
+        // The victory screen: its own object is the screen that Show and Hide toggle (so its keys act only while it
+        // shows); three charts of ten bars and twelve labels (ten buckets, this run, the best), two lines with a label on
+        // the time, funds and realtime charts; its challenge fail marks are labels. Its start, continue, close, back and
+        // restart buttons (which Enter, Escape and the gamepad click) call it, as the scene wires them.
         static VictoryScreenVC Victory(Component parent, bool active)
         {
             var victory = Add<VictoryScreenVC>(null, parent, active).Slots(10, "_timeBars", "_fundsBars", "_realtimeBars")
                 .Slots(12, "_timeLabels", "_fundsLabels", "_realtimeLabels").Slots(6, "_barLines", "_barLabels");
+            victory.Set("_screen", victory.gameObject);
+            foreach (var (button, method) in new[] { ("Start", nameof(victory.OnStartButtonClick)), ("Continue", nameof(victory.OnDoneButtonClick)),
+                ("Close", nameof(victory.OnCloseButtonClick)), ("Back", nameof(victory.OnBackButtonClick)), ("Restart", nameof(victory.OnRestartButtonClick)) })
+                victory.Set("_" + button.ToLowerInvariant() + "Button", Wired(Add<Button>(button + "Button", victory), victory, method));
             return victory.Set("_challengeAFail", Add<UnityEngine.UI.Text>("ChallengeAFail", victory).gameObject)
                 .Set("_challengeBFail", Add<UnityEngine.UI.Text>("ChallengeBFail", victory).gameObject);
+        }
+
+        // A button (with its art) whose click calls the target's method, as the scene wires it.
+        static Button Wired(Button button, UnityEngine.Object target, string method, object argument = null)
+        {
+            UnityHost.Wire(button.onClick, target, method, argument);
+            return (Button)Art(button);
         }
 
         static T Stars<T>(T c) where T : Component => c.Set("_starsContainer", Add<Transform>("Stars", c).Children(10))
@@ -198,8 +212,15 @@ namespace Host
             Add<DepotSelectorVC>(null, canvas);
             Add<ColorTrainsBarVC>(null, canvas);
             Add<VictoryScreenShowerVC>(null, canvas);
-            Victory(canvas, true);
-            Add<DefeatScreenVC>(null, canvas);
+            // The victory screen, shown by the level (its objectives) and hidden while a level is edited.
+            var victory = Victory(canvas, false);
+            // The defeat screen, hidden until the level is lost: its close button (Enter, Confirm) hides it, its restart
+            // (the gamepad's UpgradeRepair) reloads the level through the victory screen.
+            var defeat = Add<DefeatScreenVC>(null, canvas);
+            var defeatScreen = Add<RectTransform>("DefeatScreen", defeat, false);
+            defeat.Set("_screen", defeatScreen.gameObject)
+                .Set("_closeButton", Wired(Add<Button>("CloseButton", defeatScreen), defeatScreen.gameObject, nameof(GameObject.SetActive), false))
+                .Set("_restartButton", Wired(Add<Button>("RestartButton", defeatScreen), victory, nameof(victory.OnRestartButtonClick)));
             Add<TooltipVC>(null, canvas);
             Add<UI.SafeArea>(null, canvas);
             Add<UI.Views.GameRailsPainerVC>(null, canvas);
@@ -217,9 +238,13 @@ namespace Host
                 hud.Set(control, c);
                 tutorial.Set(hint.Replace("tunel", "tunnel") + "Button", c.transform).Set(hint + "Hotkey", hotkey);
             }
-            // The level's menu, hidden until the menu button (Escape) opens it.
-            hud.Set("_menuScreen", Add<RectTransform>("MenuScreen", hud, false).gameObject);
+            // The level's menu, hidden until the menu button (Escape) opens it; its continue, settings and quit buttons call
+            // the HUD, and the gamepad selects them in this order (Confirm clicks the selected one).
+            var menuScreen = Add<RectTransform>("MenuScreen", hud, false);
+            hud.Set("_menuScreen", menuScreen.gameObject);
             UnityHost.Wire(menu.onClick, hud, nameof(hud.OnMenuClick));
+            hud.Set("_menuButtons", new[] { ("Continue", nameof(hud.OnMenuContinueClicl)), ("Settings", nameof(hud.OnMenuSettingsClick)), ("Quit", nameof(hud.OnQuitClick)) }
+                .Select(b => Add<UI.Gamepad.GamepadMenuButtonView>(Wired(Add<Button>(b.Item1 + "Button", menuScreen), hud, b.Item2).gameObject)).ToArray());
             // The credits after the last level's rocket.
             Add<CreditsVC>(null, canvas, false);
             Add<UI.Controllers.RailsController>();

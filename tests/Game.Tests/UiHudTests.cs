@@ -102,22 +102,34 @@ namespace GameTests
             NoExceptions();
         }
 
-        // Defeat: with every train broken and no money for a repair the level is lost and the defeat screen shows.
+        // Defeat: with every train broken and no money for a repair the level is lost and the defeat screen shows; its
+        // restart (the gamepad's UpgradeRepair) reloads the level, and in the new run Confirm closes it.
         [Fact]
-        public void BankruptcyShowsDefeatScreen()
+        public void BankruptcyShowsDefeatScreenThatRestartsAndCloses()
         {
-            StartLevel(ForestLevel());
-            StartPlaying();
-            var defeat = Find<DefeatScreenVC>();
-            Assert.False(Field<GameObject>(defeat, "_screen").activeSelf);
-            Change(m =>
+            GameObject Bankrupt()
             {
-                foreach (var t in m.TrainsModel.Trains.Values) t.IsBroken.V = true;
-                m.GeneralModel.Money = 0;
-            });
-            Frames(5);
-            Assert.Equal(DefeatReason.Bancrupcy, Game.Model.GeneralModel.DefeatReason.V);
-            Assert.True(Field<GameObject>(defeat, "_screen").activeSelf);
+                StartPlaying();
+                Assert.False(Field<GameObject>(Find<DefeatScreenVC>(), "_screen").activeSelf);
+                Change(m =>
+                {
+                    foreach (var t in m.TrainsModel.Trains.Values) t.IsBroken.V = true;
+                    m.GeneralModel.Money = 0;
+                });
+                Frames(5);
+                Assert.Equal(DefeatReason.Bancrupcy, Game.Model.GeneralModel.DefeatReason.V);
+                return Field<GameObject>(Find<DefeatScreenVC>(), "_screen");
+            }
+            StartLevel(ForestLevel());
+            Assert.True(Bankrupt().activeSelf);
+            Game game = Game.Instance;
+            Gamepad(true);
+            Press("UpgradeRepair");
+            Frames(10);
+            Assert.True(Game.Instance != game && Game.Model.GeneralModel.DefeatReason.V == DefeatReason.None);
+            GameObject screen = Bankrupt();
+            Press("Confirm");
+            Assert.False(screen.activeSelf);
             NoExceptions();
         }
     }

@@ -64,5 +64,75 @@ namespace GameTests
             Assert.True(Game.Model.TrainsModel.Trains[train].Engine.IsDispatched.V);
             NoExceptions();
         }
+
+        // Keyboard: a depot tile's hotkey (F2 for the second train) selects its train as the next one.
+        [Fact]
+        public void DepotTileHotkeySelectsItsTrain()
+        {
+            StartLevel(MakeLevel(() => { Place("Forest", 10, 10); CityWantingLogs(30, 30); Change(m => m.TrainsModel.InitialTrainCount.V = 2); }));
+            StartPlaying();
+            Assert.Equal(0, Game.Model.TrainsModel.NextTrain.V);
+            Key(KeyCode.F2);
+            Assert.Equal(1, Game.Model.TrainsModel.NextTrain.V);
+            NoExceptions();
+        }
+
+        // Victory screen: Enter starts the level from its objectives; once won, the gamepad's restart reloads the level,
+        // where Escape on the objectives goes back to the level selector; Enter on a won level continues there too.
+        [Fact]
+        public void VictoryScreenKeysStartRestartGoBackAndContinue()
+        {
+            byte[] level = ForestLevel();
+            StartLevel(level, bundle: "s1");
+            Key(KeyCode.Return);
+            Assert.Equal((false, false), (Find<VictoryScreenVC>() != null, Game.Model.GeneralModel.IsPaused.V));
+            Change(m => m.GeneralModel.Won.V = true);
+            Frames(3);
+            Game game = Game.Instance;
+            Gamepad(true);
+            Press("UpgradeRepair");
+            Gamepad(false);
+            Frames(10);
+            Assert.True(Game.Instance != game && !Game.Model.GeneralModel.Won.V && Find<VictoryScreenVC>() != null);
+            Key(KeyCode.Escape);
+            Frames(5);
+            Assert.NotNull(Find<Menu.LevelSelector>());
+
+            StartLevel(level, bundle: "s1");
+            Key(KeyCode.Return);
+            Change(m => m.GeneralModel.Won.V = true);
+            Frames(3);
+            Key(KeyCode.Return);
+            Frames(5);
+            Assert.NotNull(Find<Menu.LevelSelector>());
+            NoExceptions();
+        }
+
+        // Gamepad in the level's menu (Escape opens it): Confirm on the first button continues; Down and Confirm open the
+        // settings; Cancel closes them (the menu reopens), where two Downs and Confirm quit to the level selector.
+        [Fact]
+        public void LevelMenuGamepadContinuesOpensSettingsAndQuits()
+        {
+            StartLevel(ForestLevel());
+            StartPlaying();
+            var menu = Field<GameObject>(Find<InterfaceVC>(), "_menuScreen");
+            Gamepad(true);
+            Key(KeyCode.Escape);
+            Press("Confirm");
+            Assert.Equal((false, false), (menu.activeSelf, Game.Model.GeneralModel.IsPaused.V));
+            Key(KeyCode.Escape);
+            Press("SelectDown");
+            Press("Confirm");
+            Assert.False(menu.activeSelf);
+            Assert.NotNull(Find<SettingsVC>());
+            Press("Cancel");
+            Assert.True(menu.activeSelf);
+            Press("SelectDown");
+            Press("SelectDown");
+            Press("Confirm");
+            Frames(5);
+            Assert.NotNull(Find<Menu.LevelSelector>());
+            NoExceptions();
+        }
     }
 }
