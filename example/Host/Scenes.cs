@@ -7,6 +7,7 @@ using Client;
 using Menu;
 using UI.ViewControllers;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static Host.Placeholders;
@@ -58,34 +59,63 @@ namespace Host
             FillScene();
         });
 
-        // The settings screen: a row for the gamepad on each control, six frame-rate choices (unlimited, 24, 30, 60,
-        // 120, 144), the interface scale from 0.5 to 1.5.
+        // The settings screen: a row for the gamepad on each control, the control calling the screen's handler for it as
+        // the prefab wires it; six frame-rate choices (unlimited, 24, 30, 60, 120, 144), the interface scale from 0.5 to
+        // 1.5; last the reset-progress rows, which are buttons (reset, then confirm or cancel in its place).
         static SettingsVC Settings() => Prefab<SettingsVC>("SettingsVC", s =>
         {
             var rows = new List<SettingsItemVC>();
-            T Row<T>(string field) where T : Selectable
+            var handlers = new List<(Selectable, string)>();
+            T Row<T>(string field, string handler) where T : Selectable
             {
                 var row = Add<SettingsItemVC>(field.TrimStart('_') + "Row", s);
                 var control = (T)Art(Add<T>(row.gameObject));
-                s.Set(field, control);
+                s.Set(field, control is Button ? control.gameObject : (object)control);
                 rows.Add(row.Set("_" + typeof(T).Name.ToLowerInvariant(), control));
+                handlers.Add((control, handler));
                 return control;
             }
-            Row<Dropdown>("_languageDropdown");
-            foreach (string slider in new[] { "_soundSlider", "_musicSlider", "_resolutionSlider", "_qualitySlider", "_scrollSpeedSlider" })
-                Row<Slider>(slider);
-            foreach (string toggle in new[] { "_fullscreenCheckbox", "_antiAliasingCheckbox", "_invertZoomCheckbox", "_cameraMoveCheckbox",
-                "_startPaused", "_gamepadInputCheckbox", "_returnToSwitchModeAutomatically" })
-                Row<Toggle>(toggle);
-            Dropdown fps = Row<Dropdown>("_targetFPS");
+            Row<Dropdown>("_languageDropdown", nameof(s.OnLanguageChange));
+            foreach (var (slider, handler) in new[] { ("_soundSlider", nameof(s.OnSoundChange)), ("_musicSlider", nameof(s.OnMusicChange)),
+                ("_resolutionSlider", nameof(s.OnResolutionChange)), ("_qualitySlider", nameof(s.OnQualityChange)), ("_scrollSpeedSlider", nameof(s.OnScrollSpeedChange)) })
+                Row<Slider>(slider, handler);
+            foreach (var (toggle, handler) in new[] { ("_fullscreenCheckbox", nameof(s.OnFullscreenChange)), ("_antiAliasingCheckbox", nameof(s.OnAntiAliasingChange)),
+                ("_invertZoomCheckbox", nameof(s.OnInvertZoomChange)), ("_cameraMoveCheckbox", nameof(s.OnCameraMoveChange)), ("_startPaused", nameof(s.OnStartPausedChange)),
+                ("_gamepadInputCheckbox", nameof(s.OnGamepadSupportChange)), ("_returnToSwitchModeAutomatically", nameof(s.OnReturnToSwitchModeChange)) })
+                Row<Toggle>(toggle, handler);
+            Dropdown fps = Row<Dropdown>("_targetFPS", nameof(s.OnTargetFpsChange));
             foreach (string choice in new[] { "Unlimited", "24", "30", "60", "120", "144" }) fps.options.Add(new Dropdown.OptionData(choice));
-            Slider scale = Row<Slider>("_interfaceScaleSlider");
+            Slider scale = Row<Slider>("_interfaceScaleSlider", nameof(s.OnInterfaceScaleChange));
             (scale.minValue, scale.maxValue, scale.value) = (0.5f, 1.5f, 1f);
-            // The Keep button (shown while applied settings count down) and its label.
-            var save = (Button)Art(Add<Button>("SaveButton", s, false));
-            s.Set("_saveButton", save).Set("_saveButtonLabel", Label(save, "SaveLabel", "SaveSettings"));
+            foreach (var (button, handler) in new[] { ("_resetProgressButton", nameof(s.OnResetProgressButtonClick)),
+                ("_confirmResetButton", nameof(s.OnConfirmResetButtonClick)), ("_cancelResetButton", nameof(s.OnCancelResetButtonClick)) })
+                Row<Button>(button, handler);
             s.Set("_settingsItems", rows.ToArray());
+            // Wired after the ranges are set: those are the prefab's data, not changes.
+            foreach (var (control, handler) in handlers) Wire(control, s, handler);
+            // The Apply button (shown after a change by mouse), the Keep button (shown while applied settings count down)
+            // and its label, and the close button.
+            var apply = (Button)Art(Add<Button>("ApplyButton", s, false));
+            UnityHost.Wire(apply.onClick, s, nameof(s.OnApplyButtonClick), apply);
+            var save = (Button)Art(Add<Button>("SaveButton", s, false));
+            UnityHost.Wire(save.onClick, s, nameof(s.OnSaveButtonClick));
+            var close = (Button)Art(Add<Button>("CloseButton", s));
+            UnityHost.Wire(close.onClick, s, nameof(s.OnCLoseButtonClick));
+            s.Set("_applyButton", apply).Set("_saveButton", save).Set("_saveButtonLabel", Label(save, "SaveLabel", "SaveSettings")).Set("_closeButton", close.gameObject);
         });
+
+        // A control's change (a button's click) calls the handler, with the control as its argument if it takes one.
+        static void Wire(Selectable control, Component target, string handler)
+        {
+            UnityEventBase e = control switch
+            {
+                Button b => b.onClick,
+                Toggle t => t.onValueChanged,
+                Slider s => s.onValueChanged,
+                _ => ((Dropdown)control).onValueChanged,
+            };
+            UnityHost.Wire(e, target, handler, target.GetType().GetMethod(handler).GetParameters().Length > 0 ? control : null);
+        }
 
         // The tutorial's hint box: a panel with its label for each placement (bottom left, bottom right, top left,
         // top right, centre).
@@ -134,6 +164,21 @@ namespace Host
         {
             MainCamera<MenuCamera>();
             var menu = Add<MainManu>();
+            // The menu's entries: a button calling the menu, clicked also by its gamepad action (Exit only while held), with
+            // a hover animation. Editor opens the workshop page, where levels are made and found.
+            foreach (var (entry, action, handler) in new[] { ("Play", "Confirm", nameof(menu.OnGameClick)), ("Editor", "MenuAlt", nameof(menu.OnEditorClick)),
+                ("Addons", "UpgradeRepair", nameof(menu.OnAddonsClick)), ("Settings", "MenuSettings", nameof(menu.OnSettingsClick)), ("Exit", "Cancel", nameof(menu.OnExitClick)) })
+            {
+                var item = Add<MainMenuItem>(entry, menu);
+                var glyph = Add<UI.Gamepad.GamepadButtonView>(entry + "Gamepad", item);
+                glyph.Hold = entry == "Exit";
+                var hover = item.gameObject.AddComponent<Animation>();
+                hover.clip = new AnimationClip { name = entry + "Hover" };
+                item.Set("_gamepadActionName", action).Set("_gamepadButtonView", glyph).Set("_animation", hover);
+                UnityHost.Wire(((Button)Art(item.GetComponent<Button>())).onClick, menu, handler);
+                if (entry != "Play" && entry != "Settings") menu.Set("_" + entry.ToLowerInvariant() + "Button", new[] { item.gameObject });
+                if (entry == "Addons") menu.Set("_addonsMenuItem", item);
+            }
             // The shipped add-ons, not installed.
             Add<AddonsMenu>(null, menu, false).Set("_items", new[]
             {

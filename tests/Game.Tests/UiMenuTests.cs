@@ -99,6 +99,30 @@ namespace GameTests
             NoExceptions();
         }
 
+        // Main menu by gamepad: each entry's action clicks it. Add-ons opens the add-on list (Cancel closes it), Editor the
+        // workshop page, Settings the settings screen (Cancel closes it), Play the seasons.
+        [Fact]
+        public void MainMenuGamepadActionsOpenTheirScreens()
+        {
+            Load("MainMenu");
+            Gamepad(true);
+            var menu = Find<MainManu>();
+            Press("UpgradeRepair");
+            Assert.True(menu.AddonsMenuVisible);
+            Press("Cancel");
+            Assert.False(menu.AddonsMenuVisible);
+            Press("MenuAlt");
+            Assert.True(Field<Menu.Workshop.WorkshopMenu>(menu, "_workshop").gameObject.activeSelf);
+            Press("MenuSettings");
+            Assert.NotNull(Find<UI.ViewControllers.SettingsVC>());
+            Press("Cancel");
+            Assert.Null(Find<UI.ViewControllers.SettingsVC>());
+            Press("Confirm");
+            Frames(3);
+            Assert.NotNull(Find<LevelSelector>());
+            NoExceptions();
+        }
+
         // Garage: stars earned unlock engine variants; the picked variant is kept per era and is the engine a level
         // then buys. Locked variants cannot be picked.
         [Fact]

@@ -18,38 +18,40 @@ namespace GameTests
 {
     public class UiPanelTests : UiTestBase
     {
-        // Settings screen: an option is stored as it changes and applied; another language shows at once in the open
-        // labels; a key rebound on its row is saved by name (the key leaves the action that had it) and InputManager
-        // reads it back, also from the saved file after the menu has set the default keys again.
+        // Settings screen by gamepad, opened by the menu's Settings action: a row's control steps and its option is stored
+        // and applied (another language shows at once in the open labels, the frame rate, the menu's interface scale); a
+        // key rebound on its row is saved by name (the key leaves the action that had it) and InputManager reads it back.
+        // After a restart the menu and a fresh settings screen read all back; the menu sets only the unset default keys.
         [Fact]
         public void SettingsSaveOptionsAndReboundKeys()
         {
             Load("MainMenu");
-            Find<MainManu>().OnSettingsClick();
+            Gamepad(true);
+            Press("MenuSettings");
             Frames(1);
             var settings = Find<SettingsVC>();
             Assert.True(Hotkey.Suspend);
-            Dropdown fps = Field<Dropdown>(settings, "_targetFPS");
-            fps.value = 3;
-            settings.OnTargetFpsChange(fps);
-            Assert.Equal(60, Application.targetFrameRate);
-
             var pause = settings.GetComponentsInChildren<BindingSettingsVC>().Single(b => b.Key == "Pause");
             Localized label = Field<Localized>(pause, "_label");
             Assert.Equal(Locale.Translation[Locale.Locales.English]["HotkeyPause"], label.Label.text);
-            Dropdown language = Field<Dropdown>(settings, "_languageDropdown");
-            language.value = (int)Locale.Locales.Russian;
-            settings.OnLanguageChange(language);
+            Press("SelectLeft");                               // the language row: English -> Russian
             Assert.Equal(Locale.Translation[Locale.Locales.Russian]["HotkeyPause"], label.Label.text);
-            language.value = (int)Locale.Locales.English;
-            settings.OnLanguageChange(language);
+            Press("Confirm");                                  // -> English
+            for (int i = 0; i < 13; i++) Press("SelectDown");
+            Press("SelectRight");                              // the frame-rate row: unlimited -> 24
+            Assert.Equal(24, Application.targetFrameRate);
+            Press("SelectDown");
+            Press("SelectLeft");                               // the interface scale row: 1 -> 0.95
+            float scale = 0.95f * Screen.height / 2880f;
+            Assert.Equal(scale, Field<CanvasScaler>(Find<MainManu>(), "_scaler").scaleFactor, 4);
+
             Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
             pause.OnPrimaryClick();
             Key(KeyCode.Q);                                    // Q was the junction mode's key
             Assert.Equal("Q", Field<Text>(pause, "_primaryText").text);
             Assert.Equal(KeyCode.Q, InputManager.GetKeyCode("Pause", KeyCode.Space));
             Assert.Equal(KeyCode.None, InputManager.GetKeyCode("Junctions", KeyCode.Q));
-            settings.OnCLoseButtonClick();
+            Press("Cancel");                                   // closes the screen
             Assert.False(Hotkey.Suspend);
 
             foreach (object holder in Pellaren.Vendors.DataHolders)
@@ -58,7 +60,10 @@ namespace GameTests
             Load("MainMenu");                                  // sets the default keys again, but only the unset ones
             Assert.Equal(KeyCode.Q, InputManager.GetKeyCode("Pause", KeyCode.Space));
             Assert.Equal(KeyCode.None, InputManager.GetKeyCode("Junctions", KeyCode.Q));
-            Assert.Equal(60, PersistentData.GetInt("Options:TargetFPS", -1));
+            Assert.Equal(scale, Field<CanvasScaler>(Find<MainManu>(), "_scaler").scaleFactor, 4);
+            Press("MenuSettings");
+            Assert.Equal((1, 0.95f), (Field<Dropdown>(Find<SettingsVC>(), "_targetFPS").value, Field<Slider>(Find<SettingsVC>(), "_interfaceScaleSlider").value));
+            Assert.Equal(Locale.Locales.English, Locale.Current);
             NoExceptions();
         }
 
