@@ -116,7 +116,7 @@ namespace Host
             var brushSize = Control<Slider>(Panel(view, "_brushPanel", view), "BrushSize");
             (brushSize.wholeNumbers, brushSize.minValue, brushSize.maxValue, brushSize.value) =
                 (true, Client.Runtime.LevelEditorRuntime.MinBrushSize, Client.Runtime.LevelEditorRuntime.MaxBrushSize, fresh.BrushSize);
-            UnityHost.Wire(brushSize.onValueChanged, terrain, nameof(terrain.OnBrushSizeChane));
+            brushSize.Wired(terrain, nameof(terrain.OnBrushSizeChane));
             view.Set("_brushSizeSlider", brushSize);
             terrain.Set("_brushSizeSlider", brushSize);
             // Whole levels from the ground of new and resized terrain (level 0) up to the level camera's lowest height
@@ -124,7 +124,7 @@ namespace Host
             var targetLevel = Control<Slider>(Panel(view, "_setLevelPanel", view), "TargetLevel");
             (targetLevel.wholeNumbers, targetLevel.minValue, targetLevel.maxValue, targetLevel.value) =
                 (true, 0, 10 / Shared.Model.TerrainModel.LevelHeight, fresh.TargetLevel);
-            UnityHost.Wire(targetLevel.onValueChanged, terrain, nameof(terrain.OnTargetLevelChane));
+            targetLevel.Wired(terrain, nameof(terrain.OnTargetLevelChane));
             view.Set("_targetLevelSlider", targetLevel);
             terrain.Set("_targetLevelSlider", targetLevel);
             // The atlas of the terrain's 8 x 8 texture tiles, 32 pixels a tile, its origin (pivot) at its bottom-left corner
@@ -141,7 +141,7 @@ namespace Host
         {
             var size = Control<Slider>(panel, "Size");
             (size.wholeNumbers, size.minValue, size.maxValue) = (true, MinLevelSize, MaxLevelSize);
-            UnityHost.Wire(size.onValueChanged, panel, nameof(panel.OnSizeChange));
+            size.Wired(panel, nameof(panel.OnSizeChange));
             panel.Set("_size", size);
         }
 
@@ -154,7 +154,7 @@ namespace Host
             {
                 var slider = Control<Slider>(parameters, field.TrimStart('_'));
                 (slider.wholeNumbers, slider.minValue, slider.maxValue) = (whole, min, max);
-                UnityHost.Wire(slider.onValueChanged, vc, nameof(vc.OnParametersChange));
+                slider.Wired(vc, nameof(vc.OnParametersChange));
                 vc.Set(field, slider);
             }
         }

@@ -155,6 +155,23 @@ namespace Host
             return a;
         }
 
+        // A control whose change (a button's click) calls the target's method, as the scene wires it: with the scene's
+        // argument, else the control itself where the method takes it. The control shows its art.
+        public static T Wired<T>(this T control, UnityEngine.Object target, string method, object argument = null) where T : UnityEngine.UI.Selectable
+        {
+            UnityEngine.Events.UnityEventBase e = control switch
+            {
+                UnityEngine.UI.Button b => b.onClick,
+                UnityEngine.UI.Toggle t => t.onValueChanged,
+                UnityEngine.UI.Slider s => s.onValueChanged,
+                _ => ((UnityEngine.UI.Dropdown)(UnityEngine.UI.Selectable)control).onValueChanged,
+            };
+            if (argument == null && target.GetType().GetMethod(method)?.GetParameters() is { Length: 1 } p && p[0].ParameterType.IsInstanceOfType(control))
+                argument = control;
+            UnityHost.Wire(e, target, method, argument);
+            return (T)Art(control);
+        }
+
         // A renderer draws with a blank material, a mesh filter holds a blank mesh, a button or other control shows an
         // image on its object, as the editor makes them.
         public static Component Art(Component c)

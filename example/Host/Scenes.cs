@@ -8,7 +8,6 @@ using Client;
 using Menu;
 using UI.ViewControllers;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static Host.Placeholders;
@@ -38,7 +37,7 @@ namespace Host
             UsePrefab(Prefab<AddonsMenuItem>("AddonsMenuItem", i => i.Set("_titles", new[] { Label(i, "Title", "") })
                 .Set("_levels", new[] { Label(i, "Levels", "XLevels") })));
             // The depot's train tile is a button (its hotkey clicks it) that selects its train, as the prefab wires it.
-            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", Wired(d.gameObject.AddComponent<Button>(), d, nameof(d.OnSelectButtonClick)))));
+            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", d.gameObject.AddComponent<Button>().Wired(d, nameof(d.OnSelectButtonClick)))));
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
             Register("MainMenu", MainMenu);
             Register("LevelSelector", LevelSelectorScene);
@@ -93,30 +92,14 @@ namespace Host
                 Row<Button>(button, handler);
             s.Set("_settingsItems", rows.ToArray());
             // Wired after the ranges are set: those are the prefab's data, not changes.
-            foreach (var (control, handler) in handlers) Wire(control, s, handler);
+            foreach (var (control, handler) in handlers) control.Wired(s, handler);
             // The Apply button (shown after a change by mouse), the Keep button (shown while applied settings count down)
             // and its label, and the close button.
-            var apply = (Button)Art(Add<Button>("ApplyButton", s, false));
-            UnityHost.Wire(apply.onClick, s, nameof(s.OnApplyButtonClick), apply);
-            var save = (Button)Art(Add<Button>("SaveButton", s, false));
-            UnityHost.Wire(save.onClick, s, nameof(s.OnSaveButtonClick));
-            var close = (Button)Art(Add<Button>("CloseButton", s));
-            UnityHost.Wire(close.onClick, s, nameof(s.OnCLoseButtonClick));
+            var apply = Add<Button>("ApplyButton", s, false).Wired(s, nameof(s.OnApplyButtonClick));
+            var save = Add<Button>("SaveButton", s, false).Wired(s, nameof(s.OnSaveButtonClick));
+            var close = Add<Button>("CloseButton", s).Wired(s, nameof(s.OnCLoseButtonClick));
             s.Set("_applyButton", apply).Set("_saveButton", save).Set("_saveButtonLabel", Label(save, "SaveLabel", "SaveSettings")).Set("_closeButton", close.gameObject);
         });
-
-        // A control's change (a button's click) calls the handler, with the control as its argument if it takes one.
-        static void Wire(Selectable control, Component target, string handler)
-        {
-            UnityEventBase e = control switch
-            {
-                Button b => b.onClick,
-                Toggle t => t.onValueChanged,
-                Slider s => s.onValueChanged,
-                _ => ((Dropdown)control).onValueChanged,
-            };
-            UnityHost.Wire(e, target, handler, target.GetType().GetMethod(handler).GetParameters().Length > 0 ? control : null);
-        }
 
         // The tutorial's hint box: a panel with its label for each placement (bottom left, bottom right, top left,
         // top right, centre).
@@ -176,7 +159,7 @@ namespace Host
                 var hover = item.gameObject.AddComponent<Animation>();
                 hover.clip = new AnimationClip { name = entry + "Hover" };
                 item.Set("_gamepadActionName", action).Set("_gamepadButtonView", glyph).Set("_animation", hover);
-                UnityHost.Wire(((Button)Art(item.GetComponent<Button>())).onClick, menu, handler);
+                item.GetComponent<Button>().Wired(menu, handler);
                 if (entry != "Play" && entry != "Settings") menu.Set("_" + entry.ToLowerInvariant() + "Button", new[] { item.gameObject });
                 if (entry == "Addons") menu.Set("_addonsMenuItem", item);
             }
@@ -206,16 +189,9 @@ namespace Host
             victory.Set("_screen", victory.gameObject);
             foreach (var (button, method) in new[] { ("Start", nameof(victory.OnStartButtonClick)), ("Continue", nameof(victory.OnDoneButtonClick)),
                 ("Close", nameof(victory.OnCloseButtonClick)), ("Back", nameof(victory.OnBackButtonClick)), ("Restart", nameof(victory.OnRestartButtonClick)) })
-                victory.Set("_" + button.ToLowerInvariant() + "Button", Wired(Add<Button>(button + "Button", victory), victory, method));
+                victory.Set("_" + button.ToLowerInvariant() + "Button", Add<Button>(button + "Button", victory).Wired(victory, method));
             return victory.Set("_challengeAFail", Add<UnityEngine.UI.Text>("ChallengeAFail", victory).gameObject)
                 .Set("_challengeBFail", Add<UnityEngine.UI.Text>("ChallengeBFail", victory).gameObject);
-        }
-
-        // A button (with its art) whose click calls the target's method, as the scene wires it.
-        static Button Wired(Button button, UnityEngine.Object target, string method, object argument = null)
-        {
-            UnityHost.Wire(button.onClick, target, method, argument);
-            return (Button)Art(button);
         }
 
         static T Stars<T>(T c) where T : Component => c.Set("_starsContainer", Add<Transform>("Stars", c).Children(10))
@@ -249,7 +225,7 @@ namespace Host
             var canvas = Add<GameCanvasVC>("GameCanvas");
             game.Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
             // The menu button's hotkey reacts before the HUD's menu (so the key that closes the menu doesn't reopen it).
-            var menu = (Button)Art(Add<Button>("MenuButton", canvas));
+            var menu = Add<Button>("MenuButton", canvas);
             var menuKey = Add<UI.Hotkey>(menu.gameObject);
             (menuKey.Name, menuKey.Default) = ("Menu", "Escape");
             var hud = Add<InterfaceVC>(null, canvas);
@@ -264,8 +240,8 @@ namespace Host
             var defeat = Add<DefeatScreenVC>(null, canvas);
             var defeatScreen = Add<RectTransform>("DefeatScreen", defeat, false);
             defeat.Set("_screen", defeatScreen.gameObject)
-                .Set("_closeButton", Wired(Add<Button>("CloseButton", defeatScreen), defeatScreen.gameObject, nameof(GameObject.SetActive), false))
-                .Set("_restartButton", Wired(Add<Button>("RestartButton", defeatScreen), victory, nameof(victory.OnRestartButtonClick)));
+                .Set("_closeButton", Add<Button>("CloseButton", defeatScreen).Wired(defeatScreen.gameObject, nameof(GameObject.SetActive), false))
+                .Set("_restartButton", Add<Button>("RestartButton", defeatScreen).Wired(victory, nameof(victory.OnRestartButtonClick)));
             Add<TooltipVC>(null, canvas);
             Add<UI.SafeArea>(null, canvas);
             Add<UI.Views.GameRailsPainerVC>(null, canvas);
@@ -274,10 +250,8 @@ namespace Host
             foreach (var (mode, key, control, hint) in new[] { ("Rails", "R", "_railsToggle", "_buildMode"), ("Destroy", "E", "_destroyToggle", "_destroyMode"),
                 ("Bridge", "B", "_bridgeToggle", "_bridgeMode"), ("Tunnel", "T", "_tunnelToggle", "_tunelMode"), ("Pause", "Space", "_pauseToggle", "_pause") })
             {
-                Component c = mode == "Pause" ? Art(Add<Toggle>(mode, hud)) : Art(Add<Button>(mode + "Mode", hud));
                 // The controls call the HUD, as the scene wires them.
-                if (c is Toggle t) UnityHost.Wire(t.onValueChanged, hud, nameof(hud.OnPauseToggle), t);
-                else UnityHost.Wire(((Button)c).onClick, hud, nameof(hud.OnModeToggle), c);
+                Component c = mode == "Pause" ? Add<Toggle>(mode, hud).Wired(hud, nameof(hud.OnPauseToggle)) : Add<Button>(mode + "Mode", hud).Wired(hud, nameof(hud.OnModeToggle));
                 var hotkey = Add<UI.Hotkey>(c.gameObject);
                 (hotkey.Name, hotkey.Default) = (mode, key);
                 hud.Set(control, c);
@@ -287,9 +261,9 @@ namespace Host
             // the HUD, and the gamepad selects them in this order (Confirm clicks the selected one).
             var menuScreen = Add<RectTransform>("MenuScreen", hud, false);
             hud.Set("_menuScreen", menuScreen.gameObject);
-            UnityHost.Wire(menu.onClick, hud, nameof(hud.OnMenuClick));
+            menu.Wired(hud, nameof(hud.OnMenuClick));
             hud.Set("_menuButtons", new[] { ("Continue", nameof(hud.OnMenuContinueClicl)), ("Settings", nameof(hud.OnMenuSettingsClick)), ("Quit", nameof(hud.OnQuitClick)) }
-                .Select(b => Add<UI.Gamepad.GamepadMenuButtonView>(Wired(Add<Button>(b.Item1 + "Button", menuScreen), hud, b.Item2).gameObject)).ToArray());
+                .Select(b => Add<UI.Gamepad.GamepadMenuButtonView>(Add<Button>(b.Item1 + "Button", menuScreen).Wired(hud, b.Item2).gameObject)).ToArray());
             // The credits after the last level's rocket.
             Add<CreditsVC>(null, canvas, false);
             Add<UI.Controllers.RailsController>();
