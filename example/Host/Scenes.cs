@@ -78,7 +78,8 @@ namespace Host
             Row<Dropdown>("_languageDropdown", nameof(s.OnLanguageChange));
             foreach (var (slider, handler) in new[] { ("_soundSlider", nameof(s.OnSoundChange)), ("_musicSlider", nameof(s.OnMusicChange)),
                 ("_resolutionSlider", nameof(s.OnResolutionChange)), ("_qualitySlider", nameof(s.OnQualityChange)), ("_scrollSpeedSlider", nameof(s.OnScrollSpeedChange)) })
-                Row<Slider>(slider, handler);
+                // The resolution and quality sliders step through whole modes and levels.
+                Row<Slider>(slider, handler).wholeNumbers = slider == "_resolutionSlider" || slider == "_qualitySlider";
             foreach (var (toggle, handler) in new[] { ("_fullscreenCheckbox", nameof(s.OnFullscreenChange)), ("_antiAliasingCheckbox", nameof(s.OnAntiAliasingChange)),
                 ("_invertZoomCheckbox", nameof(s.OnInvertZoomChange)), ("_cameraMoveCheckbox", nameof(s.OnCameraMoveChange)), ("_startPaused", nameof(s.OnStartPausedChange)),
                 ("_gamepadInputCheckbox", nameof(s.OnGamepadSupportChange)), ("_returnToSwitchModeAutomatically", nameof(s.OnReturnToSwitchModeChange)) })
@@ -91,6 +92,14 @@ namespace Host
                 ("_confirmResetButton", nameof(s.OnConfirmResetButtonClick)), ("_cancelResetButton", nameof(s.OnCancelResetButtonClick)) })
                 Row<Button>(button, handler);
             s.Set("_settingsItems", rows.ToArray());
+            // The key rows' template (hidden, under the rows' parent): its primary and alternative key buttons start
+            // waiting for a key.
+            var bindings = Add<RectTransform>("Bindings", s);
+            var binding = Add<BindingSettingsVC>("BindingTemplate", bindings, false);
+            binding.Set("_primaryButton", Add<Button>("PrimaryButton", binding).Wired(binding, nameof(binding.OnPrimaryClick)))
+                .Set("_secondaryButton", Add<Button>("SecondaryButton", binding).Wired(binding, nameof(binding.OnSecondaryClick)));
+            Fill(binding, binding.gameObject);
+            s.Set("_bindingsParent", bindings).Set("_bindingSettingsVC", binding);
             // Wired after the ranges are set: those are the prefab's data, not changes.
             foreach (var (control, handler) in handlers) control.Wired(s, handler);
             // The Apply button (shown after a change by mouse), the Keep button (shown while applied settings count down)

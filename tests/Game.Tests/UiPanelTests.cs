@@ -37,7 +37,10 @@ namespace GameTests
             Press("SelectLeft");                               // the language row: English -> Russian
             Assert.Equal(Locale.Translation[Locale.Locales.Russian]["HotkeyPause"], label.Label.text);
             Press("Confirm");                                  // -> English
-            for (int i = 0; i < 13; i++) Press("SelectDown");
+            for (int i = 0; i < 4; i++) Press("SelectDown");
+            Press("SelectRight");                              // the quality row: level 1 -> 2, applied at once
+            Assert.Equal(2, QualitySettings.GetQualityLevel());
+            for (int i = 0; i < 9; i++) Press("SelectDown");
             Press("SelectRight");                              // the frame-rate row: unlimited -> 24
             Assert.Equal(24, Application.targetFrameRate);
             Press("SelectDown");
@@ -46,7 +49,7 @@ namespace GameTests
             Assert.Equal(scale, Field<CanvasScaler>(Find<MainManu>(), "_scaler").scaleFactor, 4);
 
             Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
-            pause.OnPrimaryClick();
+            Field<Button>(pause, "_primaryButton").onClick.Invoke();
             Key(KeyCode.Q);                                    // Q was the junction mode's key
             Assert.Equal("Q", Field<Text>(pause, "_primaryText").text);
             Assert.Equal(KeyCode.Q, InputManager.GetKeyCode("Pause", KeyCode.Space));
