@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using Prefabs;
 using Shared.Model;
 using UnityEngine;
+using UnityEngine.UI;
 using World;
 using static Host.Placeholders;
 
@@ -148,11 +149,19 @@ namespace Host
             }
             var ui = new UIPrefabs().Set("_resourceIcons", Sprites(typeof(ResourceType), typeof(Utilities.ResourceIcon)))
                 .Set("_challengeIconsLight", Sprites(typeof(ChallengeType))).Set("_challengeIconsDark", Sprites(typeof(ChallengeType)))
-                // Panels with eight progress steps or colours, a city panel with three quests.
-                .Set("_productionVC", Prefab<UI.ViewControllers.ProductionVC>("ProductionVC", null, true, 8))
-                .Set("_colorStationVC", Prefab<UI.ViewControllers.ColorStationVC>("ColorStationVC", null, true, 8))
+                // Panels with eight progress steps or colours, a city panel with three quests. Their buttons call them: a
+                // production panel is its dispatch button, with its build button and the switch buttons of a decompositor's
+                // products (made from their prefab); a colour station's dispatch; a city panel is a button (which selects it
+                // in the editor).
+                .Set("_productionVC", Prefab<UI.ViewControllers.ProductionVC>("ProductionVC", p =>
+                {
+                    p.gameObject.AddComponent<Button>().Wired(p, nameof(p.OnDispatchButtonClick));
+                    p.Set("_buildButton", Add<Button>("BuildButton", p).Wired(p, nameof(p.OnBuidButtonClick))).Set("_decompositionButtonPrefab",
+                        Prefab<UI.ViewControllers.SwitchDecompositorVC>("SwitchDecompositorVC", d => d.gameObject.AddComponent<Button>().Wired(d, nameof(d.OnClick))));
+                }, true, 8))
+                .Set("_colorStationVC", Prefab<UI.ViewControllers.ColorStationVC>("ColorStationVC", c => c.Set("_button", Add<Button>("Button", c).Wired(c, nameof(c.OnDispatchClick))), true, 8))
                 .Set("_trainVC", Prefab<UI.ViewControllers.TrainVC>("TrainVC", null, true, 8))
-                .Set("_cityVC", Prefab<UI.ViewControllers.CityVC>("CityVC", null, true, 3))
+                .Set("_cityVC", Prefab<UI.ViewControllers.CityVC>("CityVC", c => c.gameObject.AddComponent<Button>().Wired(c, nameof(c.OnClick)), true, 3))
                 .Set("_drawbridgeVC", Prefab<UI.ViewControllers.DrawbridgeVC>("DrawbridgeVC", null, true, 8));
 
             // The editor's gizmo: each axis has a renderer and a collider to hover.

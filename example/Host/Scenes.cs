@@ -36,8 +36,11 @@ namespace Host
             // An add-on row: its title, and its level count under the XLevels key.
             UsePrefab(Prefab<AddonsMenuItem>("AddonsMenuItem", i => i.Set("_titles", new[] { Label(i, "Title", "") })
                 .Set("_levels", new[] { Label(i, "Levels", "XLevels") })));
-            // The depot's train tile is a button (its hotkey clicks it) that selects its train, as the prefab wires it.
-            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", d.gameObject.AddComponent<Button>().Wired(d, nameof(d.OnSelectButtonClick)))));
+            // The depot's train tile is a button (its hotkey clicks it) that selects its train, with its upgrade and repair
+            // buttons, as the prefab wires them.
+            UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", d.gameObject.AddComponent<Button>().Wired(d, nameof(d.OnSelectButtonClick)))
+                .Set("_upgradeButton", Add<Button>("UpgradeButton", d).Wired(d, nameof(d.OnUpgradeButtonClick)).gameObject)
+                .Set("_repairButton", Add<Button>("RepairButton", d).Wired(d, nameof(d.OnRepairButtonClick)).gameObject)));
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
             Register("MainMenu", MainMenu);
             Register("LevelSelector", LevelSelectorScene);
@@ -102,7 +105,7 @@ namespace Host
         });
 
         // The tutorial's hint box: a panel with its label for each placement (bottom left, bottom right, top left,
-        // top right, centre).
+        // top right, centre); its close button, or in its place the buttons' group with skip, call it.
         static MessageBoxVC HintBox() => Prefab<MessageBoxVC>("MessageBoxVC", box =>
         {
             var panels = new GameObject[5];
@@ -112,7 +115,10 @@ namespace Host
                 panels[i] = Add<RectTransform>("Panel" + i, box, false).gameObject;
                 labels[i] = Add<UI.Localized>(Add<Text>("Label" + i, panels[i].transform).gameObject);
             }
-            box.Set("_panels", panels).Set("_labels", labels);
+            var buttons = Add<RectTransform>("Buttons", box);
+            Add<Button>("SkipButton", buttons).Wired(box, nameof(box.OnSkipButtonClick));
+            box.Set("_panels", panels).Set("_labels", labels).Set("_buttons", buttons.gameObject)
+                .Set("_closeButton", Add<Button>("CloseButton", box).Wired(box, nameof(box.OnCloseButtonClick)).gameObject);
         });
 
         // A label that shows the text of its locale key (its own, not one that other references find).
@@ -180,16 +186,21 @@ namespace Host
 
         // The victory screen: its own object is the screen that Show and Hide toggle (so its keys act only while it
         // shows); three charts of ten bars and twelve labels (ten buckets, this run, the best), two lines with a label on
-        // the time, funds and realtime charts; its challenge fail marks are labels. Its start, continue, close, back and
-        // restart buttons (which Enter, Escape and the gamepad click) call it, as the scene wires them.
+        // the time, funds and realtime charts; five stars (time stars and challenges) and the three time stars; its
+        // challenge fail marks are labels. Its start, continue, close, back and restart buttons (which Enter, Escape and
+        // the gamepad click), the workshop level's like, dislike and comments, and the tabs (own results, the world's) call
+        // it, as the scene wires them.
         static VictoryScreenVC Victory(Component parent, bool active)
         {
             var victory = Add<VictoryScreenVC>(null, parent, active).Slots(10, "_timeBars", "_fundsBars", "_realtimeBars")
-                .Slots(12, "_timeLabels", "_fundsLabels", "_realtimeLabels").Slots(6, "_barLines", "_barLabels");
+                .Slots(12, "_timeLabels", "_fundsLabels", "_realtimeLabels").Slots(6, "_barLines", "_barLabels")
+                .Slots(5, "_filledStars").Slots(3, "_missionFilledStars");
             victory.Set("_screen", victory.gameObject);
             foreach (var (button, method) in new[] { ("Start", nameof(victory.OnStartButtonClick)), ("Continue", nameof(victory.OnDoneButtonClick)),
-                ("Close", nameof(victory.OnCloseButtonClick)), ("Back", nameof(victory.OnBackButtonClick)), ("Restart", nameof(victory.OnRestartButtonClick)) })
+                ("Close", nameof(victory.OnCloseButtonClick)), ("Back", nameof(victory.OnBackButtonClick)), ("Restart", nameof(victory.OnRestartButtonClick)),
+                ("Like", nameof(victory.OnLikeButtonClick)), ("Dislike", nameof(victory.OnDislikeButtonClick)), ("User", nameof(victory.OnTabButtonClick)), ("World", nameof(victory.OnTabButtonClick)) })
                 victory.Set("_" + button.ToLowerInvariant() + "Button", Add<Button>(button + "Button", victory).Wired(victory, method));
+            Add<Button>("CommentsButton", victory).Wired(victory, nameof(victory.OnCommentsButtonClick));
             return victory.Set("_challengeAFail", Add<UnityEngine.UI.Text>("ChallengeAFail", victory).gameObject)
                 .Set("_challengeBFail", Add<UnityEngine.UI.Text>("ChallengeBFail", victory).gameObject);
         }
@@ -229,9 +240,12 @@ namespace Host
             var menuKey = Add<UI.Hotkey>(menu.gameObject);
             (menuKey.Name, menuKey.Default) = ("Menu", "Escape");
             var hud = Add<InterfaceVC>(null, canvas);
-            Add<DepotVC>(null, canvas);
+            // The depot's buy button and the colour trains' schedule button call them.
+            var depot = Add<DepotVC>(null, canvas);
+            depot.Set("_addTrainTransform", Add<Button>("AddTrainButton", depot).Wired(depot, nameof(depot.OnAddTrainButtonClick)).transform);
             Add<DepotSelectorVC>(null, canvas);
-            Add<ColorTrainsBarVC>(null, canvas);
+            var colorTrains = Add<ColorTrainsBarVC>(null, canvas);
+            colorTrains.Set("_scheduleButton", Add<Button>("ScheduleButton", colorTrains).Wired(colorTrains, nameof(colorTrains.OnScheduleTrainClick)));
             Add<VictoryScreenShowerVC>(null, canvas);
             // The victory screen, shown by the level (its objectives) and hidden while a level is edited.
             var victory = Victory(canvas, false);
@@ -257,13 +271,19 @@ namespace Host
                 hud.Set(control, c);
                 tutorial.Set(hint.Replace("tunel", "tunnel") + "Button", c.transform).Set(hint + "Hotkey", hotkey);
             }
+            // The HUD's speed toggles (1x, 2x, 4x) call it.
+            foreach (var (toggle, handler) in new[] { ("_speed1XToggle", nameof(hud.OnSpeed1XToggle)), ("_speed2XToggle", nameof(hud.OnSpeed2XToggle)), ("_speed4XToggle", nameof(hud.OnSpeed4XToggle)) })
+                hud.Set(toggle, Add<Toggle>(toggle.Substring(1), hud).Wired(hud, handler));
             // The level's menu, hidden until the menu button (Escape) opens it; its continue, settings and quit buttons call
-            // the HUD, and the gamepad selects them in this order (Confirm clicks the selected one).
+            // the HUD, and the gamepad selects them in this order (Confirm clicks the selected one); its skip-level button
+            // and the workshop level's author button call the HUD too.
             var menuScreen = Add<RectTransform>("MenuScreen", hud, false);
             hud.Set("_menuScreen", menuScreen.gameObject);
             menu.Wired(hud, nameof(hud.OnMenuClick));
             hud.Set("_menuButtons", new[] { ("Continue", nameof(hud.OnMenuContinueClicl)), ("Settings", nameof(hud.OnMenuSettingsClick)), ("Quit", nameof(hud.OnQuitClick)) }
-                .Select(b => Add<UI.Gamepad.GamepadMenuButtonView>(Add<Button>(b.Item1 + "Button", menuScreen).Wired(hud, b.Item2).gameObject)).ToArray());
+                .Select(b => Add<UI.Gamepad.GamepadMenuButtonView>(Add<Button>(b.Item1 + "Button", menuScreen).Wired(hud, b.Item2).gameObject)).ToArray())
+                .Set("_menuScreenAuthorButton", Add<Button>("AuthorButton", menuScreen).Wired(hud, nameof(hud.OnLevelAuthorClick)).gameObject);
+            Add<Button>("SkipLevelButton", menuScreen).Wired(hud, nameof(hud.OnSkipLevelClick));
             // The credits after the last level's rocket.
             Add<CreditsVC>(null, canvas, false);
             Add<UI.Controllers.RailsController>();

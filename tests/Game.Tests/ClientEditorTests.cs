@@ -120,7 +120,7 @@ namespace GameTests
             QualitySettings.SetQualityLevel(0);
 
             var interfaceVC = ClientRun.All<UI.ViewControllers.InterfaceVC>().Single();
-            interfaceVC.OnMenuSettingsClick();
+            Get<UI.Gamepad.GamepadMenuButtonView[]>(interfaceVC, "_menuButtons")[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             var settings = ClientRun.All<UI.ViewControllers.SettingsVC>().Single();
             Get<UnityEngine.UI.Toggle>(settings, "_antiAliasingCheckbox").isOn = true;
             Get<UnityEngine.UI.Slider>(settings, "_qualitySlider").value = 2;

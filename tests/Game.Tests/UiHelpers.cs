@@ -114,7 +114,7 @@ namespace GameTests
         // Closes the objectives screen shown at a level's start (its Start button), which starts the clock.
         protected static void StartPlaying()
         {
-            Find<UI.ViewControllers.VictoryScreenVC>().OnStartButtonClick();
+            Field<UnityEngine.UI.Button>(Find<UI.ViewControllers.VictoryScreenVC>(), "_startButton").onClick.Invoke();
             Frames(2);
         }
 

@@ -28,14 +28,15 @@ namespace GameTests
             var depot = Find<DepotVC>();
             int price = Field<int>(depot, "_trainPrice"), trains = Game.Model.TrainsModel.Trains.Count, money = Game.Model.GeneralModel.Money;
             Assert.True(price > 0 && price <= money, price + " " + money);
-            depot.OnAddTrainButtonClick();
+            Button buy = Field<Transform>(depot, "_addTrainTransform").GetComponent<Button>();
+            buy.onClick.Invoke();
             Frames(2);
             Assert.Equal(trains + 1, Game.Model.TrainsModel.Trains.Count);
             Assert.Equal(money - price, Game.Model.GeneralModel.Money);
             Assert.Equal(trains + 1, Object.FindObjectsOfType<DepotTrainVC>().Length);
 
             Change(m => m.GeneralModel.Money = price - 1);
-            depot.OnAddTrainButtonClick();
+            buy.onClick.Invoke();
             Frames(2);
             Assert.Equal(trains + 1, Game.Model.TrainsModel.Trains.Count);
             Assert.Equal(price - 1, Game.Model.GeneralModel.Money);
@@ -53,7 +54,7 @@ namespace GameTests
             Assert.True(production.ProducedResources.V > 0);
             int train = Game.Model.TrainsModel.NextTrain.V;
             Assert.True(train >= 0);
-            Find<ProductionVC>().OnDispatchButtonClick();
+            Find<ProductionVC>().GetComponent<Button>().onClick.Invoke();
             Frames(2);
             Assert.True(Game.Model.TrainsModel.Trains[train].Engine.IsDispatched.V);
             Assert.True(production.Blocked.V);
@@ -68,18 +69,17 @@ namespace GameTests
             StartPlaying();
             var hud = Find<InterfaceVC>();
             Toggle pause = Field<Toggle>(hud, "_pauseToggle");
-            pause.SetIsOnWithoutNotify(true);
-            hud.OnPauseToggle(pause);
+            pause.isOn = true;
             Frames(1);
             Assert.True(Game.Model.GeneralModel.IsPaused.V);
             float time = Game.Model.GeneralModel.LevelTime;
             Frames(30);
             Assert.Equal(time, Game.Model.GeneralModel.LevelTime);
-            hud.OnSpeed4XToggle(Field<Toggle>(hud, "_speed4XToggle"));
+            Field<Toggle>(hud, "_speed4XToggle").isOn = true;
             Frames(1);
             Assert.False(Game.Model.GeneralModel.IsPaused.V);
             Assert.Equal(4f, Game.Model.GeneralModel.Speed.V);
-            hud.OnSpeed2XToggle(Field<Toggle>(hud, "_speed2XToggle"));
+            Field<Toggle>(hud, "_speed2XToggle").isOn = true;
             Frames(1);
             Assert.Equal(2f, Game.Model.GeneralModel.Speed.V);
             NoExceptions();
@@ -94,7 +94,7 @@ namespace GameTests
             StartPlaying();
             Change(m => { m.GeneralModel.Won.V = true; m.GeneralModel.IsPaused.V = true; });
             Frames(3);
-            Find<VictoryScreenVC>().OnDoneButtonClick();
+            Field<Button>(Find<VictoryScreenVC>(), "_continueButton").onClick.Invoke();
             Frames(2);
             var lines = Find<CreditsVC>().GetComponentsInChildren<Localized>();
             Assert.Equal(Enumerable.Range(0, 20).Select(i => Localized.Localize("Credits" + i)), lines.Select(l => l.Label.text));

@@ -55,6 +55,7 @@ namespace GameTests
             Frames(3);
             var victory = Find<UI.ViewControllers.VictoryScreenVC>();
             Assert.True(Field<GameObject>(victory, "_victoryLabel").activeInHierarchy);
+            Assert.Equal((5, 3), (Field<GameObject[]>(victory, "_filledStars").Count(s => s.activeSelf), Field<GameObject[]>(victory, "_missionFilledStars").Count(s => s.activeSelf)));
             victory.OnDoneButtonClick();
             Frames(10);
             Assert.Equal(new[] { 5, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
