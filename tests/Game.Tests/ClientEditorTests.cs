@@ -124,7 +124,7 @@ namespace GameTests
             var settings = ClientRun.All<UI.ViewControllers.SettingsVC>().Single();
             Get<UnityEngine.UI.Toggle>(settings, "_antiAliasingCheckbox").isOn = true;
             Get<UnityEngine.UI.Slider>(settings, "_qualitySlider").value = 2;
-            settings.OnApplyButtonClick(null);
+            Get<UnityEngine.UI.Button>(settings, "_applyButton").onClick.Invoke();
             UnityHost.Frames(3);
             Assert.Equal("Save (10)", Get<UI.Localized>(settings, "_saveButtonLabel").Label.text);
             Assert.True(aa.enabled);
