@@ -33,9 +33,11 @@ namespace Host
             UnityHost.RegisterResource("Music/Theme", new AudioClip { name = "Theme" });
             UsePrefab(Settings());
             UsePrefab(HintBox());
-            // An add-on row: its title, and its level count under the XLevels key.
+            // An add-on row: its title, its level count under the XLevels key, and its run and buy buttons (one shows),
+            // which call the row.
             UsePrefab(Prefab<AddonsMenuItem>("AddonsMenuItem", i => i.Set("_titles", new[] { Label(i, "Title", "") })
-                .Set("_levels", new[] { Label(i, "Levels", "XLevels") })));
+                .Set("_levels", new[] { Label(i, "Levels", "XLevels") }).Set("_runButton", Add<Button>("RunButton", i).Wired(i, nameof(i.OnClick)))
+                .Set("_buyButton", Add<Button>("BuyButton", i).Wired(i, nameof(i.OnClick)))));
             // The depot's train tile is a button (its hotkey clicks it) that selects its train, as the prefab wires it.
             UsePrefab(Prefab<DepotTrainVC>("DepotTrainVC", d => d.Set("_selectButton", d.gameObject.AddComponent<Button>().Wired(d, nameof(d.OnSelectButtonClick)))));
             Register("EOSEntry", () => Add<Pellaren.Env.Epic.EOSEntry>());
@@ -163,18 +165,61 @@ namespace Host
                 if (entry != "Play" && entry != "Settings") menu.Set("_" + entry.ToLowerInvariant() + "Button", new[] { item.gameObject });
                 if (entry == "Addons") menu.Set("_addonsMenuItem", item);
             }
-            // The shipped add-ons, not installed.
-            Add<AddonsMenu>(null, menu, false).Set("_items", new[]
+            // The version label, a button that copies the user's id.
+            var version = Add<Text>("VersionLabel", menu);
+            menu.Set("_versionLabel", version);
+            Add<Button>(version.gameObject).Wired(menu, nameof(menu.OnInfoClick), version);
+            // The shipped add-ons, not installed; the list's close button.
+            var addons = Add<AddonsMenu>(null, menu, false).Set("_items", new[]
             {
                 new AddonsMenu.AddonItem { Key = "dlc1", NumLevels = 10, Shipped = true, UrlSteam = "https://store.example/dlc1" },
                 new AddonsMenu.AddonItem { Key = "dlc2", NumLevels = 10, Shipped = true, UrlSteam = "https://store.example/dlc2" },
             });
+            Add<Button>("CloseButton", addons).Wired(addons, nameof(addons.OnCloseClick));
+            // The promotion pop-ups, one of each kind, hidden until the menu shows one, with their wishlist and close buttons.
+            menu.Set("_promoMenu", new[] { PromoMenu.Kind.TVW, PromoMenu.Kind.TVO }.Select(kind =>
+            {
+                var promo = Add<PromoMenu>("PromoMenu" + kind, menu, false).Set("_kind", kind);
+                Add<Button>("WishlistButton", promo).Wired(promo, nameof(promo.OnWishlistClick));
+                Add<Button>("CloseButton", promo).Wired(promo, nameof(promo.OnCloseClick));
+                return promo;
+            }).ToArray());
             var best = Add<BestFromWorkshop>();
-            Add<PromoBanner>();
-            // The workshop page and its list items show ratings in rows of ten stars (five filled, five hollow).
+            // The promo banner is a button (its page), with a button for its level and arrows to the previous and next promo.
+            var banner = Add<PromoBanner>();
+            Add<Button>(banner.gameObject).Wired(banner, nameof(banner.OnPromoClick));
+            Add<Button>("LevelButton", banner).Wired(banner, nameof(banner.OnPromoLevelClick));
+            banner.Set("_prevButton", Add<Button>("PrevButton", banner).Wired(banner, nameof(banner.OnPrevClick)))
+                .Set("_nextButton", Add<Button>("NextButton", banner).Wired(banner, nameof(banner.OnNextClick)));
+            // The workshop page and its list items show ratings in rows of ten stars (five filled, five hollow); a list
+            // item's button shows its level.
             var workshop = Add<Menu.Workshop.WorkshopMenu>(null, menu, false);
-            Stars(workshop).Set("_levelItemTemplate", Stars(Add<Menu.Workshop.WorkshopListItem>("LevelItemTemplate", workshop, false)));
-            best.Set("_bestFromWorkshopTemplate", Stars(Add<Menu.Workshop.WorkshopListItem>("BestFromWorkshopTemplate", best, false)));
+            Menu.Workshop.WorkshopListItem ListItem(string name, Component parent)
+            {
+                var item = Stars(Add<Menu.Workshop.WorkshopListItem>(name, parent, false));
+                Add<Button>("Button", item).Wired(item, nameof(item.OnButtonClick));
+                return item;
+            }
+            Stars(workshop).Set("_levelItemTemplate", ListItem("LevelItemTemplate", workshop));
+            best.Set("_bestFromWorkshopTemplate", ListItem("BestFromWorkshopTemplate", best));
+            // The page's controls call it: the tabs, the order, the search field and its button, the hide-played filter,
+            // the page buttons, the chosen level's buttons (subscribe while unsubscribed, unsubscribe and play while
+            // subscribed, votes, world charts, comments), close and the level editor.
+            foreach (var (field, handler) in new[] { ("_allLevelsButton", nameof(workshop.OnTabButtonClick)), ("_featuredLevelsButton", nameof(workshop.OnTabButtonClick)),
+                ("_myLevelsButton", nameof(workshop.OnTabButtonClick)), ("_subscribedLevelsButton", nameof(workshop.OnTabButtonClick)),
+                ("_firstPageButton", nameof(workshop.OnFirstClick)), ("_prevPageButton", nameof(workshop.OnPrevClick)), ("_nextPageButton", nameof(workshop.OnNextClick)),
+                ("_lastPageButton", nameof(workshop.OnLastClick)), ("_voteUp", nameof(workshop.OnUpvoteClick)), ("_voteDown", nameof(workshop.OnDownvoteClick)) })
+                workshop.Set(field, Add<Button>(field.TrimStart('_'), workshop).Wired(workshop, handler));
+            GameObject WorkshopButton(string name, string handler) => Add<Button>(name, workshop).Wired(workshop, handler).gameObject;
+            workshop.Set("_orderDropdown", Add<Dropdown>("OrderDropdown", workshop).Wired(workshop, nameof(workshop.OnOrderChange)))
+                .Set("_searchField", Add<InputField>("SearchField", workshop).Wired(workshop, nameof(workshop.OnSearchButtonClick)))
+                .Set("_hidePlayed", Add<Toggle>("HidePlayed", workshop).Wired(workshop, nameof(workshop.OnHideLevelsChange)))
+                .Set("_unsubscribedButtons", new[] { WorkshopButton("SubscribeButton", nameof(workshop.OnSubscribeClick)) })
+                .Set("_subscribedButtons", new[] { WorkshopButton("UnsubscribeButton", nameof(workshop.OnUnsubscribeClick)), WorkshopButton("PlayButton", nameof(workshop.OnPlayClick)) })
+                .Set("_worldChartsButton", WorkshopButton("WorldChartsButton", nameof(workshop.OnWorldChartsClick)));
+            foreach (var (button, handler) in new[] { ("SearchButton", nameof(workshop.OnSearchButtonClick)), ("CommentButton", nameof(workshop.OnCommentClick)),
+                ("CloseButton", nameof(workshop.OnCloseClick)), ("LevelEditorButton", nameof(workshop.OnLevelEditorClick)) })
+                WorkshopButton(button, handler);
             Victory(null, false);
         }
 
@@ -204,13 +249,26 @@ namespace Host
             var pickers = new LevelSelectorGarageTrainPicker[6];
             for (int i = 0; i < pickers.Length; i++)
             {
-                // One picker per era, with its nine variants.
-                pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage).Arrays(9);
+                // One picker per era, with its nine variants: its icon's button opens them, each variant's button picks it.
+                var picker = pickers[i] = Add<LevelSelectorGarageTrainPicker>("Era" + i, garage).Arrays(9);
+                picker.Set("_iconButton", Add<Button>("IconButton", picker).Wired(picker, nameof(picker.OnIconClick)))
+                    .Set("_otherIconButtons", Enumerable.Range(0, 9).Select(v => Add<Button>("Variant" + v, picker).Wired(picker, nameof(picker.OnOtherIconClick))).ToArray());
             }
-            // An icon for every engine slot.
-            garage.Set("_pickers", pickers).Arrays(60);
+            // An icon for every engine slot; the new-train panel, hidden until a train shows, and its close button.
+            var newTrain = Add<CanvasGroup>("NewTrainPanel", garage, false);
+            garage.Set("_pickers", pickers).Set("_newTrainPanel", newTrain).Arrays(60);
+            Add<Button>("CloseButton", newTrain).Wired(garage, nameof(garage.OnCloseNewTrainClick));
             Victory(null, false);
-            Add<LevelSelector>().Set("_levelSelectorGarage", garage).Set("_garage", garage);
+            // The selector, with its Back button (to the main menu).
+            var selector = Add<LevelSelector>().Set("_levelSelectorGarage", garage).Set("_garage", garage);
+            Add<Button>("BackButton", selector).Wired(selector, nameof(selector.OnBackButtonClick));
+            // The templates the selector copies: a level's plate, a button that plays the level, with its Top button (the
+            // level's world ratings); an era's shortcut, whose button scrolls to the era.
+            var plate = Add<LevelPanel>("LevelPanel", selector, false);
+            Add<Button>(plate.gameObject).Wired(plate, nameof(plate.OnPanelClick));
+            var epoch = Add<EpochItem>("EpochItemTemplate", selector, false);
+            selector.Set("_levelPanel", plate.Set("_topPanel", Add<Button>("TopPanel", plate).Wired(plate, nameof(plate.OnTopClick)).gameObject))
+                .Set("_epochItemTemplate", epoch.Set("_button", Add<Button>("Button", epoch).Wired(epoch, nameof(epoch.OnClick))));
         }
 
         // One scene for playing and editing a level: the level root, the game canvas and the editor canvas.

@@ -185,13 +185,12 @@ namespace GameTests
             Find(0);
             Host.Scenes.Load("MainMenu");
             UnityHost.Frames(3);
-            UnityEngine.Object.FindObjectOfType<Menu.MainManu>().OnEditorClick();
+            UnityEngine.Object.FindObjectsOfType<Menu.MainMenuItem>().Single(i => i.name == "Editor").GetComponent<Button>().onClick.Invoke();
             var menu = UnityEngine.Object.FindObjectOfType<WorkshopMenu>();
             var order = (Dropdown)typeof(WorkshopMenu).GetField("_orderDropdown", Flags).GetValue(menu);
             foreach (var (choice, first) in new[] { (0, "Older"), (1, "Newer") })
             {
                 order.value = choice;
-                menu.OnOrderChange();
                 Assert.Equal(new[] { first, first == "Older" ? "Newer" : "Older" }, menu.GetComponentsInChildren<WorkshopListItem>().Select(i => i.WorkshopLevel.Title));
             }
             NoExceptions();

@@ -13,6 +13,9 @@ namespace GameTests
 {
     public class UiMenuTests : UiTestBase
     {
+        // The main menu's entry of that name (its button).
+        static Button Entry(string name) => Object.FindObjectsOfType<MainMenuItem>().Single(i => i.name == name).GetComponent<Button>();
+
         // Main menu Play -> the base game's seasons (two levels each, stars, only the first open) -> a plate's Play -> the
         // player lays the track through the HUD's rails mode and dispatches the logs to the city's station -> the level is
         // won with five stars (three for time, both challenges) -> the stars are kept, the next level opens, the run is
@@ -25,14 +28,14 @@ namespace GameTests
             server.Start();
             UnityHost.MapHost("scores.backend.example:8080", "127.0.0.1:" + server.Port);
             Load("MainMenu");
-            Find<MainManu>().OnGameClick();
+            Entry("Play").onClick.Invoke();
             Frames(5);
             LevelPanel[] Panels() => Object.FindObjectsOfType<LevelPanel>().OrderBy(p => p.SeasonBundle + p.LevelIndex).ToArray();
             Assert.Equal(new[] { "s1", "s1", "s2", "s2" }, Panels().Select(p => p.SeasonBundle));
             Assert.Equal(new[] { true, false, false, false }, Panels().Select(p => p.Active));
             Assert.Equal(new[] { -1, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
             Assert.Equal(new[] { "Industrial Age", "Steam Age" }, Object.FindObjectsOfType<EpochItem>().Select(e => Field<UI.Localized>(e, "_localized").Label.text).OrderBy(t => t));
-            Panels()[0].OnPanelClick();
+            Panels()[0].GetComponent<Button>().onClick.Invoke();
             Frames(10);
             Assert.Equal(("s1", 0), (LevelLoader.CurrentParameters.Bundle, LevelLoader.CurrentParameters.LevelIndex));
             StartPlaying();
@@ -61,13 +64,13 @@ namespace GameTests
             Assert.Equal(new[] { true, true, false, false }, Panels().Select(p => p.Active));
             Assert.True(ClientRun.Until(() => File.Exists(kept) && File.ReadAllText(kept).Contains("s1/0")));
             // Back to the menu, which loads the histograms; the plate's Top shows this run among the world's results.
-            Find<LevelSelector>().OnBackButtonClick();
+            Find<LevelSelector>().GetComponentsInChildren<Button>().Single(b => b.name == "BackButton").onClick.Invoke();
             Frames(5);
             Assert.True(ClientRun.Until(() => HighScores.GetHistogram("s1/0") != null));
             Assert.Equal((1L, (long)HighScores.GetBest("s1/0").Time), (HighScores.GetHistogram("s1/0").TimeHisto.Sum(), HighScores.GetHistogram("s1/0").Mintime));
-            Find<MainManu>().OnGameClick();
+            Entry("Play").onClick.Invoke();
             Frames(5);
-            Panels()[0].OnTopClick();
+            Field<GameObject>(Panels()[0], "_topPanel").GetComponent<Button>().onClick.Invoke();
             Frames(1);
             Assert.True(Field<GameObject>(Find<UI.ViewControllers.VictoryScreenVC>(), "_worldPanel").activeSelf);
             NoExceptions();
@@ -81,7 +84,7 @@ namespace GameTests
             Load("MainMenu");
             AddonsMenu addons = Field<AddonsMenu>(Find<MainManu>(), "_addonsMenu");
             Assert.Equal(2, addons.NewAddonsCount);
-            Find<MainManu>().OnAddonsClick();
+            Entry("Addons").onClick.Invoke();
             Frames(1);
             Assert.Equal(0, addons.NewAddonsCount);
             var rows = addons.GetComponentsInChildren<AddonsMenuItem>().OrderBy(i => i.Key).ToArray();
@@ -92,7 +95,7 @@ namespace GameTests
             Press("Confirm");                                  // the first row is selected
             Frames(3);
             Assert.Equal("https://store.example/dlc1", Steamworks.SteamStandIn.LastOverlayPage);
-            rows[1].OnClick();
+            Field<Button>(rows[1], "_buyButton").onClick.Invoke();
             Frames(3);
             Assert.Equal("https://store.example/dlc2", Steamworks.SteamStandIn.LastOverlayPage);
             Assert.Null(Find<LevelSelector>());
@@ -141,7 +144,7 @@ namespace GameTests
             Assert.True(variants[1].interactable);
             Assert.False(variants[2].interactable);
             Assert.Equal("1;1", string.Join(";", LevelSelectorGarage.GetAchievedTrains(out _).Take(2).Select(a => a ? 1 : 0)));
-            picker.OnOtherIconClick(variants[1]);
+            variants[1].onClick.Invoke();
             Assert.Equal(1, PersistentData.GetInt("EnginePrefab0", 0));
             StartLevel(level);
             Assert.Equal("Engine1-2", Game.TrainPrefabIds[0]);

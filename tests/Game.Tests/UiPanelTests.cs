@@ -219,7 +219,8 @@ namespace GameTests
             try
             {
                 Load("LevelSelector");
-                Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).OnTopClick();
+                var plate = Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0);
+                Field<GameObject>(plate, "_topPanel").GetComponent<Button>().onClick.Invoke();
                 Frames(1);
                 var screen = Find<VictoryScreenVC>();
                 Assert.True(Field<GameObject>(screen, "_screen").activeSelf);
@@ -248,7 +249,7 @@ namespace GameTests
             foreach (string hint in new[] { "AddTrain", "BreakTrain", "UpgradeTrain", "BuildBridge", "BuildTunnel" })
                 PersistentData.SetInt("Tutorial:" + hint, 1);
             Load("LevelSelector");
-            Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).OnPanelClick();
+            Object.FindObjectsOfType<LevelPanel>().Single(p => p.SeasonBundle == "s1" && p.LevelIndex == 0).GetComponent<Button>().onClick.Invoke();
             Frames(10);
             StartPlaying();
             Frames(90);
