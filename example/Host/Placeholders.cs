@@ -164,6 +164,7 @@ namespace Host
                 UnityEngine.UI.Button b => b.onClick,
                 UnityEngine.UI.Toggle t => t.onValueChanged,
                 UnityEngine.UI.Slider s => s.onValueChanged,
+                UnityEngine.UI.InputField f => f.onEndEdit,
                 _ => ((UnityEngine.UI.Dropdown)(UnityEngine.UI.Selectable)control).onValueChanged,
             };
             if (argument == null && target.GetType().GetMethod(method)?.GetParameters() is { Length: 1 } p && p[0].ParameterType.IsInstanceOfType(control))

@@ -177,6 +177,8 @@ namespace Host
                         go.SetActive(false);
                         g.Set(part, go);
                     }
+                    // Its header is the button that opens and closes it.
+                    Add<UnityEngine.UI.Button>("Header", g).Wired(g, nameof(g.OnClick));
                 }));
 
             var levelObjects = new List<GamePrefabs.LevelObjectGroup>();

@@ -271,18 +271,22 @@ namespace Host
             // The editor canvas: shown by Game when a level is edited.
             var editor = Add<Transform>("LevelEditorCanvas", canvas, false);
             canvas.Set("_levelEdtitorCanvas", editor.gameObject);
-            Add<UI.Controllers.LevelEditor.LevelEditorController>(null, editor);
+            var shell = Add<UI.Controllers.LevelEditor.LevelEditorController>(null, editor);
             // The resize panel, hidden until its button opens it.
             EditorPanels.ResizePanel(Add<UI.LevelEditor.ResizeLevelEditorVC>(null, editor, false));
-            EditorPanels.TerrainPanels(Add<UI.Views.LevelEditor.LevelEditorView>(null, editor).Set("_settingsPanel", EditorPanels.SettingsPanel(editor)),
-                Add<UI.Controllers.LevelEditor.TerrainEditorController>(null, editor));
+            var view = Add<UI.Views.LevelEditor.LevelEditorView>(null, editor).Set("_settingsPanel", EditorPanels.SettingsPanel(editor));
+            EditorPanels.TerrainPanels(view, Add<UI.Controllers.LevelEditor.TerrainEditorController>(null, editor));
             Add<UI.Controllers.LevelEditor.LevelEditorCursorController>(null, editor);
-            Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor);
-            EditorPanels.ObjectPanel(Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor));
+            EditorPanels.RailsPanel(view, Add<UI.Controllers.LevelEditor.RailsEditorController>(null, editor));
+            var objects = Add<UI.LevelEditor.LevelEditorObjectVC>(null, editor);
+            EditorPanels.ObjectPanel(objects);
             Add<UI.Controllers.LevelEditor.GizmoController>(null, editor);
             // The custom-object panel, and the publish panel (hidden until its button opens it).
-            EditorPanels.WorkshopObjectPanel(Add<UI.LevelEditor.LevelEditorWorkshopObjectVC>(null, editor));
-            Add<UI.LevelEditor.PublishLevelEditorVC>(null, editor, false);
+            var workshop = Add<UI.LevelEditor.LevelEditorWorkshopObjectVC>(null, editor);
+            EditorPanels.WorkshopObjectPanel(workshop);
+            EditorPanels.PublishPanel(Add<UI.LevelEditor.PublishLevelEditorVC>(null, editor, false));
+            // The editor's own buttons: its modes (which the panels show), file, resize, publish, play, undo and quit.
+            EditorPanels.Shell(shell, view, objects, workshop);
             // The publish panel's loading animation shows five of its boards at a time.
             Add<Menu.Workshop.WorkshopLoader>(null, editor, false).Children(12);
         }

@@ -27,10 +27,10 @@ namespace GameTests
         // Publishes the running editor level through the editor's publish panel, as its Publish button does.
         ulong PublishFromEditor(string title)
         {
-            UnityEngine.Object.FindObjectOfType<LevelEditorController>().OnPublishLevelClick();
+            UnityEngine.Object.FindObjectOfType<LevelEditorController>().GetComponentsInChildren<Button>().Single(b => b.name == "Publish").onClick.Invoke();
             var panel = UnityEngine.Object.FindObjectOfType<PublishLevelEditorVC>();
             ((InputField)typeof(PublishLevelEditorVC).GetField("_title", Flags).GetValue(panel)).text = title;
-            panel.OnPublishClick();
+            panel.GetComponentsInChildren<Button>().Single(b => b.name == "Publish").onClick.Invoke();
             Assert.True(Until(() => !panel.gameObject.activeSelf), "the panel closes once the item is published");
             return Game.Model.GeneralModel.PublishedFileId.V;
         }

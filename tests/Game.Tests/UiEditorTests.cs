@@ -17,6 +17,9 @@ namespace GameTests
 {
     public class UiEditorTests : UiTestBase
     {
+        // Clicks the button of that name under the component.
+        static void Click(Component under, string name) => under.GetComponentsInChildren<Button>(true).Single(b => b.name == name).onClick.Invoke();
+
         // Editor shell: New asks a name (only letters, digits, space and underscore are kept) and saves the new level;
         // Open brings the saved level back into the editor.
         [Fact]
@@ -24,13 +27,13 @@ namespace GameTests
         {
             StartLevel(null, true);
             var shell = Find<LevelEditorController>();
-            shell.OnNewClick();
+            Click(shell, "New");
             Field<InputField>(shell, "_levelNameInputField").text = "My:Level!";
-            shell.OnOkLevelName();
+            Click(shell, "Ok");
             Frames(2);
             Assert.Equal("MyLevel", Game.Model.GeneralModel.LevelName.V);
             Place("Forest", 10, 10);
-            shell.OnSaveClick();
+            Click(shell, "Save");
             Assert.Contains("MyLevel", ModelSerializer.LevelNames);
 
             LevelEditorController.OpenLevel("MyLevel");
@@ -46,10 +49,10 @@ namespace GameTests
         public void PublishPanelRefusesAnEmptyTitle()
         {
             StartLevel(null, true);
-            Find<LevelEditorController>().OnPublishLevelClick();
+            Click(Find<LevelEditorController>(), "Publish");
             var publish = Find<PublishLevelEditorVC>();
             Field<InputField>(publish, "_title").text = "";
-            publish.OnPublishClick();
+            Click(publish, "Publish");
             Frames(5);
             Assert.True(publish.gameObject.activeSelf);
             Assert.False(Field<WorkshopLoader>(publish, "_loader").gameObject.activeSelf);
@@ -63,15 +66,16 @@ namespace GameTests
         {
             StartLevel(null, true);
             var terrain = Find<TerrainEditorController>();
-            terrain.OnRandomizeClick();
+            Click(terrain, "Randomize");
             int seed = Game.Model.TerrainModel.RandomSeed.V;
             Frames(1);
-            terrain.OnRandomizeClick();
+            Click(terrain, "Randomize");
             Assert.NotEqual(seed, Game.Model.TerrainModel.RandomSeed.V);
         }
 
-        // Terrain panels: the brush panel's slider sets the brush, the set-level slider a target level (above 1) that a
-        // release gives the brushed vertices, and a click on the atlas's tile in column 2, row 1 paints that texture.
+        // Terrain panels: the brush panel's slider and square button set the brush, the set-level slider a target level
+        // (above 1) that a release gives the brushed vertices, and a click on the atlas's tile in column 2, row 1 paints
+        // that texture.
         [Fact]
         public void TerrainSlidersAndAtlasSetBrushLevelAndTexture()
         {
@@ -94,6 +98,8 @@ namespace GameTests
             Key(KeyCode.F2);
             Field<Slider>(view, "_brushSizeSlider").value = 4;
             Assert.Equal((4, "4"), (runtime.BrushSize, Field<Text>(view, "_brushSizeValue").text));
+            Field<Button>(view, "_squareBrush").onClick.Invoke();
+            Assert.Equal(Client.Runtime.LevelEditorRuntime.LevelEditorStateBrushShape.Square, runtime.BrushShape);
             Field<Slider>(view, "_targetLevelSlider").value = 5;
             Release(10, 10);
             var v = runtime.SelectedVertices[0];
@@ -115,13 +121,13 @@ namespace GameTests
         public void ResizePanelResizesToTheSliderSize()
         {
             StartLevel(null, true);
-            Find<LevelEditorController>().OnResizeClick();
+            Click(Find<LevelEditorController>(), "Resize");
             var resize = Find<ResizeLevelEditorVC>();
             var size = Field<Slider>(resize, "_size");
             Assert.Equal(Game.Model.TerrainModel.Width.V, size.value);
             size.value = 100;
             Assert.Equal("100", Field<Text>(resize, "_sizeValue").text);
-            resize.OnResizeClick();
+            Click(resize, "Resize");
             Frames(2);
             Assert.Equal((100, 100), (Game.Model.TerrainModel.Width.V, Game.Model.TerrainModel.Height.V));
             NoExceptions();
@@ -140,17 +146,17 @@ namespace GameTests
             string root = Field<InputField>(panel, "_rootDirectory").text;
             File.WriteAllText(Path.Combine(root, "hut.obj"), "o hut");
             File.WriteAllText(Path.Combine(root, "notes.txt"), "");
-            panel.OnReloadModelsClick();
+            Click(panel, "Reload");
             var models = Field<Dropdown>(panel, "_modelDropdown");
             Assert.Equal(new[] { "", Path.DirectorySeparatorChar + "hut.obj" }, models.options.Select(o => o.text));
             models.value = 1;
-            panel.OnModelDropdownChange();
             Field<Slider>(panel, "_width").value = 2;
             Field<Slider>(panel, "_height").value = 3;
             Field<Slider>(panel, "_placementTolerance").value = 0.5f;
-            Field<InputField>(panel, "_destroyFee").text = "250";
-            panel.OnParametersChange();
-            panel.OnPublishButtonClick();
+            var fee = Field<InputField>(panel, "_destroyFee");
+            fee.text = "250";
+            fee.onEndEdit.Invoke(fee.text);
+            Field<Button>(panel, "_publishButton").onClick.Invoke();
             Frames(20);
             Assert.Equal(("Published", "Update"), (Field<Text>(panel, "_publishResultLabel").text, Field<Text>(panel, "_publishButtonLabel").text));
             Pellaren.Workshop.IWorkshopObject item = null;

@@ -20,10 +20,12 @@ namespace GameTests
     {
         static void Mode(string button)
         {
-            var shell = Find<LevelEditorController>();
-            shell.OnModeChane(Field<Button>(shell, button));
+            Field<Button>(Find<LevelEditorController>(), button).onClick.Invoke();
             Frames(2);
         }
+
+        // Clicks the button of that name under the component.
+        static void Click(Component under, string name) => under.GetComponentsInChildren<Button>(true).Single(b => b.name == name).onClick.Invoke();
 
         // Selects a placed object as a click on it does; the object panel shows it.
         static LevelEditorObjectVC Select(string id)
@@ -71,18 +73,21 @@ namespace GameTests
             NoExceptions();
         }
 
-        // The palette: a closed group opens on a click and lists its objects; a click on one picks it for placing.
+        // The palette: a closed group opens on a click and lists its objects; a click on one picks it for placing,
+        // Escape drops it.
         [Fact]
         public void PaletteGroupOpensAndPicksAnObject()
         {
             StartLevel(null, true);
             Mode("_objectsMode");
             var group = Object.FindObjectsOfType<ObjectsGroupUI>().Single(g => g.Label == "Productions");
-            group.OnClick();
+            Click(group, "Header");
             Frames(20);                                    // previews are drawn three a frame
             var factory = Object.FindObjectsOfType<ObjectPreviewUI>().Single(p => p.Id == "Factory");
             factory.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
             Assert.Equal("Factory", Game.Runtime.LevelEditorRuntime.PlacingLevelObject.PrefabId);
+            Key(KeyCode.Escape);
+            Assert.Null(Game.Runtime.LevelEditorRuntime.PlacingLevelObject);
             NoExceptions();
         }
 
@@ -100,9 +105,8 @@ namespace GameTests
             for (int i = 0; i < 3; i++)
             {
                 resources[i].value = resources[i].options.FindIndex(o => o.text == wanted[i].ToString());
-                panel.OnQuestResourceChange(resources[i]);
                 counts[i].text = "" + (10 + i);
-                panel.OnQuestCountChange(counts[i]);
+                counts[i].onEndEdit.Invoke(counts[i].text);
             }
             var quests = Game.Model.LevelObjectsModel.Cities[city].Quests;
             Assert.Equal(wanted, quests.Select(q => q.ResourceType));
@@ -114,7 +118,6 @@ namespace GameTests
             Assert.True(toggles[0].isOn);                      // the prefab's own requirement
             toggles[1].isOn = true;
             values[1].value = values[1].options.FindIndex(o => o.text == "Coal");
-            panel.OnProductionRequirementsChange();
             Frames(1);
             Assert.Equal(new[] { ResourceType.Logs, ResourceType.Coal }, Game.Model.LevelObjectsModel.Productions[custom].RequiredResources);
             NoExceptions();
@@ -126,9 +129,9 @@ namespace GameTests
         {
             StartLevel(null, true);
             var shell = Find<LevelEditorController>();
-            shell.OnNewClick();
+            Click(shell, "New");
             Field<InputField>(shell, "_levelNameInputField").text = "Settings";
-            shell.OnOkLevelName();
+            Click(shell, "Ok");
             Frames(2);
             Mode("_settingsMode");
             var panel = Field<GameObject>(Find<UI.Views.LevelEditor.LevelEditorView>(), "_settingsPanel");
@@ -142,7 +145,7 @@ namespace GameTests
             foreach (var toggle in panel.GetComponentsInChildren<BindedToggle>()) toggle.GetComponent<Toggle>().isOn = true;
             var rows = panel.GetComponentsInChildren<BuildScheduleRowVC>();
             Assert.Equal(6, rows.Length);
-            foreach (var row in rows) row.OnButtonClick(Field<Button[]>(row, "_buttons")[3]);
+            foreach (var row in rows) Field<Button[]>(row, "_buttons")[3].onClick.Invoke();
             var coefficients = panel.GetComponentsInChildren<CoefficientEditorVC>().Single();
             Button pair = Field<Button[]>(coefficients, "_b")[0];  // colours B and C
             coefficients.OnClick(new PointerEventData(null) { pointerPress = pair.gameObject, button = PointerEventData.InputButton.Left });
@@ -151,7 +154,7 @@ namespace GameTests
             var bridge = panel.GetComponentsInChildren<BridgePicker>().Single().GetComponent<Dropdown>();
             bridge.value = bridge.options.FindIndex(o => o.text == "StoneBridge");
             Frames(1);
-            shell.OnSaveClick();
+            Click(shell, "Save");
 
             LevelEditorController.OpenLevel("Settings");
             Frames(10);

@@ -93,7 +93,7 @@ namespace GameTests
             StartLevel(null, true);
             string sawmill = Place("Sawmill", 10, 10);
             var shell = Find<LevelEditorController>();
-            shell.OnModeChane(Field<Button>(shell, "_objectsMode"));
+            Field<Button>(shell, "_objectsMode").onClick.Invoke();
             var runtime = Game.Runtime.LevelEditorRuntime;
             var panel = Find<LevelEditorObjectVC>();
             BindedField time = Field<BindedField>(panel, "_timeToProduce");
@@ -119,7 +119,7 @@ namespace GameTests
             StartLevel(null, true);
             string rock = Place("Rock", 10, 12);
             var shell = Find<LevelEditorController>();
-            shell.OnModeChane(Field<Button>(shell, "_objectsMode"));
+            Field<Button>(shell, "_objectsMode").onClick.Invoke();
             var runtime = Game.Runtime.LevelEditorRuntime;
             runtime.SelectedLevelObject = Object.FindObjectsOfType<LevelObject>().Single(o => o.RuntimeId == rock);
             runtime.NotifyChanged();
@@ -129,11 +129,11 @@ namespace GameTests
             Assert.Equal(("10", "12"), (x.text, y.text));
             var cell = Game.Model.LevelObjectsModel.Objects[rock].Cell;
             x.text = "15";
-            panel.OnPositionChange();
+            x.onEndEdit.Invoke(x.text);
             Frames(1);
             Assert.Equal(new Hull.Types.Vector2I(15, 12), cell.V);
             y.text = "1-";
-            panel.OnPositionChange();
+            y.onEndEdit.Invoke(y.text);
             Frames(1);
             Assert.Equal(new Hull.Types.Vector2I(15, 12), cell.V);
 
@@ -166,7 +166,8 @@ namespace GameTests
                 Frames(1);
             }
 
-            shell.OnModeChane(Field<Button>(shell, "_changeLevelMode"));
+            var view = Find<UI.Views.LevelEditor.LevelEditorView>();
+            Field<Button>(view, "_changeLevelMode").onClick.Invoke();
             Brush(5, 5);
             Assert.NotEmpty(runtime.SelectedVertices);
             var v = runtime.SelectedVertices[0];
@@ -178,7 +179,7 @@ namespace GameTests
             UnityHost.SetKey(KeyCode.LeftShift, false);
             Assert.Equal(level, model.GetLevel(v.X, v.Y));
 
-            shell.OnModeChane(Field<Button>(shell, "_paintMode"));
+            Field<Button>(view, "_paintMode").onClick.Invoke();
             // A click on the atlas's third tile of its bottom row.
             var atlas = Field<RawImage>(terrain, "_textureAtlas").GetComponent<RectTransform>();
             terrain.OnAtlasClick(new PointerEventData(null) { pressPosition = atlas.position + new Vector3(atlas.rect.width * 2.5f / TerrainObject.TexturesCountX, atlas.rect.height * 0.5f / TerrainObject.TexturesCountY, 0) });
@@ -191,14 +192,14 @@ namespace GameTests
 
             int seed = model.RandomSeed.V;
             Frames(3);
-            terrain.OnRandomizeClick();
+            terrain.GetComponentsInChildren<Button>().Single(b => b.name == "Randomize").onClick.Invoke();
             Assert.NotEqual(seed, model.RandomSeed.V);
 
             var resize = Field<ResizeLevelEditorVC>(shell, "_resizeLevelEditorVC");
-            shell.OnResizeClick();
+            shell.GetComponentsInChildren<Button>().Single(b => b.name == "Resize").onClick.Invoke();
             Field<Slider>(resize, "_size").value = model.Width.V + 10;
             int width = model.Width.V;
-            resize.OnResizeClick();
+            resize.GetComponentsInChildren<Button>().Single(b => b.name == "Resize").onClick.Invoke();
             Frames(2);
             Assert.Equal(width + 10, model.Width.V);
             Assert.False(resize.gameObject.activeSelf);

@@ -70,7 +70,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetButtonUp(string buttonName) => up.Contains(buttonName);
+        // Unity's input settings give the Cancel button the Escape key; no other button is set here.
+        public static bool GetButtonUp(string buttonName) => buttonName == "Cancel" && GetKeyUp(KeyCode.Escape);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
     }
 
