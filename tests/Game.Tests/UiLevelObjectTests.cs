@@ -220,7 +220,7 @@ namespace GameTests
             Assert.True(power.IsProducing.V);
             Assert.Equal(0f, power.ProductionTime.V);
             // The player lays a track from the generator's exit to the factory's, across the view's cells.
-            hud.OnModeToggle(Field<Button>(hud, "_railsToggle"));
+            Field<Button>(hud, "_railsToggle").onClick.Invoke();
             var rails = Find<UI.Controllers.RailsController>();
             rails.StartPainting(new Hull.Types.Vector2I(21, 41));
             Utilities.RailsPainter.GetPainter(false).MoveTo(Game.Model, 21, 39);
@@ -248,7 +248,7 @@ namespace GameTests
             Assert.True(production.Incomplete.V);
             GameObject building = Object.FindObjectsOfType<Client.Replicas.LevelObjectReplica>().Single(r => r.LevelObject && r.LevelObject.RuntimeId == sawmill).LevelObject.gameObject;
             Assert.False(building.activeSelf);
-            Object.FindObjectsOfType<ProductionVC>().Single(p => p.ProductionId == sawmill).OnBuidButtonClick();
+            Object.FindObjectsOfType<ProductionVC>().Single(p => p.ProductionId == sawmill).BuildButton.onClick.Invoke();
             Frames(2);
             Assert.False(production.Incomplete.V);
             Assert.Contains(Object.FindObjectsOfType<Animation>(), a => a.clip && a.clip.name == "Construct");

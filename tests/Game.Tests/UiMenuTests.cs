@@ -50,8 +50,8 @@ namespace GameTests
             var forest = Object.FindObjectsOfType<UI.ViewControllers.ProductionVC>().Single(p => p.ProductionModel.ProducingResource.V == ResourceType.Logs);
             for (int i = 0; i < 3000 && !Game.Model.GeneralModel.Won.V; i++)
             {
-                if (UI.ViewControllers.MessageBoxVC.IsVisible) Find<UI.ViewControllers.MessageBoxVC>().OnSkipButtonClick();
-                if (forest.ProductionModel.ProducedResources.V > 0) forest.OnDispatchButtonClick();
+                if (UI.ViewControllers.MessageBoxVC.IsVisible) Find<UI.ViewControllers.MessageBoxVC>().GetComponentsInChildren<Button>(true).Single(b => b.name == "SkipButton").onClick.Invoke();
+                if (forest.ProductionModel.ProducedResources.V > 0) forest.GetComponent<Button>().onClick.Invoke();
                 Frames(1);
             }
             Assert.True(Game.Model.GeneralModel.Won.V);
@@ -59,7 +59,7 @@ namespace GameTests
             var victory = Find<UI.ViewControllers.VictoryScreenVC>();
             Assert.True(Field<GameObject>(victory, "_victoryLabel").activeInHierarchy);
             Assert.Equal((5, 3), (Field<GameObject[]>(victory, "_filledStars").Count(s => s.activeSelf), Field<GameObject[]>(victory, "_missionFilledStars").Count(s => s.activeSelf)));
-            victory.OnDoneButtonClick();
+            Field<Button>(victory, "_continueButton").onClick.Invoke();
             Frames(10);
             Assert.Equal(new[] { 5, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
             Assert.Equal(new[] { true, true, false, false }, Panels().Select(p => p.Active));

@@ -84,8 +84,8 @@ namespace GameTests
             menu.OnSettingsClick();
             dynamic settings = run.Find("UI.ViewControllers.SettingsVC");
             Field<dynamic>(settings, "_interfaceScaleSlider").value = 0.75f;
-            settings.OnApplyButtonClick(null);
-            settings.OnSaveButtonClick();
+            Field<dynamic>(settings, "_applyButton").onClick.Invoke();
+            Field<dynamic>(settings, "_saveButton").onClick.Invoke();
             Assert.Equal(0.75f * Screen.height / 2880f, (float)Field<dynamic>(menu, "_scaler").scaleFactor);
         }
 
@@ -236,7 +236,7 @@ namespace GameTests
                 Assert.Equal(InterfaceVC.FormatTime(300), labels[11].text);
                 Assert.False(Field<GameObject>(screen, "_timeNoData").activeSelf);
                 Assert.True(Field<GameObject>(screen, "_fundsNoData").activeSelf);
-                screen.OnCloseButtonClick();
+                Field<Button>(screen, "_closeButton").onClick.Invoke();
                 Frames(1);
                 Assert.False(Field<GameObject>(screen, "_screen").activeSelf);
                 NoExceptions();
@@ -262,13 +262,13 @@ namespace GameTests
             Assert.True(Field<GameObject>(box, "_buttons").activeSelf);
             // The hint's text shows in the label of the panel placed for it (one of five); the next names the mode's key.
             Assert.Equal(Localized.Localize("Tutorial0"), box.GetComponentsInChildren<Localized>().Single().Label.text);
-            box.OnCloseButtonClick();
+            Field<GameObject>(box, "_closeButton").GetComponent<Button>().onClick.Invoke();
             Frames(90);
             Assert.True(MessageBoxVC.IsVisible);
             box = Find<MessageBoxVC>();
             Assert.False(Field<GameObject>(box, "_buttons").activeSelf);
             Assert.Equal(Localized.Localize("Tutorial1", KeyCode.R), box.GetComponentsInChildren<Localized>().Single().Label.text);
-            box.OnSkipButtonClick();
+            box.GetComponentsInChildren<Button>(true).Single(b => b.name == "SkipButton").onClick.Invoke();
             Frames(180);
             Assert.False(MessageBoxVC.IsVisible);
             NoExceptions();
