@@ -122,6 +122,8 @@ namespace Host
             // largest level's side; a new production's radius is 20.
             var radiusSlider = radius.GetComponentsInChildren<Slider>(true)[0];
             (radiusSlider.wholeNumbers, radiusSlider.minValue, radiusSlider.maxValue) = (true, 1, MaxLevelSize);
+            // Moving it has the boosted productions worked out again.
+            radiusSlider.Wired(vc, nameof(vc.OnRadiusChange));
 
             Transform requirements = Panel(vc, "_productionRequirementPanel", vc);
             Rows<Toggle>(vc, requirements, "_productionRequirementToggle").Wire(vc, nameof(vc.OnProductionRequirementsChange));

@@ -187,7 +187,7 @@ namespace Host
                         g.Set(part, go);
                     }
                     // Its header is the button that opens and closes it.
-                    Add<UnityEngine.UI.Button>("Header", g).Wired(g, nameof(g.OnClick));
+                    Add<Button>("Header", g).Wired(g, nameof(g.OnClick));
                 }));
 
             var levelObjects = new List<GamePrefabs.LevelObjectGroup>();
