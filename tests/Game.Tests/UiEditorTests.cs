@@ -17,9 +17,6 @@ namespace GameTests
 {
     public class UiEditorTests : UiTestBase
     {
-        // Clicks the button of that name under the component.
-        static void Click(Component under, string name) => under.GetComponentsInChildren<Button>(true).Single(b => b.name == name).onClick.Invoke();
-
         // Editor shell: New asks a name (only letters, digits, space and underscore are kept) and saves the new level;
         // Open brings the saved level back into the editor.
         [Fact]

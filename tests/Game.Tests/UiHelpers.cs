@@ -120,6 +120,10 @@ namespace GameTests
 
         protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
+        // Clicks the button of that name under the component.
+        protected static void Click(Component under, string name) =>
+            System.Linq.Enumerable.Single(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).onClick.Invoke();
+
         // A serialized (often private) field, as the scene holds it.
         protected static T Field<T>(object target, string name)
         {

@@ -24,9 +24,6 @@ namespace GameTests
             Frames(2);
         }
 
-        // Clicks the button of that name under the component.
-        static void Click(Component under, string name) => under.GetComponentsInChildren<Button>(true).Single(b => b.name == name).onClick.Invoke();
-
         // Selects a placed object as a click on it does; the object panel shows it.
         static LevelEditorObjectVC Select(string id)
         {

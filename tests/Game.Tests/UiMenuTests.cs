@@ -50,7 +50,7 @@ namespace GameTests
             var forest = Object.FindObjectsOfType<UI.ViewControllers.ProductionVC>().Single(p => p.ProductionModel.ProducingResource.V == ResourceType.Logs);
             for (int i = 0; i < 3000 && !Game.Model.GeneralModel.Won.V; i++)
             {
-                if (UI.ViewControllers.MessageBoxVC.IsVisible) Find<UI.ViewControllers.MessageBoxVC>().GetComponentsInChildren<Button>(true).Single(b => b.name == "SkipButton").onClick.Invoke();
+                if (UI.ViewControllers.MessageBoxVC.IsVisible) Click(Find<UI.ViewControllers.MessageBoxVC>(), "SkipButton");
                 if (forest.ProductionModel.ProducedResources.V > 0) forest.GetComponent<Button>().onClick.Invoke();
                 Frames(1);
             }
@@ -65,7 +65,7 @@ namespace GameTests
             Assert.Equal(new[] { true, true, false, false }, Panels().Select(p => p.Active));
             Assert.True(ClientRun.Until(() => File.Exists(kept) && File.ReadAllText(kept).Contains("s1/0")));
             // Back to the menu, which loads the histograms; the plate's Top shows this run among the world's results.
-            Find<LevelSelector>().GetComponentsInChildren<Button>().Single(b => b.name == "BackButton").onClick.Invoke();
+            Click(Find<LevelSelector>(), "BackButton");
             Frames(5);
             Assert.True(ClientRun.Until(() => HighScores.GetHistogram("s1/0") != null));
             Assert.Equal((1L, (long)HighScores.GetBest("s1/0").Time), (HighScores.GetHistogram("s1/0").TimeHisto.Sum(), HighScores.GetHistogram("s1/0").Mintime));

@@ -195,7 +195,7 @@ namespace GameTests
 
             int seed = model.RandomSeed.V;
             Frames(3);
-            terrain.GetComponentsInChildren<Button>().Single(b => b.name == "Randomize").onClick.Invoke();
+            Click(terrain, "Randomize");
             Assert.NotEqual(seed, model.RandomSeed.V);
 
             var resize = Field<ResizeLevelEditorVC>(shell, "_resizeLevelEditorVC");
@@ -268,7 +268,7 @@ namespace GameTests
             box = Find<MessageBoxVC>();
             Assert.False(Field<GameObject>(box, "_buttons").activeSelf);
             Assert.Equal(Localized.Localize("Tutorial1", KeyCode.R), box.GetComponentsInChildren<Localized>().Single().Label.text);
-            box.GetComponentsInChildren<Button>(true).Single(b => b.name == "SkipButton").onClick.Invoke();
+            Click(box, "SkipButton");
             Frames(180);
             Assert.False(MessageBoxVC.IsVisible);
             NoExceptions();
