@@ -81,7 +81,8 @@ namespace GameTests
             run.Call("Host.Scenes", "Load", "MainMenu");
             run.Call("UnityEngine.UnityHost", "Frames", 5);
             dynamic menu = run.Find("Menu.MainManu");
-            menu.OnSettingsClick();
+            foreach (dynamic item in run.FindAll("Menu.MainMenuItem"))
+                if (item.name == "Settings") item.GetComponent(run.Get("UnityEngine.UI.Button")).onClick.Invoke();
             dynamic settings = run.Find("UI.ViewControllers.SettingsVC");
             Field<dynamic>(settings, "_interfaceScaleSlider").value = 0.75f;
             Field<dynamic>(settings, "_applyButton").onClick.Invoke();
@@ -287,6 +288,8 @@ namespace GameTests
                 .Select(a => LoadFromAssemblyName(new AssemblyName(a)).GetType(type)).First(t => t != null);
 
             public object Find(string type) => Get("UnityEngine.Object").GetMethod("FindObjectOfType").MakeGenericMethod(Get(type)).Invoke(null, null);
+
+            public System.Array FindAll(string type) => (System.Array)Get("UnityEngine.Object").GetMethod("FindObjectsOfType").MakeGenericMethod(Get(type)).Invoke(null, null);
 
             public object Call(string type, string method, params object[] args) =>
                 Get(type).GetMethods().First(m => m.Name == method && !m.IsGenericMethod && m.GetParameters().Length == args.Length).Invoke(null, args);
