@@ -122,8 +122,7 @@ namespace GameTests
             Assert.Equal(NS, before.RailsModel.Rails[5 + 6 * before.TerrainModel.Width.V]);
             Assert.True(before.RailsModel.Rails[5 + 7 * before.TerrainModel.Width.V].IsEmpty);
 
-            UnityEngine.Object.FindObjectOfType<UI.Controllers.LevelEditor.LevelEditorController>().GetComponentsInChildren<UnityEngine.UI.Button>(true)
-                .Single(b => b.name == "Undo").onClick.Invoke();
+            Click(Find<UI.Controllers.LevelEditor.LevelEditorController>(), "Undo");
             Assert.True(RailsAt(5, 7).IsEmpty);
             Assert.Equal(NS, RailsAt(5, 6));
             Assert.Single(TVClient.Undo);

@@ -200,10 +200,10 @@ namespace GameTests
             Assert.NotEqual(seed, model.RandomSeed.V);
 
             var resize = Field<ResizeLevelEditorVC>(shell, "_resizeLevelEditorVC");
-            shell.GetComponentsInChildren<Button>().Single(b => b.name == "Resize").onClick.Invoke();
+            Click(shell, "Resize");
             Field<Slider>(resize, "_size").value = model.Width.V + 10;
             int width = model.Width.V;
-            resize.GetComponentsInChildren<Button>().Single(b => b.name == "Resize").onClick.Invoke();
+            Click(resize, "Resize");
             Frames(2);
             Assert.Equal(width + 10, model.Width.V);
             Assert.False(resize.gameObject.activeSelf);
