@@ -1,7 +1,7 @@
-// The editor's object, level-settings, terrain, resize and custom-object panels as the Editor scene holds them: the
-// controls that the code binds to the model or reads are shown children of their panels (so they bind when their panel
-// shows), with as many rows as the code indexes and the ranges the code uses; the rest is filled with blank
-// placeholders like any scene object.
+// The editor's shell (its mode, file and undo buttons) and its object, level-settings, terrain, rails, resize, publish
+// and custom-object panels as the Editor scene holds them: the controls that the code binds to the model or reads are
+// shown children of their panels (so they bind when their panel shows), with as many rows as the code indexes and the
+// ranges the code uses; the rest is filled with blank placeholders like any scene object.
 using System.Collections.Generic;
 using Replicator.Implementation.View;
 using UI.Controllers.LevelEditor;
@@ -122,8 +122,6 @@ namespace Host
             // largest level's side; a new production's radius is 20.
             var radiusSlider = radius.GetComponentsInChildren<Slider>(true)[0];
             (radiusSlider.wholeNumbers, radiusSlider.minValue, radiusSlider.maxValue) = (true, 1, MaxLevelSize);
-            // Moving it has the boosted productions worked out again.
-            radiusSlider.Wired(vc, nameof(vc.OnRadiusChange));
 
             Transform requirements = Panel(vc, "_productionRequirementPanel", vc);
             Rows<Toggle>(vc, requirements, "_productionRequirementToggle").Wire(vc, nameof(vc.OnProductionRequirementsChange));
@@ -148,7 +146,10 @@ namespace Host
                 terrain.Set(shape, button);
             }
             Control<Button>(terrain, "Randomize").Wired(terrain, nameof(terrain.OnRandomizeClick));
-            Control<Toggle>(terrain, "KeepAltitudes").Wired(terrain, nameof(terrain.OnKeepAltitudesChange));
+            // The keep-altitudes toggle starts as a new editor does.
+            var keep = Control<Toggle>(terrain, "KeepAltitudes");
+            keep.isOn = fresh.KeepAltitudes;
+            keep.Wired(terrain, nameof(terrain.OnKeepAltitudesChange));
             // The runtime's brush sizes, starting at a new editor's size.
             var brushSize = Control<Slider>(brush, "BrushSize");
             (brushSize.wholeNumbers, brushSize.minValue, brushSize.maxValue, brushSize.value) =

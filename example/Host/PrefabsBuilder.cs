@@ -159,7 +159,8 @@ namespace Host
                     p.Set("_buildButton", Add<Button>("BuildButton", p).Wired(p, nameof(p.OnBuidButtonClick))).Set("_decompositionButtonPrefab",
                         Prefab<UI.ViewControllers.SwitchDecompositorVC>("SwitchDecompositorVC", d => d.gameObject.AddComponent<Button>().Wired(d, nameof(d.OnClick))));
                 }, true, 8))
-                .Set("_colorStationVC", Prefab<UI.ViewControllers.ColorStationVC>("ColorStationVC", c => c.Set("_button", Add<Button>("Button", c).Wired(c, nameof(c.OnDispatchClick))), true, 8))
+                .Set("_colorStationVC", Prefab<UI.ViewControllers.ColorStationVC>("ColorStationVC",
+                    c => c.Set("_button", Add<Button>("Button", c).Wired(c, nameof(c.OnDispatchClick))), true, 8))
                 .Set("_trainVC", Prefab<UI.ViewControllers.TrainVC>("TrainVC", null, true, 8))
                 .Set("_cityVC", Prefab<UI.ViewControllers.CityVC>("CityVC", c => c.gameObject.AddComponent<Button>().Wired(c, nameof(c.OnClick)), true, 3))
                 .Set("_drawbridgeVC", Prefab<UI.ViewControllers.DrawbridgeVC>("DrawbridgeVC", null, true, 8));

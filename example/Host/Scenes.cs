@@ -81,9 +81,9 @@ namespace Host
                 return control;
             }
             Row<Dropdown>("_languageDropdown", nameof(s.OnLanguageChange));
+            // The resolution and quality sliders step through whole modes and levels.
             foreach (var (slider, handler) in new[] { ("_soundSlider", nameof(s.OnSoundChange)), ("_musicSlider", nameof(s.OnMusicChange)),
                 ("_resolutionSlider", nameof(s.OnResolutionChange)), ("_qualitySlider", nameof(s.OnQualityChange)), ("_scrollSpeedSlider", nameof(s.OnScrollSpeedChange)) })
-                // The resolution and quality sliders step through whole modes and levels.
                 Row<Slider>(slider, handler).wholeNumbers = slider == "_resolutionSlider" || slider == "_qualitySlider";
             foreach (var (toggle, handler) in new[] { ("_fullscreenCheckbox", nameof(s.OnFullscreenChange)), ("_antiAliasingCheckbox", nameof(s.OnAntiAliasingChange)),
                 ("_invertZoomCheckbox", nameof(s.OnInvertZoomChange)), ("_cameraMoveCheckbox", nameof(s.OnCameraMoveChange)), ("_startPaused", nameof(s.OnStartPausedChange)),
@@ -116,7 +116,8 @@ namespace Host
         });
 
         // The tutorial's hint box: a panel with its label for each placement (bottom left, bottom right, top left,
-        // top right, centre); its close button, or in its place the buttons' group with skip, call it.
+        // top right, centre); its close button, or in its place the buttons' group with its own close button and skip,
+        // call it.
         static MessageBoxVC HintBox() => Prefab<MessageBoxVC>("MessageBoxVC", box =>
         {
             var panels = new GameObject[5];
@@ -127,6 +128,7 @@ namespace Host
                 labels[i] = Add<UI.Localized>(Add<Text>("Label" + i, panels[i].transform).gameObject);
             }
             var buttons = Add<RectTransform>("Buttons", box);
+            Add<Button>("OkButton", buttons).Wired(box, nameof(box.OnCloseButtonClick));
             Add<Button>("SkipButton", buttons).Wired(box, nameof(box.OnSkipButtonClick));
             box.Set("_panels", panels).Set("_labels", labels).Set("_buttons", buttons.gameObject)
                 .Set("_closeButton", Add<Button>("CloseButton", box).Wired(box, nameof(box.OnCloseButtonClick)).gameObject);
@@ -230,7 +232,8 @@ namespace Host
                 .Set("_searchField", Add<InputField>("SearchField", workshop).Wired(workshop, nameof(workshop.OnSearchButtonClick)))
                 .Set("_hidePlayed", Add<Toggle>("HidePlayed", workshop).Wired(workshop, nameof(workshop.OnHideLevelsChange)))
                 .Set("_unsubscribedButtons", new[] { WorkshopButton("SubscribeButton", nameof(workshop.OnSubscribeClick)) })
-                .Set("_subscribedButtons", new[] { WorkshopButton("UnsubscribeButton", nameof(workshop.OnUnsubscribeClick)), WorkshopButton("PlayButton", nameof(workshop.OnPlayClick)) })
+                .Set("_subscribedButtons", new[] { WorkshopButton("UnsubscribeButton", nameof(workshop.OnUnsubscribeClick)),
+                    WorkshopButton("PlayButton", nameof(workshop.OnPlayClick)) })
                 .Set("_worldChartsButton", WorkshopButton("WorldChartsButton", nameof(workshop.OnWorldChartsClick)));
             foreach (var (button, handler) in new[] { ("SearchButton", nameof(workshop.OnSearchButtonClick)), ("CommentButton", nameof(workshop.OnCommentClick)),
                 ("CloseButton", nameof(workshop.OnCloseClick)), ("LevelEditorButton", nameof(workshop.OnLevelEditorClick)) })
@@ -249,12 +252,17 @@ namespace Host
             var victory = Add<VictoryScreenVC>(null, parent, active).Slots(10, "_timeBars", "_fundsBars", "_realtimeBars")
                 .Slots(12, "_timeLabels", "_fundsLabels", "_realtimeLabels").Slots(6, "_barLines", "_barLabels")
                 .Slots(5, "_filledStars").Slots(3, "_missionFilledStars");
-            victory.Set("_screen", victory.gameObject);
-            foreach (var (button, method) in new[] { ("Start", nameof(victory.OnStartButtonClick)), ("Continue", nameof(victory.OnDoneButtonClick)),
-                ("Close", nameof(victory.OnCloseButtonClick)), ("Back", nameof(victory.OnBackButtonClick)), ("Restart", nameof(victory.OnRestartButtonClick)),
-                ("Like", nameof(victory.OnLikeButtonClick)), ("Dislike", nameof(victory.OnDislikeButtonClick)), ("User", nameof(victory.OnTabButtonClick)), ("World", nameof(victory.OnTabButtonClick)) })
-                victory.Set("_" + button.ToLowerInvariant() + "Button", Add<Button>(button + "Button", victory).Wired(victory, method));
-            Add<Button>("CommentsButton", victory).Wired(victory, nameof(victory.OnCommentsButtonClick));
+            // The votes and comments sit in the workshop levels' panel, the user and world tabs in the tab bar.
+            var workshop = Add<RectTransform>("WorkshopPanel", victory);
+            var tabs = Add<RectTransform>("TabBar", victory);
+            victory.Set("_screen", victory.gameObject).Set("_workshopPanels", new[] { workshop.gameObject }).Set("_tabBar", tabs.gameObject);
+            foreach (var (button, under, method) in new (string, Component, string)[] { ("Start", victory, nameof(victory.OnStartButtonClick)),
+                ("Continue", victory, nameof(victory.OnDoneButtonClick)), ("Close", victory, nameof(victory.OnCloseButtonClick)),
+                ("Back", victory, nameof(victory.OnBackButtonClick)), ("Restart", victory, nameof(victory.OnRestartButtonClick)),
+                ("Like", workshop, nameof(victory.OnLikeButtonClick)), ("Dislike", workshop, nameof(victory.OnDislikeButtonClick)),
+                ("User", tabs, nameof(victory.OnTabButtonClick)), ("World", tabs, nameof(victory.OnTabButtonClick)) })
+                victory.Set("_" + button.ToLowerInvariant() + "Button", Add<Button>(button + "Button", under).Wired(victory, method));
+            Add<Button>("CommentsButton", workshop).Wired(victory, nameof(victory.OnCommentsButtonClick));
             return victory.Set("_challengeAFail", Add<UnityEngine.UI.Text>("ChallengeAFail", victory).gameObject)
                 .Set("_challengeBFail", Add<UnityEngine.UI.Text>("ChallengeBFail", victory).gameObject);
         }
@@ -303,10 +311,12 @@ namespace Host
             var canvas = Add<GameCanvasVC>("GameCanvas");
             game.Set("_camera", camera).Set("_gameCanvasVC", canvas).Set("_soundAudioSource", Add<AudioSource>("Sound"));
             // The menu button's hotkey reacts before the HUD's menu (so the key that closes the menu doesn't reopen it).
-            var menu = Add<Button>("MenuButton", canvas);
+            // It sits in the HUD's panel, which the HUD hides while a level is edited.
+            var hudPanel = Add<RectTransform>("HudPanel", canvas);
+            var menu = Add<Button>("MenuButton", hudPanel);
             var menuKey = Add<UI.Hotkey>(menu.gameObject);
             (menuKey.Name, menuKey.Default) = ("Menu", "Escape");
-            var hud = Add<InterfaceVC>(null, canvas);
+            var hud = Add<InterfaceVC>(null, canvas).Set("_hudPanel", hudPanel.gameObject);
             // The depot's buy button and the colour trains' schedule button call them.
             var depot = Add<DepotVC>(null, canvas);
             depot.Set("_addTrainTransform", Add<Button>("AddTrainButton", depot).Wired(depot, nameof(depot.OnAddTrainButtonClick)).transform);
@@ -338,9 +348,14 @@ namespace Host
                 hud.Set(control, c);
                 tutorial.Set(hint.Replace("tunel", "tunnel") + "Button", c.transform).Set(hint + "Hotkey", hotkey);
             }
+            // The junction button (back to idle) and the alternate mode buttons call the HUD too, with no hotkey.
+            foreach (string control in new[] { "_junctionToggle", "_junctionToggleAlt", "_railsToggleAlt", "_destroyToggleAlt", "_bridgeToggleAlt",
+                "_tunnelToggleAlt" })
+                hud.Set(control, Add<Button>(control.TrimStart('_'), hud).Wired(hud, nameof(hud.OnModeToggle)));
             // The HUD's speed toggles (1x, 2x, 4x) call it.
-            foreach (var (toggle, handler) in new[] { ("_speed1XToggle", nameof(hud.OnSpeed1XToggle)), ("_speed2XToggle", nameof(hud.OnSpeed2XToggle)), ("_speed4XToggle", nameof(hud.OnSpeed4XToggle)) })
-                hud.Set(toggle, Add<Toggle>(toggle.Substring(1), hud).Wired(hud, handler));
+            foreach (var (toggle, handler) in new[] { ("_speed1XToggle", nameof(hud.OnSpeed1XToggle)), ("_speed2XToggle", nameof(hud.OnSpeed2XToggle)),
+                ("_speed4XToggle", nameof(hud.OnSpeed4XToggle)) })
+                hud.Set(toggle, Add<Toggle>(toggle.TrimStart('_'), hud).Wired(hud, handler));
             // The level's menu, hidden until the menu button (Escape) opens it; its continue, settings and quit buttons call
             // the HUD, and the gamepad selects them in this order (Confirm clicks the selected one); its skip-level button
             // and the workshop level's author button call the HUD too.

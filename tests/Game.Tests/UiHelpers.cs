@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Client;
 using Shared.Model;
@@ -122,7 +123,7 @@ namespace GameTests
 
         // Clicks the button of that name under the component.
         protected static void Click(Component under, string name) =>
-            System.Linq.Enumerable.Single(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).onClick.Invoke();
+            under.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == name).onClick.Invoke();
 
         // A serialized (often private) field, as the scene holds it.
         protected static T Field<T>(object target, string name)

@@ -61,13 +61,19 @@ namespace GameTests
             NoExceptions();
         }
 
-        // Pause and 1x/2x/4x toggles of the HUD.
+        // The HUD's rails button and its junction button (back to idle), pause and 1x/2x/4x toggles.
         [Fact]
-        public void PauseAndSpeedTogglesSetGameStatus()
+        public void ModeButtonsPauseAndSpeedTogglesSetGameStatus()
         {
             StartLevel(ForestLevel());
             StartPlaying();
             var hud = Find<InterfaceVC>();
+            Field<Button>(hud, "_railsToggle").onClick.Invoke();
+            Frames(1);
+            Assert.True(Game.Runtime.InterfaceRuntime.IsBuildingRails && Field<Button>(hud, "_junctionToggle").interactable);
+            Field<Button>(hud, "_junctionToggle").onClick.Invoke();
+            Frames(1);
+            Assert.False(Game.Runtime.InterfaceRuntime.IsBuildingRails);
             Toggle pause = Field<Toggle>(hud, "_pauseToggle");
             pause.isOn = true;
             Frames(1);

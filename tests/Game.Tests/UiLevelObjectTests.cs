@@ -83,18 +83,21 @@ namespace GameTests
             var factory = Object.FindObjectsOfType<ObjectPreviewUI>().Single(p => p.Id == "Factory");
             factory.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
             Assert.Equal("Factory", Game.Runtime.LevelEditorRuntime.PlacingLevelObject.PrefabId);
+            Place("City", 20, 20);
             Key(KeyCode.Escape);
+            Frames(3);
             Assert.Null(Game.Runtime.LevelEditorRuntime.PlacingLevelObject);
+            Assert.Single(Game.Model.LevelObjectsModel.Objects);      // the edited level is kept
             NoExceptions();
         }
 
-        // Object panel: a city's three quests, and the requirements of a production with custom ones.
+        // Object panel: a city's three quests, the requirements of a production with custom ones, a booster's radius.
         [Fact]
-        public void ObjectPanelSetsCityQuestsAndProductionRequirements()
+        public void ObjectPanelSetsCityQuestsProductionRequirementsAndBoosterRadius()
         {
             StartLevel(null, true);
             Mode("_objectsMode");
-            string city = Place("City", 20, 20), custom = Place("CustomRequirements", 30, 30);
+            string city = Place("City", 20, 20), custom = Place("CustomRequirements", 30, 30), booster = Place("Booster", 40, 40);
             var panel = Select(city);
             var resources = Field<Dropdown[]>(panel, "_questResources");
             var counts = Field<InputField[]>(panel, "_questCounts");
@@ -117,6 +120,11 @@ namespace GameTests
             values[1].value = values[1].options.FindIndex(o => o.text == "Coal");
             Frames(1);
             Assert.Equal(new[] { ResourceType.Logs, ResourceType.Coal }, Game.Model.LevelObjectsModel.Productions[custom].RequiredResources);
+
+            panel = Select(booster);
+            Field<BindedSlider>(panel, "_radiusSlider").GetComponent<Slider>().value = 12;
+            Frames(1);
+            Assert.Equal(12f, Game.Model.LevelObjectsModel.Productions[booster].Radius.V);
             NoExceptions();
         }
 

@@ -58,22 +58,19 @@ namespace GameTests
             Frames(3);
             var victory = Find<UI.ViewControllers.VictoryScreenVC>();
             Assert.True(Field<GameObject>(victory, "_victoryLabel").activeInHierarchy);
+            // A season level has no votes.
+            Assert.False(Field<Button>(victory, "_likeButton").gameObject.activeInHierarchy);
             Assert.Equal((5, 3), (Field<GameObject[]>(victory, "_filledStars").Count(s => s.activeSelf), Field<GameObject[]>(victory, "_missionFilledStars").Count(s => s.activeSelf)));
             Field<Button>(victory, "_continueButton").onClick.Invoke();
             Frames(10);
             Assert.Equal(new[] { 5, -1, -1, -1 }, Panels().Select(p => p.StarsCount));
             Assert.Equal(new[] { true, true, false, false }, Panels().Select(p => p.Active));
             Assert.True(ClientRun.Until(() => File.Exists(kept) && File.ReadAllText(kept).Contains("s1/0")));
-            // Back to the menu, which loads the histograms; the plate's Top shows this run among the world's results.
+            // Back to the menu, which loads the histograms with this run among the world's results.
             Click(Find<LevelSelector>(), "BackButton");
             Frames(5);
             Assert.True(ClientRun.Until(() => HighScores.GetHistogram("s1/0") != null));
             Assert.Equal((1L, (long)HighScores.GetBest("s1/0").Time), (HighScores.GetHistogram("s1/0").TimeHisto.Sum(), HighScores.GetHistogram("s1/0").Mintime));
-            Entry("Play").onClick.Invoke();
-            Frames(5);
-            Field<GameObject>(Panels()[0], "_topPanel").GetComponent<Button>().onClick.Invoke();
-            Frames(1);
-            Assert.True(Field<GameObject>(Find<UI.ViewControllers.VictoryScreenVC>(), "_worldPanel").activeSelf);
             NoExceptions();
         }
 

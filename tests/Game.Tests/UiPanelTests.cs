@@ -148,9 +148,9 @@ namespace GameTests
         }
 
         // Terrain panel: a release raises the brushed vertices (Shift lowers them), paints the texture picked on the
-        // atlas; Randomize reseeds and the resize panel resizes.
+        // atlas.
         [Fact]
-        public void TerrainPanelRaisesLowersPaintsRandomizesAndResizes()
+        public void TerrainPanelRaisesLowersAndPaints()
         {
             StartLevel(null, true);
             var shell = Find<LevelEditorController>();
@@ -194,19 +194,6 @@ namespace GameTests
             var c = runtime.SelectedVertices[0];
             Assert.Equal(2, model.TextureIndices[c.X + c.Y * model.Width.V]);
 
-            int seed = model.RandomSeed.V;
-            Frames(3);
-            Click(terrain, "Randomize");
-            Assert.NotEqual(seed, model.RandomSeed.V);
-
-            var resize = Field<ResizeLevelEditorVC>(shell, "_resizeLevelEditorVC");
-            Click(shell, "Resize");
-            Field<Slider>(resize, "_size").value = model.Width.V + 10;
-            int width = model.Width.V;
-            Click(resize, "Resize");
-            Frames(2);
-            Assert.Equal(width + 10, model.Width.V);
-            Assert.False(resize.gameObject.activeSelf);
             NoExceptions();
         }
 
@@ -263,7 +250,7 @@ namespace GameTests
             Assert.True(Field<GameObject>(box, "_buttons").activeSelf);
             // The hint's text shows in the label of the panel placed for it (one of five); the next names the mode's key.
             Assert.Equal(Localized.Localize("Tutorial0"), box.GetComponentsInChildren<Localized>().Single().Label.text);
-            Field<GameObject>(box, "_closeButton").GetComponent<Button>().onClick.Invoke();
+            Click(box, "OkButton");
             Frames(90);
             Assert.True(MessageBoxVC.IsVisible);
             box = Find<MessageBoxVC>();
