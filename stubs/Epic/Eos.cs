@@ -143,7 +143,9 @@ namespace Epic.OnlineServices
         internal static T Load<T>(string file) where T : new()
         {
             var path = Path.Combine(Folder(""), file);
-            return File.Exists(path) ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), Json) : new T();
+            // An unreadable file counts as absent.
+            try { return File.Exists(path) ? JsonSerializer.Deserialize<T>(File.ReadAllText(path), Json) : new T(); }
+            catch (JsonException) { return new T(); }
         }
 
         internal static void Save<T>(string file, T value)
