@@ -200,12 +200,14 @@ namespace Host
                 return promo;
             }).ToArray());
             var best = Add<BestFromWorkshop>();
-            // The promo banner is a button (its page), with a button for its level and arrows to the previous and next promo.
+            // The promo banner is a button (its page), with a button for its level, arrows to the previous and next promo
+            // and a row of page dots (a hidden dot template whose one child is its highlight).
             var banner = Add<PromoBanner>();
             Add<Button>(banner.gameObject).Wired(banner, nameof(banner.OnPromoClick));
             Add<Button>("LevelButton", banner).Wired(banner, nameof(banner.OnPromoLevelClick));
             banner.Set("_prevButton", Add<Button>("PrevButton", banner).Wired(banner, nameof(banner.OnPrevClick)))
-                .Set("_nextButton", Add<Button>("NextButton", banner).Wired(banner, nameof(banner.OnNextClick)));
+                .Set("_nextButton", Add<Button>("NextButton", banner).Wired(banner, nameof(banner.OnNextClick)))
+                .Set("_pageTemplate", Add<Transform>("PageTemplate", Add<Transform>("Pages", banner), false).Children(1));
             // The workshop page and its list items show ratings in rows of ten stars (five filled, five hollow); a list
             // item's button shows its level.
             var workshop = Add<Menu.Workshop.WorkshopMenu>(null, menu, false);

@@ -1,5 +1,8 @@
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Client;
 using Hull.Types;
 using Menu;
@@ -124,6 +127,40 @@ namespace GameTests
             Press("Confirm");
             Frames(3);
             Assert.NotNull(Find<LevelSelector>());
+            NoExceptions();
+        }
+
+        // A web server on a free loopback port that answers every request with the body.
+        static HttpListener Serve(string body, out int port)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var http = new HttpListener();
+            http.Prefixes.Add($"http://127.0.0.1:{port}/");
+            http.Start();
+            Task.Run(async () => { while (http.IsListening) (await http.GetContextAsync()).Response.Close(System.Text.Encoding.UTF8.GetBytes(body), false); });
+            return http;
+        }
+
+        // Promo banner: the environment's promo feed (served on loopback) holds two current entries; the banner shows two
+        // page dots with the first lit, and its Next arrow lights the second.
+        [Fact]
+        public void PromoBannerWithTwoEntriesShowsPageDotsAndNextLightsTheSecond()
+        {
+            using var server = Serve("{\"main\":[{\"id\":\"a\",\"img\":\"http://rail-game.example/a.png\",\"start\":1},{\"id\":\"b\",\"img\":\"http://rail-game.example/b.png\",\"start\":1}]}", out int port);
+            UnityHost.MapHost("rail-game.example", "127.0.0.1:" + port);
+            // A fresh run: an earlier test's failed fetch (unmapped host) leaves the banners' shared flag pending.
+            typeof(PromoBanner).GetField("_pending", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+            Load("MainMenu");
+            Assert.True(ClientRun.Until(() => Find<PromoBanner>() != null));
+            var banner = Find<PromoBanner>();
+            Transform[] Dots() => Field<Transform>(banner, "_pageTemplate").parent.Cast<Transform>().Where(d => d.gameObject.activeSelf).ToArray();
+            Assert.Equal(new[] { true, false }, Dots().Select(d => d.GetChild(0).gameObject.activeSelf));
+            Click(banner, "NextButton");
+            Frames(1);
+            Assert.Equal(new[] { false, true }, Dots().Select(d => d.GetChild(0).gameObject.activeSelf));
             NoExceptions();
         }
 
