@@ -29,6 +29,8 @@ namespace GameTests
             foreach (object holder in Pellaren.Vendors.DataHolders)
                 holder.GetType().GetField("_data", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(holder, null);
             UI.InputManager.ClearCaches();
+            // The promo banners' shared fetch flag starts clear, as in a new process.
+            typeof(Menu.PromoBanner).GetField("_pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Menu.AddonsMenu.WasVisible = false;
         }
 

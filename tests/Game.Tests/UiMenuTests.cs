@@ -146,10 +146,9 @@ namespace GameTests
         [Fact]
         public void PromoBannerWithTwoEntriesShowsPageDotsAndNextLightsTheSecond()
         {
-            using var server = Serve("{\"main\":[{\"id\":\"a\",\"img\":\"http://rail-game.example/a.png\",\"start\":1},{\"id\":\"b\",\"img\":\"http://rail-game.example/b.png\",\"start\":1}]}", out int port);
+            using var server = Serve("{\"main\":[{\"id\":\"a\",\"img\":\"http://rail-game.example/a.png\",\"start\":1},"
+                + "{\"id\":\"b\",\"img\":\"http://rail-game.example/b.png\",\"start\":1}]}", out int port);
             UnityHost.MapHost("rail-game.example", "127.0.0.1:" + port);
-            // A fresh run: an earlier test's failed fetch (unmapped host) leaves the banners' shared flag pending.
-            typeof(PromoBanner).GetField("_pending", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
             Load("MainMenu");
             Assert.True(ClientRun.Until(() => Find<PromoBanner>() != null));
             var banner = Find<PromoBanner>();
