@@ -227,7 +227,7 @@ namespace Host
                 workshop.Set(field, Add<Button>(field.TrimStart('_'), workshop).Wired(workshop, handler));
             GameObject WorkshopButton(string name, string handler) => Add<Button>(name, workshop).Wired(workshop, handler).gameObject;
             workshop.Set("_orderDropdown", Add<Dropdown>("OrderDropdown", workshop).Wired(workshop, nameof(workshop.OnOrderChange)))
-                .Set("_searchField", Add<InputField>("SearchField", workshop).Wired(workshop, nameof(workshop.OnSearchButtonClick)))
+                .Set("_searchField", Art(Add<InputField>("SearchField", workshop)))
                 .Set("_hidePlayed", Add<Toggle>("HidePlayed", workshop).Wired(workshop, nameof(workshop.OnHideLevelsChange)))
                 .Set("_unsubscribedButtons", new[] { WorkshopButton("SubscribeButton", nameof(workshop.OnSubscribeClick)) })
                 .Set("_subscribedButtons", new[] { WorkshopButton("UnsubscribeButton", nameof(workshop.OnUnsubscribeClick)), WorkshopButton("PlayButton", nameof(workshop.OnPlayClick)) })

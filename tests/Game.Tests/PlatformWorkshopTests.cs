@@ -196,6 +196,36 @@ namespace GameTests
             NoExceptions();
         }
 
+        // The workshop page's page field: clicked into, a page number typed and Enter pressed, that page shows (51 levels:
+        // the second holds one); the first-page button goes back.
+        [Fact]
+        public void PageFieldEnterShowsThatPage()
+        {
+            File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, "screenshot.png"), new byte[64]);
+            int published = 0;
+            for (int i = 1; i <= 51; i++)                       // one publishing at a time
+            {
+                Vendors.Workshop.UpdateItem(0, Folder, new string[0], "Line " + i, "", new[] { "level" }, (id, e, n) => published++, true);
+                Assert.True(Until(() => published == i));
+            }
+            Find(0);
+            Host.Scenes.Load("MainMenu");
+            UnityHost.Frames(3);
+            UnityEngine.Object.FindObjectsOfType<Menu.MainMenuItem>().Single(i => i.name == "Editor").GetComponent<Button>().onClick.Invoke();
+            var menu = UnityEngine.Object.FindObjectOfType<WorkshopMenu>();
+            var page = (InputField)typeof(WorkshopMenu).GetField("_currentPageField", Flags).GetValue(menu);
+            page.Select();
+            page.text = "2";
+            UnityHost.SetKey(KeyCode.Return, true);
+            UnityHost.Frames(2);
+            UnityHost.SetKey(KeyCode.Return, false);
+            Assert.Single(menu.GetComponentsInChildren<WorkshopListItem>());
+            ((Button)typeof(WorkshopMenu).GetField("_firstPageButton", Flags).GetValue(menu)).onClick.Invoke();
+            UnityHost.Frames(2);
+            Assert.Equal(("1", 50), (page.text, menu.GetComponentsInChildren<WorkshopListItem>().Length));
+            NoExceptions();
+        }
+
         // The listing asks Steam for 50 items a page until it has them all, and shows them only then.
         [Fact]
         public void ListingPagesThroughEveryItem()

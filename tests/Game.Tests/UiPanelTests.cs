@@ -37,7 +37,10 @@ namespace GameTests
             Press("SelectLeft");                               // the language row: English -> Russian
             Assert.Equal(Locale.Translation[Locale.Locales.Russian]["HotkeyPause"], label.Label.text);
             Press("Confirm");                                  // -> English
-            for (int i = 0; i < 4; i++) Press("SelectDown");
+            for (int i = 0; i < 3; i++) Press("SelectDown");
+            Press("SelectLeft");                               // the resolution row: 1920x1080 -> the mode below
+            Assert.Equal("1600x900@60Hz", Field<Text>(settings, "_resolutionHeight").text);
+            Press("SelectDown");
             Press("SelectRight");                              // the quality row: level 1 -> 2, applied at once
             Assert.Equal(2, QualitySettings.GetQualityLevel());
             for (int i = 0; i < 9; i++) Press("SelectDown");

@@ -41,7 +41,9 @@ namespace UnityEngine
         public static int height { get; internal set; } = 1080;
         public static bool fullScreen { get; set; } = true;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
+        // A few display modes at the current refresh rate, smallest first; the default screen is one of them.
+        public static Resolution[] resolutions => Array.ConvertAll(new[] { 1280, 1600, 1920, 2560 },
+            w => new Resolution { width = w, height = w * 9 / 16, refreshRate = currentResolution.refreshRate });
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
@@ -63,7 +65,7 @@ namespace UnityEngine
 
         internal static void EndFrame() { down.Clear(); up.Clear(); }
 
-        public static Vector3 mousePosition => Vector3.zero; // no pointer on this host
+        public static Vector3 mousePosition => new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); // a pointer nobody moves: the screen's centre
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
