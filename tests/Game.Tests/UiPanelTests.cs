@@ -156,7 +156,6 @@ namespace GameTests
         public void TerrainPanelRaisesLowersAndPaints()
         {
             StartLevel(null, true);
-            var shell = Find<LevelEditorController>();
             var terrain = Find<TerrainEditorController>();
             var model = Game.Model.TerrainModel;
             var runtime = Game.Runtime.LevelEditorRuntime;
