@@ -167,6 +167,16 @@ namespace GameTests
             NoExceptions();
         }
 
+        // The workshop page, opened from the main menu's Editor entry once the workshop items are reloaded.
+        WorkshopMenu OpenWorkshop()
+        {
+            Find(0);
+            Host.Scenes.Load("MainMenu");
+            UnityHost.Frames(3);
+            UnityEngine.Object.FindObjectsOfType<Menu.MainMenuItem>().Single(i => i.name == "Editor").GetComponent<Button>().onClick.Invoke();
+            return UnityEngine.Object.FindObjectOfType<WorkshopMenu>();
+        }
+
         // The workshop menu lists levels in the order chosen: the better rated first, then the newer first.
         [Fact]
         public void WorkshopListFollowsTheChosenOrder()
@@ -182,11 +192,7 @@ namespace GameTests
             bool voted = false;
             Find(ids[0]).UserVote.SetVote(Vote.Positive, v => voted = true);
             Assert.True(Until(() => voted));
-            Find(0);
-            Host.Scenes.Load("MainMenu");
-            UnityHost.Frames(3);
-            UnityEngine.Object.FindObjectsOfType<Menu.MainMenuItem>().Single(i => i.name == "Editor").GetComponent<Button>().onClick.Invoke();
-            var menu = UnityEngine.Object.FindObjectOfType<WorkshopMenu>();
+            var menu = OpenWorkshop();
             var order = (Dropdown)typeof(WorkshopMenu).GetField("_orderDropdown", Flags).GetValue(menu);
             foreach (var (choice, first) in new[] { (0, "Older"), (1, "Newer") })
             {
@@ -208,11 +214,7 @@ namespace GameTests
                 Vendors.Workshop.UpdateItem(0, Folder, new string[0], "Line " + i, "", new[] { "level" }, (id, e, n) => published++, true);
                 Assert.True(Until(() => published == i));
             }
-            Find(0);
-            Host.Scenes.Load("MainMenu");
-            UnityHost.Frames(3);
-            UnityEngine.Object.FindObjectsOfType<Menu.MainMenuItem>().Single(i => i.name == "Editor").GetComponent<Button>().onClick.Invoke();
-            var menu = UnityEngine.Object.FindObjectOfType<WorkshopMenu>();
+            var menu = OpenWorkshop();
             var page = (InputField)typeof(WorkshopMenu).GetField("_currentPageField", Flags).GetValue(menu);
             page.Select();
             page.text = "2";
