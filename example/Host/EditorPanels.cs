@@ -116,12 +116,14 @@ namespace Host
             Controls<Dropdown>(vc, resource, "_customResource").Wire(vc, nameof(vc.OnProductionRequirementsChange));
             Controls<Text>(vc, resource, "_customResourceLabel");
             Transform radius = Panel(vc, "_radiusSliderPanel", production);
-            Controls<BindedSlider>(vc, radius, "_radiusSlider");
+            var binded = Controls<BindedSlider>(vc, radius, "_radiusSlider")[0];
             Controls<BindedText>(vc, radius, "_radiusText");
             // The booster's reach in whole cells (the distance between object cells, ProductionsUpdater), up to the
             // largest level's side; a new production's radius is 20.
-            var radiusSlider = radius.GetComponentsInChildren<Slider>(true)[0];
+            var radiusSlider = binded.GetComponent<Slider>();
             (radiusSlider.wholeNumbers, radiusSlider.minValue, radiusSlider.maxValue) = (true, 1, MaxLevelSize);
+            // The booster's flags follow the radius once the binding has sent it (a scene call would run first).
+            binded.Slider.onValueChanged.AddListener(_ => vc.OnRadiusChange());
 
             Transform requirements = Panel(vc, "_productionRequirementPanel", vc);
             Rows<Toggle>(vc, requirements, "_productionRequirementToggle").Wire(vc, nameof(vc.OnProductionRequirementsChange));

@@ -39,8 +39,9 @@ namespace Host
                     Name = file != null ? Path.GetFileNameWithoutExtension(file) : "Untitled",
                 });
             }
-            // Each frame starts with the gamepad's state, as the input plug-in reads it before the game's Update.
-            for (int i = 0; i < frames; i++)
+            // Each frame starts with the gamepad's state, as the input plug-in reads it before the game's Update; the game's
+            // quit ends the frames.
+            for (int i = 0; i < frames && !UnityHost.QuitRequested; i++)
             {
                 Rewired.ReInput.NextFrame(UnityHost.FrameTime);
                 UnityHost.Frame();

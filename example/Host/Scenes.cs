@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Client;
 using Menu;
 using UI.ViewControllers;
@@ -66,7 +67,8 @@ namespace Host
 
         // The settings screen: a row for the gamepad on each control, the control calling the screen's handler for it as
         // the prefab wires it; six frame-rate choices (unlimited, 24, 30, 60, 120, 144), the interface scale from 0.5 to
-        // 1.5; last the reset-progress rows, which are buttons (reset, then confirm or cancel in its place).
+        // 1.5; then the reset-progress rows, which are buttons (reset, then confirm or cancel in its place), and last the
+        // Apply and Keep rows, also buttons.
         static SettingsVC Settings() => Prefab<SettingsVC>("SettingsVC", s =>
         {
             var rows = new List<SettingsItemVC>();
@@ -75,7 +77,8 @@ namespace Host
             {
                 var row = Add<SettingsItemVC>(field.TrimStart('_') + "Row", s);
                 var control = (T)Art(Add<T>(row.gameObject));
-                s.Set(field, control is Button ? control.gameObject : (object)control);
+                s.Set(field, control is Button && typeof(SettingsVC).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType == typeof(GameObject)
+                    ? control.gameObject : (object)control);
                 rows.Add(row.Set("_" + typeof(T).Name.ToLowerInvariant(), control));
                 handlers.Add((control, handler));
                 return control;
@@ -96,6 +99,9 @@ namespace Host
             foreach (var (button, handler) in new[] { ("_resetProgressButton", nameof(s.OnResetProgressButtonClick)),
                 ("_confirmResetButton", nameof(s.OnConfirmResetButtonClick)), ("_cancelResetButton", nameof(s.OnCancelResetButtonClick)) })
                 Row<Button>(button, handler);
+            // The Apply button (shown after a change) and the Keep button (shown while applied settings count down).
+            Row<Button>("_applyButton", nameof(s.OnApplyButtonClick));
+            var save = Row<Button>("_saveButton", nameof(s.OnSaveButtonClick));
             s.Set("_settingsItems", rows.ToArray());
             // The key rows' template (hidden, under the rows' parent): its primary and alternative key buttons start
             // waiting for a key.
@@ -107,12 +113,9 @@ namespace Host
             s.Set("_bindingsParent", bindings).Set("_bindingSettingsVC", binding);
             // Wired after the ranges are set: those are the prefab's data, not changes.
             foreach (var (control, handler) in handlers) control.Wired(s, handler);
-            // The Apply button (shown after a change by mouse), the Keep button (shown while applied settings count down)
-            // and its label, and the close button.
-            var apply = Add<Button>("ApplyButton", s, false).Wired(s, nameof(s.OnApplyButtonClick));
-            var save = Add<Button>("SaveButton", s, false).Wired(s, nameof(s.OnSaveButtonClick));
+            // The Keep button's label, and the close button.
             var close = Add<Button>("CloseButton", s).Wired(s, nameof(s.OnCLoseButtonClick));
-            s.Set("_applyButton", apply).Set("_saveButton", save).Set("_saveButtonLabel", Label(save, "SaveLabel", "SaveSettings")).Set("_closeButton", close.gameObject);
+            s.Set("_saveButtonLabel", Label(save, "SaveLabel", "SaveSettings")).Set("_closeButton", close.gameObject);
         });
 
         // The tutorial's hint box: a panel with its label for each placement (bottom left, bottom right, top left,
@@ -221,7 +224,7 @@ namespace Host
             }
             Stars(workshop).Set("_levelItemTemplate", ListItem("LevelItemTemplate", workshop));
             best.Set("_bestFromWorkshopTemplate", ListItem("BestFromWorkshopTemplate", best));
-            // The page's controls call it: the tabs, the order, the search field and its button, the hide-played filter,
+            // The page's controls call it: the tabs, the order, the search button, the hide-played filter,
             // the page buttons, the chosen level's buttons (subscribe while unsubscribed, unsubscribe and play while
             // subscribed, votes, world charts, comments), close and the level editor.
             foreach (var (field, handler) in new[] { ("_allLevelsButton", nameof(workshop.OnTabButtonClick)), ("_featuredLevelsButton", nameof(workshop.OnTabButtonClick)),
@@ -231,7 +234,6 @@ namespace Host
                 workshop.Set(field, Add<Button>(field.TrimStart('_'), workshop).Wired(workshop, handler));
             GameObject WorkshopButton(string name, string handler) => Add<Button>(name, workshop).Wired(workshop, handler).gameObject;
             workshop.Set("_orderDropdown", Add<Dropdown>("OrderDropdown", workshop).Wired(workshop, nameof(workshop.OnOrderChange)))
-                .Set("_searchField", Art(Add<InputField>("SearchField", workshop)))
                 .Set("_hidePlayed", Add<Toggle>("HidePlayed", workshop).Wired(workshop, nameof(workshop.OnHideLevelsChange)))
                 .Set("_unsubscribedButtons", new[] { WorkshopButton("SubscribeButton", nameof(workshop.OnSubscribeClick)) })
                 .Set("_subscribedButtons", new[] { WorkshopButton("UnsubscribeButton", nameof(workshop.OnUnsubscribeClick)),
@@ -244,16 +246,29 @@ namespace Host
         }
 
         // The victory screen: its own object is the screen that Show and Hide toggle (so its keys act only while it
-        // shows); three charts of ten bars and twelve labels (ten buckets, this run, the best), two lines with a label on
-        // the time, funds and realtime charts; five stars (time stars and challenges) and the three time stars; its
+        // shows); in its world panel three charts of ten bars and twelve labels (ten buckets, this run, the best), two
+        // lines with a label on the time, funds and realtime charts; five stars (time stars and challenges) and the three time stars; its
         // challenge fail marks are labels. Its start, continue, close, back and restart buttons (which Enter, Escape and
         // the gamepad click), the workshop level's like, dislike and comments, and the tabs (own results, the world's) call
         // it, as the scene wires them.
         static VictoryScreenVC Victory(Component parent, bool active)
         {
-            var victory = Add<VictoryScreenVC>(null, parent, active).Slots(10, "_timeBars", "_fundsBars", "_realtimeBars")
-                .Slots(12, "_timeLabels", "_fundsLabels", "_realtimeLabels").Slots(6, "_barLines", "_barLabels")
-                .Slots(5, "_filledStars").Slots(3, "_missionFilledStars");
+            var victory = Add<VictoryScreenVC>(null, parent, active).Slots(5, "_filledStars").Slots(3, "_missionFilledStars");
+            // The world panel holds the charts, each with a size that its bars' widths and its lines' heights scale by.
+            var world = Add<RectTransform>("WorldPanel", victory);
+            var (lines, lineLabels) = (new RectTransform[6], new UnityEngine.UI.Text[6]);
+            foreach (var (chart, k) in new[] { ("Time", 0), ("Funds", 1), ("Realtime", 2) })
+            {
+                var c = Add<RectTransform>(chart + "Chart", world);
+                c.sizeDelta = new Vector2(400, 200);
+                string field = "_" + chart.ToLowerInvariant();
+                victory.Set(field + "Bars", Enumerable.Range(0, 10).Select(i => Add<RectTransform>(chart + "Bar" + i, c)).ToArray())
+                    .Set(field + "Labels", Enumerable.Range(0, 12).Select(i => Add<UnityEngine.UI.Text>(chart + "Label" + i, c)).ToArray())
+                    .Set(field + "NoData", Add<RectTransform>(chart + "NoData", c).gameObject);
+                for (int j = k; j < 6; j += 3)
+                    lineLabels[j] = Add<UnityEngine.UI.Text>("Label", lines[j] = Add<RectTransform>(chart + (j < 3 ? "Run" : "Best") + "Line", c));
+            }
+            victory.Set("_worldPanel", world.gameObject).Set("_barLines", lines).Set("_barLabels", lineLabels);
             // The votes and comments sit in the workshop levels' panel, the user and world tabs in the tab bar.
             var workshop = Add<RectTransform>("WorkshopPanel", victory);
             var tabs = Add<RectTransform>("TabBar", victory);

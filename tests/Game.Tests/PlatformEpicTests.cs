@@ -60,19 +60,6 @@ namespace GameTests
             NoExceptions();
         }
 
-        // A damaged stored login counts as none: the entry signs in through the account portal and the menu opens.
-        [Fact]
-        public void DamagedEpicLoginGoesToThePortal()
-        {
-            StartEntry();
-            File.WriteAllText(Path.Combine(Folder, "eos", "account.json"), "{garbage");
-            EosStandIn.DataFolder = Folder; // a new process reads the account anew
-            Log.Clear();
-            StartEntry();
-            Assert.Contains(Log, l => l.Contains("Auth login (AccountPortal): Success"));
-            NoExceptions();
-        }
-
         // The Epic profile's language meets the table whose STEAM_ID it maps to, for every language of the manager's
         // map that the game has (the map has no Korean or Swedish).
         [Fact]

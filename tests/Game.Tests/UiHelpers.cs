@@ -32,6 +32,8 @@ namespace GameTests
             // The promo banners' shared fetch flag starts clear, as in a new process.
             typeof(Menu.PromoBanner).GetField("_pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             Menu.AddonsMenu.WasVisible = false;
+            Screen.SetResolution(1920, 1080, true);
+            UnityHost.QuitRequested = false;
         }
 
         void OnLog(string type, string text)

@@ -122,9 +122,14 @@ namespace GameTests
             Assert.Equal(new[] { ResourceType.Logs, ResourceType.Coal }, Game.Model.LevelObjectsModel.Productions[custom].RequiredResources);
 
             panel = Select(booster);
-            Field<BindedSlider>(panel, "_radiusSlider").GetComponent<Slider>().value = 12;
+            var radius = Field<BindedSlider>(panel, "_radiusSlider").GetComponent<Slider>();
+            radius.value = 12;
             Frames(1);
             Assert.Equal(12f, Game.Model.LevelObjectsModel.Productions[booster].Radius.V);
+            Assert.False(Game.Model.LevelObjectsModel.Productions[custom].Boostable.V);   // 14 cells away
+            radius.value = 30;
+            Frames(1);
+            Assert.True(Game.Model.LevelObjectsModel.Productions[custom].Boostable.V);
             NoExceptions();
         }
 

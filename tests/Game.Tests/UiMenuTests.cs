@@ -104,7 +104,8 @@ namespace GameTests
         }
 
         // Main menu by gamepad: each entry's action clicks it. Add-ons opens the add-on list (Cancel closes it), Editor the
-        // workshop page, Settings the settings screen (Cancel closes it), Play the seasons.
+        // workshop page, Settings the settings screen (Cancel closes it), Cancel held a second Exit (the host's run is told
+        // to stop), Play the seasons.
         [Fact]
         public void MainMenuGamepadActionsOpenTheirScreens()
         {
@@ -121,33 +122,33 @@ namespace GameTests
             Assert.NotNull(Find<UI.ViewControllers.SettingsVC>());
             Press("Cancel");
             Assert.Null(Find<UI.ViewControllers.SettingsVC>());
+            var player = Rewired.ReInput.players.GetPlayer(0);
+            player.SetButton("Cancel", true);                  // held a second: Exit
+            Frames(70);
+            player.SetButton("Cancel", false);
+            Assert.True(UnityHost.QuitRequested);
             Press("Confirm");
             Frames(3);
             Assert.NotNull(Find<LevelSelector>());
             NoExceptions();
         }
 
-        // A web server on a free loopback port that answers every request with the body.
-        static HttpListener Serve(string body, out int port)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var http = new HttpListener();
-            http.Prefixes.Add($"http://127.0.0.1:{port}/");
-            http.Start();
-            Task.Run(async () => { while (http.IsListening) (await http.GetContextAsync()).Response.Close(System.Text.Encoding.UTF8.GetBytes(body), false); });
-            return http;
-        }
-
         // Promo banner: the environment's promo feed (served on loopback) holds two current entries; the banner shows two
-        // page dots with the first lit, and its Next arrow lights the second.
+        // page dots with the first lit, its Next arrow lights the second, and a click opens the second's address.
         [Fact]
         public void PromoBannerWithTwoEntriesShowsPageDotsAndNextLightsTheSecond()
         {
-            using var server = Serve("{\"main\":[{\"id\":\"a\",\"img\":\"http://rail-game.example/a.png\",\"start\":1},"
-                + "{\"id\":\"b\",\"img\":\"http://rail-game.example/b.png\",\"start\":1}]}", out int port);
+            // The feed's server, on a free loopback port, answers every request with the feed.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using var server = new HttpListener();
+            server.Prefixes.Add($"http://127.0.0.1:{port}/");
+            server.Start();
+            byte[] feed = System.Text.Encoding.UTF8.GetBytes("{\"main\":[{\"id\":\"a\",\"img\":\"http://rail-game.example/a.png\",\"start\":1},"
+                + "{\"id\":\"b\",\"img\":\"http://rail-game.example/b.png\",\"url\":\"http://rail-game.example/b\",\"start\":1}]}");
+            Task.Run(async () => { while (server.IsListening) (await server.GetContextAsync()).Response.Close(feed, false); });
             UnityHost.MapHost("rail-game.example", "127.0.0.1:" + port);
             Load("MainMenu");
             Assert.True(ClientRun.Until(() => Find<PromoBanner>() != null));
@@ -157,6 +158,8 @@ namespace GameTests
             Click(banner, "NextButton");
             Frames(1);
             Assert.Equal(new[] { false, true }, Dots().Select(d => d.GetChild(0).gameObject.activeSelf));
+            banner.GetComponent<Button>().onClick.Invoke();
+            Assert.Contains("Log: OpenURL: http://rail-game.example/b", Log);
             NoExceptions();
         }
 

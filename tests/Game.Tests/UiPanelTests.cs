@@ -50,6 +50,15 @@ namespace GameTests
             Press("SelectLeft");                               // the interface scale row: 1 -> 0.95
             float scale = 0.95f * Screen.height / 2880f;
             Assert.Equal(scale, Field<CanvasScaler>(Find<MainManu>(), "_scaler").scaleFactor, 4);
+            Press("SelectDown");
+            Press("SelectDown");                               // past the reset row to Apply
+            Press("Confirm");
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
+            Press("SelectUp");                                 // Apply hid itself: from the first row up to Keep
+            Press("Confirm");
+            Frames(720);                                       // the countdown's time runs out
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
+            scale = 0.95f * Screen.height / 2880f;
 
             Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
             Field<Button>(pause, "_primaryButton").onClick.Invoke();
@@ -200,7 +209,7 @@ namespace GameTests
         }
 
         // Ratings popup: a level plate's Top button opens the results screen in ratings mode with the level's world
-        // histogram (bucket labels) and the player's best; a chart with no range shows "no data".
+        // histogram (bucket labels, a filled bucket's bar) and the player's best; a chart with no range shows "no data".
         [Fact]
         public void TopButtonShowsRatingsWithHistogramAndBest()
         {
@@ -209,7 +218,7 @@ namespace GameTests
             // The histogram as the score server sent it.
             var histograms = (System.Collections.Generic.Dictionary<string, HighScores.LevelHisto>)typeof(HighScores)
                 .GetField("Histograms", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            histograms[id] = new HighScores.LevelHisto { TimeHisto = new long[10], FundsHisto = new long[10], RealtimeHisto = new long[10], Mintime = 100, Maxtime = 1100 };
+            histograms[id] = new HighScores.LevelHisto { TimeHisto = new long[] { 0, 0, 4, 0, 0, 0, 0, 0, 0, 0 }, FundsHisto = new long[10], RealtimeHisto = new long[10], Mintime = 100, Maxtime = 1100 };
             try
             {
                 Load("LevelSelector");
@@ -225,6 +234,8 @@ namespace GameTests
                 Assert.Equal(InterfaceVC.FormatTime(150), labels[0].text);
                 Assert.Equal(InterfaceVC.FormatTime(300), labels[11].text);
                 Assert.False(Field<GameObject>(screen, "_timeNoData").activeSelf);
+                var bar = Field<RectTransform[]>(screen, "_timeBars")[2];             // the filled bucket's bar, in the world panel
+                Assert.True(bar.sizeDelta.x > 0 && bar.parent.parent.gameObject == Field<GameObject>(screen, "_worldPanel"));
                 Assert.True(Field<GameObject>(screen, "_fundsNoData").activeSelf);
                 Field<Button>(screen, "_closeButton").onClick.Invoke();
                 Frames(1);

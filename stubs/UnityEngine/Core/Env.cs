@@ -22,9 +22,9 @@ namespace UnityEngine
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
             : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
-        // No browser to open and no player to close on this host.
-        public static void OpenURL(string url) { }
-        public static void Quit() { }
+        // The system browser's part: the address is logged. Quit asks the host to end its run (UnityHost.QuitRequested).
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+        public static void Quit() => UnityHost.QuitRequested = true;
     }
 
     public struct Resolution

@@ -12,6 +12,9 @@ namespace UnityEngine
     {
         static readonly object logLock = new object();
 
+        // Set by Application.Quit: the host stops running frames.
+        public static bool QuitRequested { get; set; }
+
         // Frames: a fixed step in seconds (scaled by Time.timeScale for game time).
         public static float FrameTime { get; set; } = 1f / 60f;
         public static void Frame() => Engine.Frame(FrameTime, FrameTime);

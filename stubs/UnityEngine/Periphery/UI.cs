@@ -216,7 +216,7 @@ namespace UnityEngine.UI
 
         public string text { get => m_Text; set => SetText(value, true); }
         public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
-        // The field the event system has selected (Select, a click into it) has the keyboard focus.
+        // The field the event system has selected (Select) has the keyboard focus.
         public bool isFocused => EventSystem.current && EventSystem.current.currentSelectedGameObject == gameObject;
         public SubmitEvent onEndEdit { get; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
