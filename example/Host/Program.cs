@@ -1,7 +1,8 @@
 // The start: `dotnet run --project example/Host -- <scene> [level file] [frames]` registers the scenes, loads the named
 // one (EOSEntry, MainMenu, LevelSelector as the menu's Play opens it, WorkshopFetcher, Prefabs; LevelLoader plays a
 // level as the editor's test play does, Editor edits one, from the file or else a new untitled level), runs the frames
-// (default 600) and prints what the game logs and, for a level, a summary of the model, else the active scene's name.
+// (default 600; the game's quit ends them sooner) and prints what the game logs and, for a level, a summary of the
+// model, else the active scene's name.
 using System;
 using System.IO;
 using Client;
@@ -39,8 +40,7 @@ namespace Host
                     Name = file != null ? Path.GetFileNameWithoutExtension(file) : "Untitled",
                 });
             }
-            // Each frame starts with the gamepad's state, as the input plug-in reads it before the game's Update; the game's
-            // quit ends the frames.
+            // Each frame starts with the gamepad's state, as the input plug-in reads it before the game's Update.
             for (int i = 0; i < frames && !UnityHost.QuitRequested; i++)
             {
                 Rewired.ReInput.NextFrame(UnityHost.FrameTime);

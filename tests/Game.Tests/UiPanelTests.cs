@@ -19,8 +19,9 @@ namespace GameTests
     public class UiPanelTests : UiTestBase
     {
         // Settings screen by gamepad, opened by the menu's Settings action: a row's control steps and its option is stored
-        // and applied (another language shows at once in the open labels, the frame rate, the menu's interface scale); a
-        // key rebound on its row is saved by name (the key leaves the action that had it) and InputManager reads it back.
+        // and applied (another language shows at once in the open labels, the frame rate, the menu's interface scale; the
+        // resolution by its Apply row, kept by the Keep row past the countdown); a key rebound on its row is saved by
+        // name (the key leaves the action that had it) and InputManager reads it back.
         // After a restart the menu and a fresh settings screen read all back; the menu sets only the unset default keys.
         [Fact]
         public void SettingsSaveOptionsAndReboundKeys()
@@ -58,7 +59,7 @@ namespace GameTests
             Press("Confirm");
             Frames(720);                                       // the countdown's time runs out
             Assert.Equal((1600, 900), (Screen.width, Screen.height));
-            scale = 0.95f * Screen.height / 2880f;
+            scale = 0.95f * Screen.height / 2880f;             // the interface scale follows the screen's height
 
             Assert.Equal("Space", Field<Text>(pause, "_primaryText").text);
             Field<Button>(pause, "_primaryButton").onClick.Invoke();

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the part only the host program and the tests use (no Unity counterpart). It runs
 // frames, registers scenes, asset bundles and resources, wires events, sets input and the data folder, maps host
-// names, and receives the log.
+// names, receives the log and is told of the game's quit.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
