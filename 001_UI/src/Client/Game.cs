@@ -218,10 +218,11 @@ namespace Client
             BindedComponent.ModelObserver = _modelObserver;
 
             // The level counts as electrified if any production makes electricity, by its prefab
-            // default or by its per-level override. Each production needs a matching object and a
-            // ProductionObject prefab.
+            // default or by its per-level override. Each production needs a matching object; its
+            // prefab, when available locally, must be a ProductionObject prefab.
             Elecrificated = model.LevelObjectsModel.Productions.Any(p =>
-                Prefabs.LevelObjects[model.LevelObjectsModel.Objects[p.Key].PrefabId.V].GetComponent<World.ProductionObject>().Parameters.ProducingResource == ResourceType.Electricity
+                (Prefabs.LevelObjects.ContainsKey(model.LevelObjectsModel.Objects[p.Key].PrefabId.V)
+                    && Prefabs.LevelObjects[model.LevelObjectsModel.Objects[p.Key].PrefabId.V].GetComponent<World.ProductionObject>().Parameters.ProducingResource == ResourceType.Electricity)
                 || p.Value.ProducingResource.V == ResourceType.Electricity);
 
             _controller = new Server.TVController(model, _actionSender);
