@@ -50,9 +50,9 @@ namespace Client
         {
             // Scales acceleration from full at one wagon down to EngineAccelerationFullLoad at the
             // maximum. For example, 3 of 5 wagons gives a factor of lerp(1, 0.75, 0.5) = 0.875.
-            // When the maximum is 1 the divisor is zero; Mathf.Lerp clamps its factor, so the
-            // result depends on the sign of the numerator.
-            return p.Acceleration * Mathf.Lerp(1, EngineAccelerationFullLoad, (vagonsCount - 1f) / (GetMaxVagons(p) - 1f));
+            // One wagon always gives full acceleration, also when the maximum is 1 and the
+            // divisor would be zero.
+            return p.Acceleration * Mathf.Lerp(1, EngineAccelerationFullLoad, vagonsCount == 1 ? 0f : (vagonsCount - 1f) / (GetMaxVagons(p) - 1f));
         }
 
         public float EngineDecelerationMultiplier = 2;
