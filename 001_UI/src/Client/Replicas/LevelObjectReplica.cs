@@ -531,6 +531,8 @@ namespace Client.Replicas
             }
             while(construct.normalizedTime < 1f);
 
+            Pool.Destroy(construction);
+
         }
 
         /// <summary>
