@@ -176,10 +176,10 @@ namespace Client.Runtime
                         // every object sharing its link id.
                         Vector2I delta = (max - min).Clamped();
 
-                        // This returns from the whole method, not just this object, so later
-                        // objects and the rail refunds are skipped and no notification is sent.
+                        // This skips only this object, so later objects, the rail refunds and
+                        // the notification still run.
                         if (delta.X == 0 && delta.Y == 0)
-                            return;
+                            continue;
 
                         GamepadController
                             .RegisterSelectable(GamepadController.SelectionMode.Destroying,
