@@ -59,67 +59,67 @@ namespace Client
 			if (save.AvailableLevels.All(l => l.Bundle != "s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "dlc1s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "dlc1s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "dlc2s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "dlc2s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "ugc1s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "ugc1s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "ugc2s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "ugc2s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "ugc3s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "ugc3s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "ugc4s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "ugc4s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "ugc5s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "ugc5s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "ugc6s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "ugc6s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "dlc3s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "dlc3s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "dlc4s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "dlc4s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "dlc5s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "dlc5s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 			if (save.AvailableLevels.All(l => l.Bundle != "dlc6s1"))
 			{
 				save.AvailableLevels.Add(new LevelIndex { Bundle = "dlc6s1" });
-				save.Commit();
+				save.Commit(slot);
 			}
 
 			return save;
