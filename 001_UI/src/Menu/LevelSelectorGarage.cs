@@ -237,8 +237,8 @@ namespace Menu
             
             // Layout with 4 variants per epoch (24 entries), expanded to a stride of 10. The
             // stored absolute selection for epoch n moves from base 4n to base 10n, for example
-            // epoch 2 moves 8 to 20, which is a +12 shift (20 + 30 - 8 = 42 with the default 20
-            // gives the new base). The defaults passed here differ from the old bases.
+            // epoch 2 moves 8 to 20, which is a +12 shift (8 + 20 - 8 = 20 with the default 8
+            // gives the new base). The defaults passed here are the old bases.
             if (achieved.Length == epochs * 4)
             {
                 // multigenerational save content level refactoring 1
@@ -251,12 +251,12 @@ namespace Menu
                 saveAchieved = true;
                 achieved = convertedAchieved;
                 
-                Client.PersistentData.SetInt("EnginePrefab0",  Client.PersistentData.GetInt("EnginePrefab0",  0 +  0)  + totalVariants);
-                Client.PersistentData.SetInt("EnginePrefab1",  Client.PersistentData.GetInt("EnginePrefab1",  totalVariants) + 20 - 4);
-                Client.PersistentData.SetInt("EnginePrefab2",  Client.PersistentData.GetInt("EnginePrefab2",  20) + 30 - 8);
-                Client.PersistentData.SetInt("EnginePrefab3",  Client.PersistentData.GetInt("EnginePrefab3",  30) + 40 - 12);
-                Client.PersistentData.SetInt("EnginePrefab4",  Client.PersistentData.GetInt("EnginePrefab4",  40) + 50 - 16);
-                Client.PersistentData.SetInt("EnginePrefab5",  Client.PersistentData.GetInt("EnginePrefab5",  50) + 60 - 20);
+                Client.PersistentData.SetInt("EnginePrefab0",  Client.PersistentData.GetInt("EnginePrefab0",  0 +  0)  + 0);
+                Client.PersistentData.SetInt("EnginePrefab1",  Client.PersistentData.GetInt("EnginePrefab1",  4) + 10 - 4);
+                Client.PersistentData.SetInt("EnginePrefab2",  Client.PersistentData.GetInt("EnginePrefab2",  8) + 20 - 8);
+                Client.PersistentData.SetInt("EnginePrefab3",  Client.PersistentData.GetInt("EnginePrefab3",  12) + 30 - 12);
+                Client.PersistentData.SetInt("EnginePrefab4",  Client.PersistentData.GetInt("EnginePrefab4",  16) + 40 - 16);
+                Client.PersistentData.SetInt("EnginePrefab5",  Client.PersistentData.GetInt("EnginePrefab5",  20) + 50 - 20);
             }
 
             // Layout with 3 variants per epoch (18 entries), converted in the same way with old
@@ -274,12 +274,12 @@ namespace Menu
                 saveAchieved = true;
                 achieved = convertedAchieved;
 
-                Client.PersistentData.SetInt("EnginePrefab0",  Client.PersistentData.GetInt("EnginePrefab0",  0 +  0)  + totalVariants);
-                Client.PersistentData.SetInt("EnginePrefab1",  Client.PersistentData.GetInt("EnginePrefab1",  totalVariants) + 20 - 3);
-                Client.PersistentData.SetInt("EnginePrefab2",  Client.PersistentData.GetInt("EnginePrefab2",  20) + 30 - 6);
-                Client.PersistentData.SetInt("EnginePrefab3",  Client.PersistentData.GetInt("EnginePrefab3",  30) + 40 - 9);
-                Client.PersistentData.SetInt("EnginePrefab4",  Client.PersistentData.GetInt("EnginePrefab4",  40) + 50 - 12);
-                Client.PersistentData.SetInt("EnginePrefab5",  Client.PersistentData.GetInt("EnginePrefab5",  50) + 60 - 15);
+                Client.PersistentData.SetInt("EnginePrefab0",  Client.PersistentData.GetInt("EnginePrefab0",  0 +  0)  + 0);
+                Client.PersistentData.SetInt("EnginePrefab1",  Client.PersistentData.GetInt("EnginePrefab1",  3) + 10 - 3);
+                Client.PersistentData.SetInt("EnginePrefab2",  Client.PersistentData.GetInt("EnginePrefab2",  6) + 20 - 6);
+                Client.PersistentData.SetInt("EnginePrefab3",  Client.PersistentData.GetInt("EnginePrefab3",  9) + 30 - 9);
+                Client.PersistentData.SetInt("EnginePrefab4",  Client.PersistentData.GetInt("EnginePrefab4",  12) + 40 - 12);
+                Client.PersistentData.SetInt("EnginePrefab5",  Client.PersistentData.GetInt("EnginePrefab5",  15) + 50 - 15);
 
             }
 
