@@ -76,7 +76,7 @@ namespace Menu.Workshop
 	        {
                 // The callback may arrive after this object is destroyed, so the Unity null check
                 // guards the write.
-                if (_label)
+                if (_label && _info == info)
                 {
                     _label.SetParameters(info.Title, authorName);
                 }
@@ -88,7 +88,7 @@ namespace Menu.Workshop
 
             info.Preview.GetTexture(texture =>
             {
-                if (_preview)
+                if (_preview && _info == info)
                 {
                     _preview.texture = (Texture) texture;
                 }
