@@ -594,7 +594,7 @@ namespace Pellaren.Env.Epic
 
                 // The lookup is by exact key, so a code with a region suffix or different case
                 // does not match.
-                if (_userInfo != null && localeMap.TryGetValue(_userInfo.PreferredLanguage, out var v))
+                if (_userInfo != null && _userInfo.PreferredLanguage != null && localeMap.TryGetValue(_userInfo.PreferredLanguage, out var v))
                 {
                     return v;
                 }
