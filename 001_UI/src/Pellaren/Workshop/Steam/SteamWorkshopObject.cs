@@ -259,9 +259,13 @@ namespace Pellaren.Workshop.Steam
             _remoteStorageUnsubscribePublishedFileResult.Dispose();
             _remoteStorageUnsubscribePublishedFileResult = null;
 
-            // On an I/O failure the callback is never invoked and the subscription cache is kept.
+            // On an I/O failure the callback receives an error and the subscription cache is kept.
             if (ioFailure)
             {
+                if (_unsubscribeCallback != null)
+                {
+                    _unsubscribeCallback("Unsubscribing on workshop item failed with an I/O failure.");
+                }
                 return;
             }
             _subscribedLevels = null;
@@ -278,6 +282,10 @@ namespace Pellaren.Workshop.Steam
 
             if (ioFailure)
             {
+                if (_subscribeCallback != null)
+                {
+                    _subscribeCallback("Subscribing on workshop item failed with an I/O failure.");
+                }
                 return;
             }
             _subscribedLevels = null;
