@@ -95,10 +95,14 @@ namespace Pellaren.Workshop.Steam
             var publishedFileId = new PublishedFileId_t(id);
 
             // Content is staged under the temporary cache in a folder named by the id. Files from
-            // an earlier upload of the same id stay there and are uploaded again.
+            // an earlier upload of the same id are cleared before staging.
             var workshopDirectory = Path.Combine(Application.temporaryCachePath, publishedFileId.m_PublishedFileId.ToString());
             try
             {
+                if (Directory.Exists(workshopDirectory))
+                {
+                    Directory.Delete(workshopDirectory, true);
+                }
                 Directory.CreateDirectory(workshopDirectory);
 
                 foreach (var fileName in _files)
