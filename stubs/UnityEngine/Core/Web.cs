@@ -136,6 +136,7 @@ namespace UnityEngine.Networking
     {
         readonly string url, method;
         public DownloadHandler downloadHandler { get; set; }
+        public string error { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
@@ -150,6 +151,7 @@ namespace UnityEngine.Networking
             Web.Complete(Web.Fetch(url, method, null), (data, err) =>
             {
                 downloadHandler?.Receive(data);
+                error = err;
                 op.Complete();
             });
             return op;

@@ -70,13 +70,19 @@ namespace Pellaren.Workshop.Steam
             var dlHandler = new DownloadHandlerBuffer();
             www.downloadHandler = dlHandler;
 
-            // Runs later on the main thread. A network error still reaches LoadImage with whatever
-            // data arrived; only exceptions are swallowed, and in that case the callback is never
-            // called.
+            // Runs later on the main thread. A network error or error status passes null to the
+            // callback without caching; only exceptions are swallowed, and in that case the callback
+            // is never called.
             www.SendWebRequest().completed += op =>
             {
                 try
                 {
+                    if (!string.IsNullOrEmpty(www.error))
+                    {
+                        callback(null);
+                        return;
+                    }
+
                     var data = dlHandler.data;
                     var texture = new Texture2D(1, 1);
                     texture.LoadImage(data);
