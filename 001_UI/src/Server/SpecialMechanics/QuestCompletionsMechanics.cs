@@ -87,6 +87,8 @@ namespace Server.SpecialMechanics
             {
                 Debug.LogError(e);
                 Debug.LogError("City Id is not set correctly for Quest Completions Mechanics");
+                _cityModels = new CityModel[0];
+                _targetLevelObjects = new List<LevelObjectModel[]>();
             }
         }
     }
