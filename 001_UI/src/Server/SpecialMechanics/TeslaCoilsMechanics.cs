@@ -186,13 +186,15 @@ namespace Server.SpecialMechanics
                 _lightning = model.LevelObjectsModel.Objects
                     .Filter(kvp => kvp.Value.SpecialObjectId.V == 2).Map(kvp => kvp.Value).First();
                 // The level parameter is a whole number of seconds; a non-integer string throws
-                // and leaves earlier fields set.
+                // and leaves the mechanic idle.
                 _interval = int.Parse(model.GeneralModel.SpecialMechanicParameters.V);
                 _nextTime = _interval;
             }
             catch
             {
                 //maybe this mechanic is used by another level, or parameters are wrong.
+                _coils = null;
+                _lightning = null;
             }
         }
     }
