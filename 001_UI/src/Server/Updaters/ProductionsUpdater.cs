@@ -23,8 +23,7 @@ namespace Server.Updaters
 	{
 		/// <summary>
 		/// Production ids ordered so boosters run first, then electricity producers, then the rest.
-		/// Rebuilt only when the production count changes, so a swap that keeps the count keeps the
-		/// old order.
+		/// Rebuilt whenever the set of production ids changes.
 		/// </summary>
 		List<string>				_sortedKeys;
 		
@@ -41,7 +40,19 @@ namespace Server.Updaters
 				// Boosters are sorted first so that BoostValue on their neighbours is already
 				// updated when those neighbours advance in the same tick. Electricity producers
 				// come next so their output is settled before consumers check IsEnergized.
-				if (_sortedKeys == null || _sortedKeys.Count != productionModels.Count)
+				var keysChanged = _sortedKeys == null || _sortedKeys.Count != productionModels.Count;
+				if (!keysChanged)
+				{
+					foreach (var pair in productionModels)
+					{
+						if (!_sortedKeys.Contains(pair.Key))
+						{
+							keysChanged = true;
+							break;
+						}
+					}
+				}
+				if (keysChanged)
 				{
 					_sortedKeys = productionModels.Keys.ToList(false);
 					_sortedKeys.Sort((a, b) =>
