@@ -1459,7 +1459,8 @@ namespace Server.Updaters
       // Payment is for the vagons actually used by quests. All connected cities, with or without
       // quests, receive the payment into their funds.
       var delivered2 = PayForDeliver(controller, model, trainModel, trainModel.RewardedVagonsCount.V - leftBehind, productionLevelObject.Id.V);
-      ChallengesUpdater.TriggerEvent(model, ChallengeEventType.TrainDelivered, 1);
+      if (delivered)
+        ChallengesUpdater.TriggerEvent(model, ChallengeEventType.TrainDelivered, 1);
 
       foreach (var pair in connectedCities)
       {
