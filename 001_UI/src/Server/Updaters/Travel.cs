@@ -32,10 +32,11 @@ namespace Server.Updaters
         public ElectricityUpdater()
         {
             // The worker thread is static and started by the first instance only. Later instances
-            // reuse it, and nothing here ever stops it.
+            // reuse it. Nothing here stops it; as a background thread it ends with the program.
             if (_thread == null)
             {
                 _thread = new System.Threading.Thread(RecalculateEnergizedThread);
+                _thread.IsBackground = true;
                 _thread.Start();
             }
         }
