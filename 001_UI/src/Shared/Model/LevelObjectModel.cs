@@ -80,8 +80,8 @@ namespace Shared.Model
     public void Set(LevelObjectModel other)
     {
       Id.V = other.Id.V;
-      // PrefabId is written directly, so the cached parameters are not cleared here.
-      PrefabId.V = other.PrefabId.V;
+      // PrefabId is written through SetPrefabId, so the cached parameters are cleared here.
+      SetPrefabId(other.PrefabId.V);
       Cell.V = other.Cell.V;
       Offset.V = other.Offset.V;
       Rotation.V = other.Rotation.V;
