@@ -60,7 +60,7 @@ namespace Shared.Model.Utils
 				// At 90 degrees the strip is the column just west of the origin, so rails there
 				// run north and south.
 				start = origin + new Vector2I(-1, 0);
-				end = origin + new Vector2I(-1, parameters.Height);
+				end = origin + new Vector2I(-1, parameters.Width);
 				railsMask = (Direction.S | Direction.N);
 				return;
 			}
@@ -73,8 +73,8 @@ namespace Shared.Model.Utils
 			}
 			if (Mathf.Abs(rotation - 270f) < Mathf.Epsilon)
 			{
-				start = origin + new Vector2I(parameters.Width, 0);
-				end = origin + new Vector2I(parameters.Width, parameters.Height);
+				start = origin + new Vector2I(parameters.Height, 0);
+				end = origin + new Vector2I(parameters.Height, parameters.Width);
 				railsMask = (Direction.S | Direction.N);
 				return;
 			}
