@@ -295,9 +295,9 @@ namespace Shared.Model.Utils
 							Vector2I extent = (max - min).Clamped();
 							if (extent.X == 0 && extent.Y == 0)
 							{
-								// This return leaves the method, so all later objects and the
-								// advanced bridges are skipped.
-								return;
+								// A group within a single cell has no span, so it is skipped
+								// and the remaining objects are still processed.
+								continue;
 							}
 							RailsModelUtils.RecalculateBridge(model, min, max, isTunnel);
 						}
