@@ -28,9 +28,9 @@ namespace UI.Controllers.LevelEditor
 
             UInt64 currentUserId = Pellaren.Vendors.Workshop.CurrentUserId;
             UInt64 authorSteamId = Game.Model.GeneralModel.AuthorSteamId.V;
-            // A republish, or a level that has no author yet, is claimed by the current user and
-            // given a fresh item.
-            if (_republish || (authorSteamId == 0 && authorSteamId != currentUserId))
+            // A republish, or a level not authored by the current user, is claimed by the current
+            // user and given a fresh item.
+            if (_republish || authorSteamId != currentUserId)
             {
                 Game.Model.GeneralModel.AuthorSteamId.V = currentUserId;
                 Game.Model.GeneralModel.PublishedFileId.V = 0;
@@ -54,6 +54,7 @@ namespace UI.Controllers.LevelEditor
             if (id == 0)
             {
                 Debug.Log(error);
+                Fail(error);
                 return;
             }
             Game.Model.BeginUpdate();
@@ -112,6 +113,8 @@ namespace UI.Controllers.LevelEditor
             if (id == 0)
             {
                 Debug.Log(error);
+                Fail(error);
+                return;
             }
             ResolveDependencies(id);
         }
