@@ -136,11 +136,16 @@ namespace UI.LevelEditor
 		}
 
 		/// <summary>
-		/// Options are appended on every enable, and nothing here clears them. The dropdowns are
-		/// expected to start empty, otherwise indices stop matching _resourceValues.
+		/// Options are cleared and rebuilt on every enable, so indices keep matching
+		/// _resourceValues.
 		/// </summary>
 		protected override void OnEnable()
 		{
+			foreach (var dropdown in _questResources.Concat(_productionRequirementValue).Concat(new[] { _customResource }))
+			{
+				dropdown.options.Clear();
+			}
+
 			foreach (var iterator in _resourceValues)
 			{
 				var option = iterator.ToString();
