@@ -81,7 +81,7 @@ namespace UI.LevelEditor
 
                 if (_content.activeSelf)
                 {
-                    StartCoroutine(FillPreviews());
+                    _authorPending = StartCoroutine(FillPreviews());
                 }
             }
         }
@@ -101,8 +101,10 @@ namespace UI.LevelEditor
             if (_authorPending != null)
             {
                 StopCoroutine(_authorPending);
+                _authorPending = null;
             }
 
+            IsPending = false;
             RemoveChildren();
         }
 
