@@ -429,7 +429,15 @@ namespace UI.ViewControllers
 					var c0 = Color.white;
 					var c1 = new Color(1f, 1f, 1f, 0f);
 					
-					if (this._transitionRoutine != null) StopCoroutine(this._transitionRoutine);
+					if (this._transitionRoutine != null)
+					{
+						StopCoroutine(this._transitionRoutine);
+
+						// Завершаем прерванную анимацию панели сразу в конечное положение
+						bool isDispatched = trainModel.Engine.IsDispatched.V;
+						this._trainPanel.anchoredPosition = new Vector2(isDispatched ? TrainPanelDispatchedOffset : 0, this._trainPanel.anchoredPosition.y);
+						this._buttonPanel.alpha = isDispatched ? 0 : 1;
+					}
 					
 					this._transitionRoutine = StartCoroutine(new Tweener(
 						0.5f,
