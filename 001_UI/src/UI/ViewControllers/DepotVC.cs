@@ -143,6 +143,10 @@ namespace UI.ViewControllers
 			{
 				this._addTrainTransform.gameObject.SetActive(false);
 			}
+			else
+			{
+				this._addTrainTransform.gameObject.SetActive(true);
+			}
 		}
 
 		private void Update()
