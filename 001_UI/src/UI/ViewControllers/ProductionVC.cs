@@ -229,7 +229,7 @@ namespace UI.ViewControllers {
                 _paidDrivethroughIcon.gameObject.SetActive(isSpecialPayThroughdive);
                 _marketLabel.gameObject.SetActive(isSpecialPayThroughdive || isIncrementalSpecialPayThroughdive ||
                                                   isSpecialMarket && !productionModel.Incomplete.V);
-                _mainIcon.gameObject.SetActive(!isSpecialPayThroughdive);
+                _mainIcon.gameObject.SetActive(!isSpecialPayThroughdive && !isIncrementalSpecialPayThroughdive);
                 _counter.gameObject.SetActive(false);
             }
             if (isIncrementalSpecialPayThroughdive != _incrementalPaidDrivethroughIcon.gameObject.activeSelf ||
@@ -237,7 +237,7 @@ namespace UI.ViewControllers {
                 _incrementalPaidDrivethroughIcon.gameObject.SetActive(isIncrementalSpecialPayThroughdive);
                 _marketLabel.gameObject.SetActive(isSpecialPayThroughdive || isIncrementalSpecialPayThroughdive ||
                                                   isSpecialMarket && !productionModel.Incomplete.V);
-                _mainIcon.gameObject.SetActive(!isIncrementalSpecialPayThroughdive);
+                _mainIcon.gameObject.SetActive(!isSpecialPayThroughdive && !isIncrementalSpecialPayThroughdive);
                 _counter.gameObject.SetActive(false);
             }
 
@@ -394,7 +394,7 @@ namespace UI.ViewControllers {
                 // Bounded search: at most StoredResources.Count × slot count steps per stored
                 // item, so a resource matching no slot is dropped instead of looping forever. With
                 // zero slots the bound is 0 and the loop body never runs.
-                while (j++ <= productionModel.StoredResources.Count * _requiredResourceValues.Length) {
+                while (j++ < productionModel.StoredResources.Count * _requiredResourceValues.Length) {
                     i++;
                     if (i >= _requiredResourceValues.Length) i = 0;
                     if (rt == _requiredResourceVCs[i].ResourceType) {
