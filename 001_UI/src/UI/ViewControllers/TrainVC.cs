@@ -75,7 +75,7 @@ public class TrainVC : MonoBehaviour, ISelectableWithGamepad
             _reward.text = MoneyUtils.FormatCurrency(value);
         }
 
-        if (force || trainModel.IsStopped.IsChanged || trainModel.Speed.IsChanged || trainModel.ForceReverse.IsChanged)
+        if (force || trainModel.IsStopped.IsChanged || trainModel.Speed.IsChanged || trainModel.ForceReverse.IsChanged || trainModel.Vagons.Any(vagon => vagon.IsDispatched.IsChanged))
         {
             // Reverse needs a stopped, almost still train (speed under 0.125) with every vagon
             // dispatched and no reverse in progress.
