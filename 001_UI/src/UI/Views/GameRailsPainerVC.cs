@@ -176,6 +176,7 @@ namespace UI.Views
 
 			if(wholeCell)
 			{
+				HashSet<int> countedLinkIds = new HashSet<int>();
 				foreach(LevelObjectModel objectModel in LevelObjectModelUtils.GetObjectsOnCell(Game.Model, Game.Controller, cell))
 				{
 					LevelObjectParameters objectParameters = objectModel.GetParameters(Game.Controller);
@@ -190,6 +191,10 @@ namespace UI.Views
 					int objectLinkedObjectsId = objectModel.LinkedObjectsId.V;
 					if(objectLinkedObjectsId > 0)
 					{
+						if(!countedLinkIds.Add(objectLinkedObjectsId))
+						{
+							continue;
+						}
 						foreach(KeyValuePair<string, LevelObjectModel> pair in Game.Model.LevelObjectsModel.Objects)
 						{
 							if(pair.Value.LinkedObjectsId.V == objectLinkedObjectsId)
@@ -198,8 +203,8 @@ namespace UI.Views
 								price += objectParameters.DestroyFeeChecked(pair.Value);
 							}
 						}
-						// If several objects on the cell share one link id, that group's fees are
-						// added once for each of them.
+						// Each linked group is added once per cell, however many of its objects
+						// lie on it.
 						continue;
 					}
 
