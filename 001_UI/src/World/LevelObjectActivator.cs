@@ -576,11 +576,11 @@ namespace World
                     foreach (Direction direction in Direction.All4)
                     {
                         Vector2I checkCell = parentCell + direction.Delta;
-                        // Neighbours are clamped to the inclusive range 0..Width and 0..Height, so
-                        // a cell on the edge maps back onto an edge coordinate rather than leaving
-                        // the map.
-                        checkCell.X = Mathf.Clamp(checkCell.X, 0, terrain.Width.V);
-                        checkCell.Y = Mathf.Clamp(checkCell.Y, 0, terrain.Height.V);
+                        // Neighbours are clamped to the inclusive range 0..Width-1 and 0..Height-1,
+                        // so a cell on the edge maps back onto an edge coordinate rather than
+                        // leaving the map.
+                        checkCell.X = Mathf.Clamp(checkCell.X, 0, terrain.Width.V - 1);
+                        checkCell.Y = Mathf.Clamp(checkCell.Y, 0, terrain.Height.V - 1);
                         if (isUp)
                         {
                             if (TerrainModelUtils.GetLevel(terrain, checkCell.X, checkCell.Y) >= level && _cells.Add(checkCell))
