@@ -72,7 +72,7 @@ namespace Replicator.Implementation.Controller
 
         public void ActionReceived(IAction action, IClient client)
         {
-            if (_immediateActionExecution && !_sending)
+            if (_immediateActionExecution && !_sending && _currentAction == null)
             {
                 _model.BeginUpdate();
                 _modelEvents.Clear();
@@ -80,7 +80,9 @@ namespace Replicator.Implementation.Controller
                 if (!_actionHandlers.TryGetValue(action.GetType(), out methodWrapper))
                     throw new ArgumentOutOfRangeException(string.Format("Action handler for {0} is not registered", action.GetType()));
 
-                methodWrapper.Invoke(_model, action, client, this);
+                _currentAction = (IEnumerator)methodWrapper.Invoke(_model, action, client, this);
+                if (_currentAction != null && !_currentAction.MoveNext())
+                    _currentAction = null;
                 _model.EndUpdate();
                 SendModelChange();
             }
@@ -119,7 +121,7 @@ namespace Replicator.Implementation.Controller
             foreach (var method in _modelUpdaters)
                 method.Invoke(_model, this, deltaTime);
 
-            if (!_immediateActionExecution || _actionQueue.Count > 0)
+            if (!_immediateActionExecution || _actionQueue.Count > 0 || _currentAction != null)
             {
                 while (_currentAction != null || _actionQueue.Count > 0)
                 {
