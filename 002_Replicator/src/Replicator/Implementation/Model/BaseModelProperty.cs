@@ -83,7 +83,10 @@ namespace Replicator.Implementation.Model
 						{
 							Debug.Log("NULL Model");
 						}
-						Model.PropertyChanged(this);
+						else
+						{
+							Model.PropertyChanged(this);
+						}
 
 						// Marking the container changed passes the notice up to the root.
 						_container.IsChanged = true;
