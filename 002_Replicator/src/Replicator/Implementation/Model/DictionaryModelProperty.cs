@@ -293,6 +293,8 @@ namespace Replicator.Implementation.Model
             {
                 BindElement(key, value);
             }
+
+            IsChanged = true;
         }
 
         public bool Remove(TKey key)
