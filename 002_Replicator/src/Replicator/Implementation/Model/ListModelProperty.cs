@@ -14,7 +14,7 @@ namespace Replicator.Implementation.Model
     {
         #region Fields
 
-        private readonly bool _modelElements = Array.IndexOf(typeof(T).GetInterfaces(), typeof(IModelProperty)) != -1;
+        private readonly bool _modelElements = typeof(IModelProperty).IsAssignableFrom(typeof(T));
         private List<T> _value;
 
         #endregion
