@@ -152,7 +152,7 @@ namespace Replicator.Implementation.Model
                 {
                     if(Array.IndexOf(deserializedFields, field.Name) == -1)
                     {
-                        object defaultValue = Activator.CreateInstance(field.FieldType);
+                        object defaultValue = field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null;
                         field.SetValue(propertyValue, defaultValue);
                     }
                 }
@@ -243,7 +243,7 @@ namespace Replicator.Implementation.Model
 
             // Some of cases go to the end
 
-            if(value is IModelProperty)
+            if(Array.IndexOf(propertyType.GetInterfaces(), typeof(IModelProperty)) != -1)
             {
                 ((IModelProperty)value).Serialize(writer);
                 return;
