@@ -16,6 +16,7 @@ namespace Replicator.Implementation.View
 	public class BindedToggle : BindedComponent
 	{
 		private Toggle _toggle;
+		private bool _suspendChange;
 
 		[SerializeField] public bool _invert;
 
@@ -35,17 +36,23 @@ namespace Replicator.Implementation.View
 				value =! value;
 			}
 
-			// Setting isOn raises onValueChanged, which sends an action because no suppression
-			// flag guards this path.
+			// Setting isOn raises onValueChanged; the suppression flag keeps it from sending
+			// an action on this path.
 			if (value != _toggle.isOn)
 			{
+				_suspendChange = true;
 				_toggle.isOn = value;
+				_suspendChange = false;
 			}
 
 		}
 
 		private void OnChange(bool value)
 		{
+			if (_suspendChange)
+			{
+				return;
+			}
 			// Reads isOn again and inverts it, so the value sent is the model value and not the
 			// shown state.
 			value = _toggle.isOn;
