@@ -83,6 +83,7 @@ namespace Replicator.Implementation.View
 			// Order: events, then added properties, then changes, then removals. New replicas
 			// exist before change notices, so they get the first values.
 			var currentModel = Model;
+			var createdReplicas = new HashSet<string>();
 			{
 				foreach (var addedProperty in currentModel.AddedProperties)
 				{
@@ -106,6 +107,7 @@ namespace Replicator.Implementation.View
 						// Dictionary.Add throws if a replica for this name still exists, that is,
 						// if it was added again without being removed.
 						_replicaInstances.Add(addedProperty, replicaView);
+						createdReplicas.Add(addedProperty);
 					}
 				}
 
@@ -125,7 +127,10 @@ namespace Replicator.Implementation.View
 				// registered.
 				foreach (var removedProperty in Model.RemovedProperties)
 				{
-					RemoveProperty(removedProperty);
+					if (!createdReplicas.Contains(removedProperty))
+					{
+						RemoveProperty(removedProperty);
+					}
 				}
 			}
 		}
