@@ -19,7 +19,7 @@ namespace Replicator.Implementation.Model
         /// True only when TValue itself implements IModelProperty; an interface type for TValue is
         /// not caught, because GetInterfaces does not list the type itself.
         /// </summary>
-        private readonly bool _modelElements = Array.IndexOf(typeof(TValue).GetInterfaces(), typeof(IModelProperty)) != -1;
+        private readonly bool _modelElements = typeof(IModelProperty).IsAssignableFrom(typeof(TValue));
         private Dictionary<TKey, TValue> _value;
 
         #endregion
