@@ -516,8 +516,10 @@ namespace World
                     foreach (Direction direction in Direction.All4)
                     {
                         Vector2I checkCell = parentCell + direction.Delta;
-                        // This fill has no size cap or bounds clamp. It relies on GetLevel
-                        // bounding the region off-map.
+                        // This fill has no size cap. Neighbours are clamped to the map as in the
+                        // raise-ground fill, as GetLevel gives off-map cells the edge's level.
+                        checkCell.X = Mathf.Clamp(checkCell.X, 0, terrain.Width.V - 1);
+                        checkCell.Y = Mathf.Clamp(checkCell.Y, 0, terrain.Height.V - 1);
                         if (TerrainModelUtils.GetLevel(terrain, checkCell.X, checkCell.Y) <= level && _cells.Add(checkCell))
                         {
                             list1.Add(checkCell);
