@@ -53,6 +53,10 @@ namespace GameTests
             ulong id = PublishFromEditor("Drake Line");
             Assert.NotEqual(0ul, id);
             Assert.Equal(Vendors.Workshop.CurrentUserId, Game.Model.GeneralModel.AuthorSteamId.V);
+            // The editor was hidden for the screenshot and shown again: the object panel lists each resource once.
+            var objects = UnityEngine.Object.FindObjectOfType<LevelEditorObjectVC>();
+            Assert.Equal(((Shared.Model.ResourceType[])typeof(LevelEditorObjectVC).GetField("_resourceValues", Flags).GetValue(objects)).Length,
+                ((Dropdown)typeof(LevelEditorObjectVC).GetField("_customResource", Flags).GetValue(objects)).options.Count);
 
             var item = Find(id);
             Assert.NotNull(item);

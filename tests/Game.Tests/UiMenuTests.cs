@@ -164,11 +164,13 @@ namespace GameTests
         }
 
         // Garage: stars earned unlock engine variants; the picked variant is kept per era and is the engine a level
-        // then buys. Locked variants cannot be picked.
+        // then buys. Locked variants cannot be picked. A save of the older four-variant layout keeps its picks.
         [Fact]
         public void GarageUnlocksVariantsByStarsAndPickedEngineIsUsedInLevel()
         {
             byte[] level = MakeLevel();
+            PersistentData.SetString("AchievedTrains", string.Join(";", Enumerable.Range(0, 24).Select(i => i == 0 ? 1 : 0)));
+            PersistentData.SetInt("EnginePrefab0", 0);
             var data = SavedData.Load();
             data.SetStarsAmount("s1", 0, 3, true, true);
             data.SetStarsAmount("s1", 1, 3, true, true);
@@ -178,6 +180,7 @@ namespace GameTests
             var picker = Object.FindObjectsOfType<LevelSelectorGarageTrainPicker>().Single(p => p.name == "Era0");
             Button[] variants = Field<Button[]>(picker, "_otherIconButtons");
             Assert.Equal(2, picker.Available);
+            Assert.Equal(0, picker.Selected);
             Assert.True(variants[1].interactable);
             Assert.False(variants[2].interactable);
             Assert.Equal("1;1", string.Join(";", LevelSelectorGarage.GetAchievedTrains(out _).Take(2).Select(a => a ? 1 : 0)));
