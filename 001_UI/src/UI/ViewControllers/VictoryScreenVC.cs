@@ -193,18 +193,16 @@ namespace UI.ViewControllers
 					{
 						workshopObject.UserVote.GetVote(OnUserItemVoteResult);
 					}
-					GameObject[] workshopPanels = _workshopPanels;
-					foreach (GameObject gameObject in workshopPanels)
+					foreach (GameObject panel in _workshopPanels)
 					{
-						gameObject.SetActive(true);
+						panel.SetActive(true);
 					}
 				}
 				else
 				{
-					GameObject[] workshopPanels = _workshopPanels;
-					foreach (GameObject gameObject2 in workshopPanels)
+					foreach (GameObject panel in _workshopPanels)
 					{
-						gameObject2.SetActive(false);
+						panel.SetActive(false);
 					}
 				}
 			}
@@ -220,10 +218,9 @@ namespace UI.ViewControllers
 					_levelName.enabled = false;
 					_levelName.Label.text = levelNameOrAuthor;
 				}
-				GameObject[] workshopPanels = _workshopPanels;
-				foreach (GameObject obj in workshopPanels)
+				foreach (GameObject panel in _workshopPanels)
 				{
-					obj.SetActive(false);
+					panel.SetActive(false);
 				}
 			}
 			if (string.IsNullOrEmpty(info))
@@ -237,12 +234,12 @@ namespace UI.ViewControllers
 			}
 			// Two time stars plus both challenges gives 4; only a full 5 unlocks the comparison
 			// tabs in victory mode.
-			int num = timeStars + (challengeAPassed ? 1 : 0) + (challengeBPassed ? 1 : 0);
+			int totalStars = timeStars + (challengeAPassed ? 1 : 0) + (challengeBPassed ? 1 : 0);
 			if (mode != Mode.Ratings)
 			{
 				for (int j = 0; j < _filledStars.Length; j++)
 				{
-					_filledStars[j].SetActive(j < num);
+					_filledStars[j].SetActive(j < totalStars);
 				}
 				for (int k = 0; k < _missionFilledStars.Length; k++)
 				{
@@ -308,7 +305,7 @@ namespace UI.ViewControllers
 					_objectivesLabel.SetActive(false);
 					// The comparison tabs also need histogram data, because the world panel is
 					// meaningless without it.
-					_tabBar.SetActive(num == 5 && histograms != null);
+					_tabBar.SetActive(totalStars == 5 && histograms != null);
 					break;
 				case Mode.Ratings:
 					_worldPanel.SetActive(true);
@@ -350,71 +347,70 @@ namespace UI.ViewControllers
 			}
 			// Index 0 is time, 1 is funds, 2 is real time; all the parallel arrays below follow
 			// this order.
-			long[][] array = new long[3][]
+			long[][] buckets = new long[3][]
 			{
 				histograms.TimeHisto,
 				histograms.FundsHisto,
 				histograms.RealtimeHisto
 			};
-			long[] array2 = new long[3]
+			long[] min = new long[3]
 			{
 				histograms.Mintime,
 				histograms.Minfunds,
 				histograms.Minrealtime
 			};
-			long[] array3 = new long[3]
+			long[] max = new long[3]
 			{
 				histograms.Maxtime,
 				histograms.Maxfunds,
 				histograms.Maxrealtime
 			};
-			GameObject[] array4 = new GameObject[3] { _timeNoData, _fundsNoData, _realtimeNoData };
-			RectTransform[][] array5 = new RectTransform[3][] { _timeBars, _fundsBars, _realtimeBars };
-			Text[][] array6 = new Text[3][] { _timeLabels, _fundsLabels, _realtimeLabels };
-			int[] array7 = new int[3] { result.Time, result.Funds, result.Realtime };
-			int[] array8 = new int[3] { best.Time, best.Funds, best.Realtime };
+			GameObject[] noDataObjects = new GameObject[3] { _timeNoData, _fundsNoData, _realtimeNoData };
+			RectTransform[][] bars = new RectTransform[3][] { _timeBars, _fundsBars, _realtimeBars };
+			Text[][] labels = new Text[3][] { _timeLabels, _fundsLabels, _realtimeLabels };
+			int[] runValues = new int[3] { result.Time, result.Funds, result.Realtime };
+			int[] bestValues = new int[3] { best.Time, best.Funds, best.Realtime };
 			// Per-metric "no best result" sentinels: 59999 for both times and 0 for funds.
-			int[] array9 = new int[3] { 59999, 0, 59999 };
+			int[] noBest = new int[3] { 59999, 0, 59999 };
 			for (int k = 0; k < 3; k++)
 			{
-				// b is the tallest bucket and scales the bars. When every bucket is zero it stays
-				// 0, which is only reached while the range check hides the chart.
-				float b = 0f;
-				long[] array10 = array[k];
-				foreach (long num2 in array10)
+				// The tallest bucket scales the bars. When every bucket is zero it stays 0, which is
+				// only reached while the range check hides the chart.
+				float tallest = 0f;
+				foreach (long bucket in buckets[k])
 				{
-					b = Mathf.Max(b, num2);
+					tallest = Mathf.Max(tallest, bucket);
 				}
 				// Bucket width over ten buckets; a range of 1 or less gives a width of 0.1 or less
 				// and counts as no data.
-				float num3 = (float)(array3[k] - array2[k]) / 10f;
-				bool flag = num3 <= 0.1f;
-				array4[k].SetActive(flag);
-				int num4;
+				float bucketWidth = (max[k] - min[k]) / 10f;
+				bool noData = bucketWidth <= 0.1f;
+				noDataObjects[k].SetActive(noData);
+				int labelValue;
 				for (int l = 0; l < 10; l++)
 				{
 					// Each label sits at its bucket centre: min 0, max 100 gives labels 5, 15,
 					// ..., 95.
-					num4 = Mathf.RoundToInt(array2[k] + num3 * ((float)l + 0.5f));
+					labelValue = Mathf.RoundToInt(min[k] + bucketWidth * (l + 0.5f));
 					if (k == 1)
 					{
 						// Funds labels are rounded to whole thousands, so 12,480 shows as 12,000.
-						num4 = Mathf.RoundToInt((float)(array2[k] + num3 * ((float)l + 0.5f)) * 0.001f) * 1000;
+						labelValue = Mathf.RoundToInt((min[k] + bucketWidth * (l + 0.5f)) * 0.001f) * 1000;
 					}
-					if (flag)
+					if (noData)
 					{
-						array6[k][l].text = "";
+						labels[k][l].text = "";
 					}
 					else if (k == 0 || k == 2)
 					{
-						array6[k][l].text = InterfaceVC.FormatTime(num4);
+						labels[k][l].text = InterfaceVC.FormatTime(labelValue);
 					}
 					else
 					{
-						array6[k][l].text = MoneyUtils.FormatCurrency(num4);
+						labels[k][l].text = MoneyUtils.FormatCurrency(labelValue);
 					}
-					Vector2 sizeDelta = array5[k][l].sizeDelta;
-					if (flag)
+					Vector2 sizeDelta = bars[k][l].sizeDelta;
+					if (noData)
 					{
 						sizeDelta.x = 0f;
 					}
@@ -422,37 +418,37 @@ namespace UI.ViewControllers
 					{
 						// The bar width is the bucket's share of the tallest bucket, capped at 90%
 						// of the parent so the largest bar leaves a margin.
-						sizeDelta.x = (float)array5[k][l].parent.GetComponent<RectTransform>().sizeDelta.x * (float)array[k][l] / b * 0.9f;
+						sizeDelta.x = bars[k][l].parent.GetComponent<RectTransform>().sizeDelta.x * buckets[k][l] / tallest * 0.9f;
 					}
-					array5[k][l].sizeDelta = sizeDelta;
+					bars[k][l].sizeDelta = sizeDelta;
 				}
 				// Label slots 10 and 11 follow the ten bucket labels: 10 is this run, shown only
 				// after a victory, and 11 is the best, hidden while it still holds the sentinel.
 				if (k == 0 || k == 2)
 				{
-					array6[k][10].text = (mode == Mode.Victory) ? InterfaceVC.FormatTime(array7[k]) : "";
-					if (array8[k] != array9[k])
+					labels[k][10].text = (mode == Mode.Victory) ? InterfaceVC.FormatTime(runValues[k]) : "";
+					if (bestValues[k] != noBest[k])
 					{
-						array6[k][11].text = InterfaceVC.FormatTime(array8[k]);
+						labels[k][11].text = InterfaceVC.FormatTime(bestValues[k]);
 					}
 					else
 					{
-						array6[k][11].text = "";
+						labels[k][11].text = "";
 					}
 				}
 				else
 				{
-					array6[k][10].text = ((mode == Mode.Victory) ? MoneyUtils.FormatCurrency(array7[k]) : "");
-					if (array8[k] != array9[k])
+					labels[k][10].text = ((mode == Mode.Victory) ? MoneyUtils.FormatCurrency(runValues[k]) : "");
+					if (bestValues[k] != noBest[k])
 					{
-						array6[k][11].text = MoneyUtils.FormatCurrency(array8[k]);
+						labels[k][11].text = MoneyUtils.FormatCurrency(bestValues[k]);
 					}
 					else
 					{
-						array6[k][11].text = "";
+						labels[k][11].text = "";
 					}
 				}
-				if (flag || array8[k] == array9[k])
+				if (noData || bestValues[k] == noBest[k])
 				{
 					_barLines[k].gameObject.SetActive(false);
 					_barLines[k + 3].gameObject.SetActive(false);
@@ -463,28 +459,28 @@ namespace UI.ViewControllers
 					_barLines[k + 3].gameObject.SetActive(true);
 					// The fraction of the range is clamped, so results outside the histogram
 					// bounds pin the marker to the chart's edge.
-					float num5 = Mathf.Clamp01((float)(array7[k] - array2[k]) / (float)(array3[k] - array2[k]));
-					float num6 = Mathf.Clamp01((float)(array8[k] - array2[k]) / (float)(array3[k] - array2[k]));
+					float runFraction = Mathf.Clamp01((float)(runValues[k] - min[k]) / (max[k] - min[k]));
+					float bestFraction = Mathf.Clamp01((float)(bestValues[k] - min[k]) / (max[k] - min[k]));
 					// For funds, higher is better, so the axis is flipped to match time, where
 					// lower is better.
 					if (k == 1)
 					{
-						num5 = 1f - num5;
-						num6 = 1f - num6;
+						runFraction = 1f - runFraction;
+						bestFraction = 1f - bestFraction;
 					}
 					Vector2 anchoredPosition = _barLines[k].anchoredPosition;
 					// Markers move down from the top of the parent by the fraction of its height.
-					anchoredPosition.y = (0f - ((RectTransform)_barLines[k].parent).rect.height) * num5;
+					anchoredPosition.y = -((RectTransform)_barLines[k].parent).rect.height * runFraction;
 					_barLines[k].anchoredPosition = anchoredPosition;
 					anchoredPosition = _barLines[k].anchoredPosition;
-					anchoredPosition.y = (0f - ((RectTransform)_barLines[k + 3].parent).rect.height) * num6;
+					anchoredPosition.y = -((RectTransform)_barLines[k + 3].parent).rect.height * bestFraction;
 					_barLines[k + 3].anchoredPosition = anchoredPosition;
 					// After the flip, the percentage shows how far toward the good end the result
 					// lies: a fraction of 0.25 on the time axis reads 75%.
-					num5 = 1f - num5;
-					num6 = 1f - num6;
-					_barLabels[k].text = Mathf.RoundToInt(num5 * 100f) + "%";
-					_barLabels[k + 3].text = Mathf.RoundToInt(num6 * 100f) + "%";
+					runFraction = 1f - runFraction;
+					bestFraction = 1f - bestFraction;
+					_barLabels[k].text = Mathf.RoundToInt(runFraction * 100f) + "%";
+					_barLabels[k + 3].text = Mathf.RoundToInt(bestFraction * 100f) + "%";
 				}
 			}
 			// Hotkeys stay suspended until Hide, so gameplay shortcuts do not fire behind the
