@@ -127,9 +127,9 @@ namespace Menu
 			gameObject.SetActive(true);
 			// Children are destroyed back to front because the child indexes shift as entries are
 			// removed.
-			for (int num = _container.childCount - 1; num >= 0; num--)
+			for (int child = _container.childCount - 1; child >= 0; child--)
 			{
-				UnityEngine.Object.Destroy(_container.GetChild(num).gameObject);
+				UnityEngine.Object.Destroy(_container.GetChild(child).gameObject);
 			}
 			_instances.Clear();
 			for (int i = 0; i < _items.Length; i++)
@@ -139,24 +139,24 @@ namespace Menu
 				{
 					continue;
 				}
-				AddonsMenuItem component = UnityEngine.Object.Instantiate<GameObject>(_itemPrefab.gameObject).GetComponent<AddonsMenuItem>();
-				component.gameObject.SetActive(true);
-				component.transform.SetParent(_container, worldPositionStays: false);
+				AddonsMenuItem entry = UnityEngine.Object.Instantiate<GameObject>(_itemPrefab.gameObject).GetComponent<AddonsMenuItem>();
+				entry.gameObject.SetActive(true);
+				entry.transform.SetParent(_container, worldPositionStays: false);
 				if (File.Exists(Path.Combine(Path.Combine(LevelSelector.BundleRoot, addonItem.Key + "s1"), "info")))
 				{
-					component.Setup(addonItem.Key, addonItem.NumLevels, addonItem.Icon, bought: true, OnRunClick);
+					entry.Setup(addonItem.Key, addonItem.NumLevels, addonItem.Icon, bought: true, OnRunClick);
 				}
 				else
 				{
-					component.Setup(addonItem.Key, addonItem.NumLevels, addonItem.Icon, bought: false, OnBuyClick);
+					entry.Setup(addonItem.Key, addonItem.NumLevels, addonItem.Icon, bought: false, OnBuyClick);
 				}
 				if (GamepadInfo.IsAlive)
 				{
 					// The index is over all items, so if item 0 is not shipped no entry starts
 					// selected; Update then falls back to the first entry.
-					component.Selected = i == 0;
+					entry.Selected = i == 0;
 				}
-				_instances.Add(component);
+				_instances.Add(entry);
 			}
 		}
 
@@ -164,23 +164,22 @@ namespace Menu
 		{
 			get
 			{
-				int num = 0;
-				AddonItem[] items = _items;
-				for (int i = 0; i < items.Length; i++)
+				int count = 0;
+				for (int i = 0; i < _items.Length; i++)
 				{
-					AddonItem addonItem = items[i];
+					AddonItem addonItem = _items[i];
 					if (addonItem.Shipped && !File.Exists(Path.Combine(Path.Combine(LevelSelector.BundleRoot, addonItem.Key + "s1"), "info")))
 					{
-						num++;
+						count++;
 					}
 				}
 				// -1 is the default when nothing is stored yet, so a first run always reports the
 				// real count.
-				if (PlayerPrefs.GetInt("NewAddonsCount", -1) == num)
+				if (PlayerPrefs.GetInt("NewAddonsCount", -1) == count)
 				{
-					num = 0;
+					count = 0;
 				}
-				return num;
+				return count;
 			}
 		}
 
@@ -191,12 +190,12 @@ namespace Menu
 			{
 				return;
 			}
-			int num = 0;
+			int selected = 0;
 			for (int i = 0; i < _instances.Count; i++)
 			{
 				if (_instances[i].Selected)
 				{
-					num = i;
+					selected = i;
 					break;
 				}
 			}
@@ -204,15 +203,15 @@ namespace Menu
 			{
 				// Adding Count before the modulo keeps the index from going negative: with 4
 				// entries, 0 moves to 3.
-				num = (num - 1 + _instances.Count) % _instances.Count;
+				selected = (selected - 1 + _instances.Count) % _instances.Count;
 			}
 			if (player.GetButtonRepeating("SelectDown"))
 			{
-				num = (num + 1) % _instances.Count;
+				selected = (selected + 1) % _instances.Count;
 			}
 			if (player.GetButtonDown("Confirm"))
 			{
-				_instances[num].OnClick();
+				_instances[selected].OnClick();
 			}
 			if (player.GetButtonDown("Cancel"))
 			{
@@ -221,7 +220,7 @@ namespace Menu
 			// Applied every frame so that exactly one entry holds the gamepad highlight.
 			for (int j = 0; j < _instances.Count; j++)
 			{
-				_instances[j].Selected = j == num;
+				_instances[j].Selected = j == selected;
 			}
 		}
 	}
