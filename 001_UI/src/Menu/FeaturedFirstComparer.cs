@@ -29,12 +29,12 @@ namespace Menu
 			{
 				return 1;
 			}
-			bool flag = x != null && x.Tags.Any((string t) => t.Equals("featured", StringComparison.OrdinalIgnoreCase));
-			bool flag2 = y != null && y.Tags.Any((string t) => t.Equals("featured", StringComparison.OrdinalIgnoreCase));
+			bool xFeatured = x != null && x.Tags.Any((string t) => t.Equals("featured", StringComparison.OrdinalIgnoreCase));
+			bool yFeatured = y != null && y.Tags.Any((string t) => t.Equals("featured", StringComparison.OrdinalIgnoreCase));
 			// Update time only ranks featured pairs; non-featured pairs go straight to rating.
-			if (flag == flag2)
+			if (xFeatured == yFeatured)
 			{
-				if (flag && x.TimeUpdated != y.TimeUpdated)
+				if (xFeatured && x.TimeUpdated != y.TimeUpdated)
 				{
 					if (x.TimeUpdated > y.TimeUpdated)
 					{
@@ -52,7 +52,7 @@ namespace Menu
 				}
 				return 1;
 			}
-			if (flag)
+			if (xFeatured)
 			{
 				return -1;
 			}

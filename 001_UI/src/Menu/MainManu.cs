@@ -380,10 +380,10 @@ namespace Menu
 
 		private void SettingsChanged()
 		{
-			float num = Mathf.Clamp(PersistentData.GetFloat("Options:InterfaceScale", 1f), 0.5f, 1.5f);
+			float scale = Mathf.Clamp(PersistentData.GetFloat("Options:InterfaceScale", 1f), 0.5f, 1.5f);
 			// Scale is relative to a 2880-pixel-high reference; e.g. option 1.0 on a 1080-high
 			// screen gives 0.375.
-			_scaler.scaleFactor = num * (float)Screen.height / 2880f;
+			_scaler.scaleFactor = scale * Screen.height / 2880f;
 		}
 
 		private void Update()

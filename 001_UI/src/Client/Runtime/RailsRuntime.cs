@@ -68,7 +68,7 @@ namespace Client.Runtime
             {
                 Vector2I cell = TerrainModelUtils.GetCell(Game.Model.TerrainModel, i);
                 Vector4I surfaceLevels = TerrainModelUtils.GetSurfaceLevels(Game.Model.TerrainModel, cell);
-                int num = Mathf.Min(new int[]
+                int lowest = Mathf.Min(new int[]
                 {
                         surfaceLevels.X,
                         surfaceLevels.Y,
@@ -77,32 +77,32 @@ namespace Client.Runtime
                 });
                 // A cell is buildable only when its four corner heights differ by at most one
                 // level and it is not marked unbuildable.
-                bool flag = Mathf.Max(new int[]
+                bool buildable = Mathf.Max(new int[]
                 {
                         surfaceLevels.X,
                         surfaceLevels.Y,
                         surfaceLevels.Z,
                         surfaceLevels.W
-                    }) - num <= 1 && !GameCaches.IsNotBuildable(i);
-                Game.Runtime.RailsRuntime.CellHilights[i] = flag ? RailsRuntime.CellHilight.Available : RailsRuntime.CellHilight.None;
-                if (!excludeRails & flag)
+                    }) - lowest <= 1 && !GameCaches.IsNotBuildable(i);
+                Game.Runtime.RailsRuntime.CellHilights[i] = buildable ? RailsRuntime.CellHilight.Available : RailsRuntime.CellHilight.None;
+                if (!excludeRails & buildable)
                 {
                     DirectionMask mask = Game.Model.RailsModel.Rails[i];
-                    bool flag2 = RailsUtils.IsValidRail(mask);
+                    bool canStartRails = RailsUtils.IsValidRail(mask);
                     // A cell with a valid pair but no valid rail still qualifies if a rail can be
                     // started in any direction.
-                    if (!flag2 && RailsUtils.IsValidPair(mask))
+                    if (!canStartRails && RailsUtils.IsValidPair(mask))
                     {
                         foreach (Direction direction in Direction.All)
                         {
                             if (RailsPainter.CanBuild(Game.Model, cell.X, cell.Y, direction, false))
                             {
-                                flag2 = true;
+                                canStartRails = true;
                                 break;
                             }
                         }
                     }
-                    if (flag2)
+                    if (canStartRails)
                     {
                         Game.Runtime.RailsRuntime.CellHilights[i] = RailsRuntime.CellHilight.CanBuildRails;
                         GamepadController.RegisterSelectable(GamepadController.SelectionMode.RailStartPoint, new RailsSelectable(i), false);

@@ -50,7 +50,7 @@ namespace Client.Runtime.Utils
 			{
 				return 0;
 			}
-			int num = 0;
+			int railsPrice = 0;
 			foreach (Vector2I cell in Game.Runtime.RailsRuntime.CurrentPath)
 			{
 				int cellIndex = TerrainModelUtils.GetCellIndex(Game.Model.TerrainModel, cell);
@@ -63,7 +63,7 @@ namespace Client.Runtime.Utils
 					// placed and are not a replacement.
 					if (Game.Model.RailsModel.Rails[cellIndex] != directionMask && !RailsModelUtils.ShouldReplaceRails(Game.Model.TerrainModel, Game.Model.RailsModel, cell, rails, buildingRails))
 					{
-						num += Game.Settings.RailsCost;
+						railsPrice += Game.Settings.RailsCost;
 					}
 				}
 			}
@@ -92,10 +92,10 @@ namespace Client.Runtime.Utils
 			{
 				// With a bridge or tunnel, the per-cell rail cost is replaced by a flat charge for
 				// two rails.
-				num = Game.Settings.RailsCost * 2;
+				railsPrice = Game.Settings.RailsCost * 2;
 			}
 
-			return num + destructions + bridgePrice;
+			return railsPrice + destructions + bridgePrice;
 		}
 	}
 }

@@ -52,15 +52,15 @@ namespace UI.ViewControllers.LevelEditor
 		{
 			get
 			{
-				int num = 0;
+				int mask = 0;
 				for (int i = 0; i < _buttons.Length; i++)
 				{
 					if (_buttons[i].image.color == Color.green)
 					{
-						num |= 1 << i;
+						mask |= 1 << i;
 					}
 				}
-				return num;
+				return mask;
 			}
 			set
 			{
@@ -73,18 +73,18 @@ namespace UI.ViewControllers.LevelEditor
 
 		public void OnButtonClick(Button button)
 		{
-			int num = _buttons.IndexOf(button);
-			int num2 = Mask;
-			int num3 = 1 << num;
-			if ((num2 & num3) != 0)
+			int index = _buttons.IndexOf(button);
+			int mask = Mask;
+			int bit = 1 << index;
+			if ((mask & bit) != 0)
 			{
-				num2 &= ~num3;
+				mask &= ~bit;
 			}
 			else
 			{
-				num2 |= num3;
+				mask |= bit;
 			}
-			Mask = num2;
+			Mask = mask;
 			SendChange();
 		}
 

@@ -44,17 +44,17 @@ namespace UI.ViewControllers.LevelEditor
 		{
 			base.PropertyName = Client.Game.Model.ColorTrainsModel.RewardCoefficient.Name;
 			base.OnEnable();
-			Button[][] array = new Button[7][] { _a, _b, _c, _d, _e, _f, _g };
-			for (int i = 0; i < array.Length; i++)
+			Button[][] rows = new Button[7][] { _a, _b, _c, _d, _e, _f, _g };
+			for (int i = 0; i < rows.Length; i++)
 			{
-				Button[] array2 = array[i];
-				for (int j = 0; j < array2.Length; j++)
+				Button[] row = rows[i];
+				for (int j = 0; j < row.Length; j++)
 				{
 					// The key is a two-bit mask pairing row i with a later slot j+i+1, so each
 					// pair appears once: i=0, j=0 gives 0b11 = 3; i=1, j=0 gives 0b110 = 6.
-					int num = (1 << i) | (1 << j + i + 1);
-					_buttons[num] = array2[j];
-					_texts[num] = array2[j].GetComponent<Text>();
+					int key = (1 << i) | (1 << j + i + 1);
+					_buttons[key] = row[j];
+					_texts[key] = row[j].GetComponent<Text>();
 				}
 			}
 			// This refreshes right away, so the labels are correct before any change notification

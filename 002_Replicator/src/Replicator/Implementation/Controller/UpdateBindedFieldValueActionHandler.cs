@@ -16,15 +16,15 @@ namespace Replicator.Implementation.Controller
         public IEnumerator HandleAction(TModel model, UpdateBindedFieldValueAction action, TClient client, TController controller)
         {
             var prop = model.FindProperty(action.PropertyName);
-            var type = prop.GetType().GetProperty("V");
+            var valueProperty = prop.GetType().GetProperty("V");
 
-            object val;
-            if (type.PropertyType.IsEnum)
-                val = Enum.GetValues(type.PropertyType).GetValue((int)Convert.ChangeType(action.Value, typeof(int), CultureInfo.InvariantCulture));
+            object value;
+            if (valueProperty.PropertyType.IsEnum)
+                value = Enum.GetValues(valueProperty.PropertyType).GetValue((int)Convert.ChangeType(action.Value, typeof(int), CultureInfo.InvariantCulture));
             else
-                val = Convert.ChangeType(action.Value, type.PropertyType, CultureInfo.InvariantCulture);
+                value = Convert.ChangeType(action.Value, valueProperty.PropertyType, CultureInfo.InvariantCulture);
 
-            type.GetSetMethod().Invoke(prop, new object[] { val });
+            valueProperty.GetSetMethod().Invoke(prop, new object[] { value });
             return null;
         }
     }
