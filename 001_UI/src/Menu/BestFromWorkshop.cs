@@ -123,9 +123,9 @@ namespace Menu
 		private void UpdateWorkshopBest(IEnumerable<IWorkshopObject> levels)
 		{
 			Transform container = _bestFromWorkshopTemplate.transform.parent;
-			for (int num = container.childCount - 1; num >= 0; num--)
+			for (int i = container.childCount - 1; i >= 0; i--)
 			{
-				Transform child = container.GetChild(num);
+				Transform child = container.GetChild(i);
 				// The template stays in the container as the clone source and is never pooled
 				// away.
 				if (_bestFromWorkshopTemplate.transform != child)

@@ -136,10 +136,10 @@ namespace Menu
 		{
 			// Underline spans the bottom-left to bottom-right corners in parent space; the
 			// connector runs from one end to the target's screen position.
-			Vector3[] array = new Vector3[4];
-			_rectTransform.GetLocalCorners(array);
-			_underline.PointA = _rectTransform.parent.InverseTransformPoint(_rectTransform.TransformPoint(array[0]));
-			_underline.PointB = _rectTransform.parent.InverseTransformPoint(_rectTransform.TransformPoint(array[3]));
+			Vector3[] corners = new Vector3[4];
+			_rectTransform.GetLocalCorners(corners);
+			_underline.PointA = _rectTransform.parent.InverseTransformPoint(_rectTransform.TransformPoint(corners[0]));
+			_underline.PointB = _rectTransform.parent.InverseTransformPoint(_rectTransform.TransformPoint(corners[3]));
 			_conector.PointA = (_right ? _underline.PointA : _underline.PointB);
 			_conector.PointB = _rectTransform.parent.InverseTransformPoint(RectTransformUtility.WorldToScreenPoint(Camera.main, _target.transform.position));
 			if (string.IsNullOrEmpty(_gamepadActionName) || Hotkey.Suspend)

@@ -137,15 +137,15 @@ namespace World
 		/// </summary>
 		public bool AdjustCollider(BoxCollider boxCollider, UnityEngine.GameObject obj)
 		{
-			MeshRenderer component = obj.GetComponent<MeshRenderer>();
-			SkinnedMeshRenderer component2 = obj.GetComponent<SkinnedMeshRenderer>();
-			if ((component || component2) && boxCollider)
+			MeshRenderer meshRenderer = obj.GetComponent<MeshRenderer>();
+			SkinnedMeshRenderer skinnedRenderer = obj.GetComponent<SkinnedMeshRenderer>();
+			if ((meshRenderer || skinnedRenderer) && boxCollider)
 			{
-				Bounds bounds = component ? component.bounds : component2.bounds;
-				Vector3 vector = bounds.center - obj.transform.position;
+				Bounds bounds = meshRenderer ? meshRenderer.bounds : skinnedRenderer.bounds;
+				Vector3 offset = bounds.center - obj.transform.position;
 				// Y and Z are swapped, so the model's vertical extent lands on the collider's Z
 				// axis. For example, a world offset of (1, 2, 3) becomes a center of (1, 3, 2).
-				boxCollider.center = new Vector3(vector.x, vector.z, vector.y);
+				boxCollider.center = new Vector3(offset.x, offset.z, offset.y);
 				Vector3 size = bounds.size;
 				boxCollider.size = new Vector3(size.x, size.z, size.y);
 				return true;
