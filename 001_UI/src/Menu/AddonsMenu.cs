@@ -78,10 +78,9 @@ namespace Menu
 
 		private void OnBuyClick(string key)
 		{
-			AddonItem[] items = _items;
-			for (int i = 0; i < items.Length; i++)
+			for (int i = 0; i < _items.Length; i++)
 			{
-				AddonItem addonItem = items[i];
+				AddonItem addonItem = _items[i];
 				if (addonItem.Key != key)
 				{
 					continue;

@@ -71,15 +71,13 @@ namespace Menu
 		public void Setup(string key, int numLevels, Sprite icon, bool bought, Action<string> callback)
 		{
 			_key = key;
-			Localized[] titles = _titles;
-			foreach (Localized obj in titles)
+			foreach (Localized title in _titles)
 			{
-				obj.SetKey(key + "_title");
+				title.SetKey(key + "_title");
 			}
-			Localized[] levels = _levels;
-			for (int i = 0; i < levels.Length; i++)
+			for (int i = 0; i < _levels.Length; i++)
 			{
-				levels[i].SetParameters(numLevels);
+				_levels[i].SetParameters(numLevels);
 			}
 			_icon.sprite = icon;
 			_runButton.gameObject.SetActive(bought);

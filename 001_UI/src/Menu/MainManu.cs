@@ -159,10 +159,9 @@ namespace Menu
 			}
 			if (!Pellaren.Vendors.Workshop.Available && !Application.isEditor)
 			{
-				GameObject[] editorButton = _editorButton;
-				foreach (GameObject gameObject in editorButton)
+				foreach (GameObject button in _editorButton)
 				{
-					gameObject.SetActive(false);
+					button.SetActive(false);
 				}
 			}
 			// Music survives scene loads, so returning to the menu can find an existing player;
@@ -256,8 +255,7 @@ namespace Menu
 			{
 				OnAddonsClick();
 			}
-			PromoMenu[] promoMenu = _promoMenu;
-			foreach (PromoMenu promo in promoMenu)
+			foreach (PromoMenu promo in _promoMenu)
 			{
 				// Promos are tried in array order and only the first one whose Show(false) returns
 				// true is displayed.
@@ -396,9 +394,8 @@ namespace Menu
 			}
 			if (Input.GetKeyDown(KeyCode.B) && Input.GetKey(KeyCode.RightAlt))
 			{
-				PromoMenu[] promoMenu = _promoMenu;
 				// Right Alt + B forces the last promo in the array to show.
-				promoMenu[promoMenu.Length - 1].Show(true);
+				_promoMenu[_promoMenu.Length - 1].Show(true);
 			}
 		}
 

@@ -525,10 +525,9 @@ namespace UI.ViewControllers
 				Hide();
 				Game.SoundSource.PlayOneShot(PrefabsHolder.Prefabs.Sound.RocketLaunch);
 				Resources.FindObjectsOfTypeAll<CreditsVC>()[0].gameObject.SetActive(true);
-				GameObject[] hideForCredist = _hideForCredist;
-				for (int i = 0; i < hideForCredist.Length; i++)
+				for (int i = 0; i < _hideForCredist.Length; i++)
 				{
-					hideForCredist[i].SetActive(false);
+					_hideForCredist[i].SetActive(false);
 				}
 			}
 			else
