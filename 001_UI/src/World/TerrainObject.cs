@@ -152,8 +152,8 @@ namespace World
 			_rnd.Seed = terrainModel.RandomSeed.V;
 			// Vertex and triangle arrays are reused between rebuilds to avoid per-call allocation.
 			ValidateCaches(ChunkWidth * ChunkHeigh);
-			float texStepX = 1f / (float)TexturesCountX;
-			float texStepY = 1f / (float)TexturesCountY;
+			float texStepX = 1f / TexturesCountX;
+			float texStepY = 1f / TexturesCountY;
 			Vector2[] textureUvs = new Vector2[TexturesCountX * TexturesCountY];
 			for (int i = 0; i < TexturesCountY; i++)
 			{
@@ -161,7 +161,7 @@ namespace World
 				{
 					// UVs sample the centre of each atlas tile; with 8 tiles per axis, tile 9 (row
 					// 1, column 1) maps to (0.1875, 0.1875).
-					textureUvs[i * TexturesCountX + j] = new Vector2(texStepX * ((float)j + 0.5f), texStepY * ((float)i + 0.5f));
+					textureUvs[i * TexturesCountX + j] = new Vector2(texStepX * (j + 0.5f), texStepY * (i + 0.5f));
 				}
 			}
 			int heightMap = terrainModel.Height.V;
@@ -197,21 +197,21 @@ namespace World
 					});
 					// The centre height is the midpoint of the lowest and highest corners, not
 					// their mean; levels 0, 0, 0, 4 give 2, not 1.
-					float averageLevel = (float)(minLevel + maxLevel) * 0.5f;
+					float averageLevel = (minLevel + maxLevel) * 0.5f;
 					int textureIndex = Shared.Model.Utils.TerrainModelUtils.GetTextureIndex(terrainModel, cellX, cellY);
 					int textureIndexRight = Shared.Model.Utils.TerrainModelUtils.GetTextureIndex(terrainModel, cellX + 1, cellY);
 					int textureIndexTop = Shared.Model.Utils.TerrainModelUtils.GetTextureIndex(terrainModel, cellX, cellY + 1);
 					int textureIndexTopRight = Shared.Model.Utils.TerrainModelUtils.GetTextureIndex(terrainModel, cellX + 1, cellY + 1);
 					// One level unit is half a world unit of height.
-					Vector3 corner = new Vector3(cellX, (float)level * 0.5f, cellY);
-					Vector3 cornerRight = new Vector3(cellX + 1, (float)levelRight * 0.5f, cellY);
-					Vector3 cornerTop = new Vector3(cellX, (float)levelTop * 0.5f, cellY + 1);
-					Vector3 cornerTopRight = new Vector3(cellX + 1, (float)levelTopRight * 0.5f, cellY + 1);
-					Vector3 center = new Vector3((float)cellX + 0.5f, averageLevel * 0.5f, (float)cellY + 0.5f);
-					Vector3 edgeBottom = new Vector3((float)cellX + 0.5f, ((float)level * 0.5f + (float)levelRight * 0.5f) * 0.5f, cellY);
-					Vector3 edgeTop = new Vector3((float)cellX + 0.5f, ((float)levelTop * 0.5f + (float)levelTopRight * 0.5f) * 0.5f, (float)(cellY + 1));
-					Vector3 edgeLeft = new Vector3(cellX, ((float)level * 0.5f + (float)levelTop * 0.5f) * 0.5f, (float)cellY + 0.5f);
-					Vector3 edgeRight = new Vector3(cellX + 1, ((float)levelRight * 0.5f + (float)levelTopRight * 0.5f) * 0.5f, (float)cellY + 0.5f);
+					Vector3 corner = new Vector3(cellX, level * 0.5f, cellY);
+					Vector3 cornerRight = new Vector3(cellX + 1, levelRight * 0.5f, cellY);
+					Vector3 cornerTop = new Vector3(cellX, levelTop * 0.5f, cellY + 1);
+					Vector3 cornerTopRight = new Vector3(cellX + 1, levelTopRight * 0.5f, cellY + 1);
+					Vector3 center = new Vector3(cellX + 0.5f, averageLevel * 0.5f, cellY + 0.5f);
+					Vector3 edgeBottom = new Vector3(cellX + 0.5f, (level * 0.5f + levelRight * 0.5f) * 0.5f, cellY);
+					Vector3 edgeTop = new Vector3(cellX + 0.5f, (levelTop * 0.5f + levelTopRight * 0.5f) * 0.5f, cellY + 1);
+					Vector3 edgeLeft = new Vector3(cellX, (level * 0.5f + levelTop * 0.5f) * 0.5f, cellY + 0.5f);
+					Vector3 edgeRight = new Vector3(cellX + 1, (levelRight * 0.5f + levelTopRight * 0.5f) * 0.5f, cellY + 0.5f);
 					// Border vertices are pushed outward by their distance to the nearer map end,
 					// so the edge flares into a skirt instead of a sheer cut; on a 20-high map,
 					// row 3 moves out by 3 and row 17 by 3.
@@ -225,9 +225,9 @@ namespace World
 						}
 						else
 						{
-							corner.x -= (float)heightMap - corner.z;
-							edgeLeft.x -= (float)heightMap - edgeLeft.z;
-							cornerTop.x -= (float)heightMap - cornerTop.z;
+							corner.x -= heightMap - corner.z;
+							edgeLeft.x -= heightMap - edgeLeft.z;
+							cornerTop.x -= heightMap - cornerTop.z;
 						}
 					}
 					if (isLastColumn)
@@ -243,9 +243,9 @@ namespace World
 						}
 						else
 						{
-							cornerRight.x += (float)heightMap - corner.z;
-							edgeRight.x += (float)heightMap - edgeLeft.z;
-							cornerTopRight.x += (float)heightMap - cornerTop.z;
+							cornerRight.x += heightMap - corner.z;
+							edgeRight.x += heightMap - edgeLeft.z;
+							cornerTopRight.x += heightMap - cornerTop.z;
 						}
 					}
 					// Row adjustments run after the column ones, so a map corner cell is pushed on
@@ -260,9 +260,9 @@ namespace World
 						}
 						else
 						{
-							corner.z -= (float)widthMap - corner.x;
-							edgeBottom.z -= (float)widthMap - edgeBottom.x;
-							cornerRight.z -= (float)widthMap - cornerRight.x;
+							corner.z -= widthMap - corner.x;
+							edgeBottom.z -= widthMap - edgeBottom.x;
+							cornerRight.z -= widthMap - cornerRight.x;
 						}
 					}
 					if (isLastRow)
@@ -275,9 +275,9 @@ namespace World
 						}
 						else
 						{
-							cornerTop.z += (float)widthMap - cornerTop.x;
-							edgeTop.z += (float)widthMap - edgeTop.x;
-							cornerTopRight.z += (float)widthMap - cornerTopRight.x;
+							cornerTop.z += widthMap - cornerTop.x;
+							edgeTop.z += widthMap - edgeTop.x;
+							cornerTopRight.z += widthMap - cornerTopRight.x;
 						}
 					}
 					// Each quadrant is split along one of two diagonals at random to break up the
