@@ -248,9 +248,9 @@ namespace Host
         // The victory screen: its own object is the screen that Show and Hide toggle (so its keys act only while it
         // shows); in its world panel three charts of ten bars and twelve labels (ten buckets, this run, the best), two
         // lines with a label on the time, funds and realtime charts; five stars (time stars and challenges) and the three
-        // time stars; its challenge fail marks are labels. Its start, continue, close, back and restart buttons (which Enter, Escape and
-        // the gamepad click), the workshop level's like, dislike and comments, and the tabs (own results, the world's) call
-        // it, as the scene wires them.
+        // time stars; its challenge fail marks are labels. Its start, continue, close, back and restart buttons (which
+        // Enter, Escape and the gamepad click), the workshop level's like, dislike and comments, and the tabs (own
+        // results, the world's) call it, as the scene wires them.
         static VictoryScreenVC Victory(Component parent, bool active)
         {
             var victory = Add<VictoryScreenVC>(null, parent, active).Slots(5, "_filledStars").Slots(3, "_missionFilledStars");
