@@ -26,6 +26,8 @@ namespace GameTests
 
             Rails(NS, false, (6, 6));
             string tree = Add("Rock", 8, 8);
+            string[] bridge = { Add("BridgeEnd", 12, 20), Add("BridgeEnd", 16, 20) };
+            Edit(m => { foreach (string end in bridge) m.LevelObjectsModel.Objects[end].LinkedObjectsId.V = 7; });
             Send(new ResizeTerrainAction { Size = 40, OffsetX = 2, OffsetY = 1 });
             Assert.Equal(40, t.Width.V);
             Assert.Equal(41 * 41, t.Levels.Count);
@@ -35,6 +37,7 @@ namespace GameTests
             Assert.Equal(5, t.TextureIndices[5 + 5 * 40]);
             Assert.Equal(NS, RailsAt(8, 7));
             Assert.Equal(new Vector2I(10, 9), M.LevelObjectsModel.Objects[tree].Cell.V);
+            Assert.Equal((true, false), (M.RailsModel.Bridges[12 + 20 * 40].IsEmpty, M.RailsModel.Bridges[18 + 21 * 40].IsEmpty));
             Assert.Equal(40 * 40, GameCaches.CellsCount);
             NoErrors();
         }

@@ -88,6 +88,10 @@ namespace GameTests
             Entry("Addons").onClick.Invoke();
             Frames(1);
             Assert.Equal(0, addons.NewAddonsCount);
+            Click(addons, "CloseButton");                      // opened again with the same packs: still no badge
+            Entry("Addons").onClick.Invoke();
+            Frames(1);
+            Assert.Equal(0, addons.NewAddonsCount);
             var rows = addons.GetComponentsInChildren<AddonsMenuItem>().OrderBy(i => i.Key).ToArray();
             Assert.Equal(new[] { "dlc1", "dlc2" }, rows.Select(r => r.Key));
             Assert.Equal(("Passenger Flow", "10 levels"), (Field<UI.Localized[]>(rows[0], "_titles")[0].Label.text, Field<UI.Localized[]>(rows[0], "_levels")[0].Label.text));
@@ -133,8 +137,9 @@ namespace GameTests
             NoExceptions();
         }
 
-        // Promo banner: the environment's promo feed (served on loopback) holds two current entries; the banner shows two
-        // page dots with the first lit, its Next arrow lights the second, and a click opens the second's address.
+        // Promo banner: the environment's promo feed (served on loopback) first answers with no feed, and the banner stays
+        // hidden until the menu opens again; then it holds two current entries, and the banner shows two page dots with
+        // the first lit, its Next arrow lights the second, and a click opens the second's address.
         [Fact]
         public void PromoBannerWithTwoEntriesShowsPageDotsAndNextLightsTheSecond()
         {
@@ -148,8 +153,13 @@ namespace GameTests
             server.Start();
             byte[] feed = System.Text.Encoding.UTF8.GetBytes("{\"main\":[{\"id\":\"a\",\"img\":\"http://rail-game.example/a.png\",\"start\":1},"
                 + "{\"id\":\"b\",\"img\":\"http://rail-game.example/b.png\",\"url\":\"http://rail-game.example/b\",\"start\":1}]}");
-            Task.Run(async () => { while (server.IsListening) (await server.GetContextAsync()).Response.Close(feed, false); });
+            int served = 0;
+            Task.Run(async () => { while (server.IsListening) (await server.GetContextAsync()).Response.Close(served++ == 0 ? new byte[0] : feed, false); });
             UnityHost.MapHost("rail-game.example", "127.0.0.1:" + port);
+            Load("MainMenu");
+            var wait = System.Diagnostics.Stopwatch.StartNew();
+            ClientRun.Until(() => served > 0 && wait.ElapsedMilliseconds > 1000);
+            Assert.Null(Find<PromoBanner>());
             Load("MainMenu");
             Assert.True(ClientRun.Until(() => Find<PromoBanner>() != null));
             var banner = Find<PromoBanner>();

@@ -67,6 +67,10 @@ namespace GameTests
             Assert.Equal("Q", Field<Text>(pause, "_primaryText").text);
             Assert.Equal(KeyCode.Q, InputManager.GetKeyCode("Pause", KeyCode.Space));
             Assert.Equal(KeyCode.None, InputManager.GetKeyCode("Junctions", KeyCode.Q));
+            Field<Button>(pause, "_primaryButton").onClick.Invoke();
+            Field<Button>(pause, "_secondaryButton").onClick.Invoke();   // the row's other key is taken instead
+            Key(KeyCode.P);
+            Assert.Equal(("Q", "P"), (Field<Text>(pause, "_primaryText").text, Field<Text>(pause, "_secondaryText").text));
             Press("Cancel");                                   // closes the screen
             Assert.False(Hotkey.Suspend);
 
@@ -80,6 +84,31 @@ namespace GameTests
             Press("MenuSettings");
             Assert.Equal((1, 0.95f), (Field<Dropdown>(Find<SettingsVC>(), "_targetFPS").value, Field<Slider>(Find<SettingsVC>(), "_interfaceScaleSlider").value));
             Assert.Equal(Locale.Locales.English, Locale.Current);
+            NoExceptions();
+        }
+
+        // Settings in a window: a second Apply while the first one's countdown runs starts the countdown again, and when
+        // that runs out the window goes back to its size before that Apply.
+        [Fact]
+        public void SettingsApplyInAWindowRevertsToTheWindowsSize()
+        {
+            Load("MainMenu");
+            Object.FindObjectsOfType<MainMenuItem>().Single(i => i.name == "Settings").GetComponent<Button>().onClick.Invoke();
+            var settings = Find<SettingsVC>();
+            Slider resolution = Field<Slider>(settings, "_resolutionSlider");
+            Field<Toggle>(settings, "_fullscreenCheckbox").isOn = false;
+            resolution.value = 0;
+            Field<Button>(settings, "_applyButton").onClick.Invoke();
+            Field<Button>(settings, "_saveButton").onClick.Invoke();
+            resolution.value = 1;
+            Field<Button>(settings, "_applyButton").onClick.Invoke();
+            Frames(300);
+            resolution.value = 3;
+            Field<Button>(settings, "_applyButton").onClick.Invoke();
+            Frames(420);                                       // the first countdown's time is over
+            Assert.Equal((2560, 1440, false), (Screen.width, Screen.height, Screen.fullScreen));
+            Frames(300);                                       // the second one's too
+            Assert.Equal((1600, 900, false), (Screen.width, Screen.height, Screen.fullScreen));
             NoExceptions();
         }
 

@@ -121,7 +121,9 @@ namespace Menu
 		public void Show()
 		{
 			// Stores the current count before showing, so the badge reads zero on later checks
-			// until the set of uninstalled packs changes.
+			// until the set of uninstalled packs changes. The stored count is cleared first, so the
+			// property gives the real count and not zero.
+			PlayerPrefs.DeleteKey("NewAddonsCount");
 			PlayerPrefs.SetInt("NewAddonsCount", NewAddonsCount);
 			gameObject.SetActive(true);
 			// Children are destroyed back to front because the child indexes shift as entries are

@@ -81,6 +81,7 @@ namespace Menu
                 UnityWebRequest request = new UnityWebRequest(Environment.PromoUrl, "GET", dl, null);
                 request.SendWebRequest().completed += (AsyncOperation ao0) =>
                 {
+                    _pending = false;
                     gameObject.SetActive(false);
                     PromoJSON json = null;
                     try
@@ -96,7 +97,6 @@ namespace Menu
                     {
                         return;
                     }
-                    _pending = false;
                     // Seconds since the Unix epoch, truncated to uint so it can be compared with
                     // exp and start.
                     uint time = (uint)System.DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;

@@ -47,23 +47,24 @@ namespace UI.ViewControllers {
         }
 
         public void OnPrimaryClick() {
-            _primaryButton.interactable = false;
-            _awaitingKey = true;
-            _awaitingAlternative = false;
-            // Another row still waiting is reset first, so only one row listens at a time.
+            // The row still waiting, this one or another, is reset first, so only one row listens at a
+            // time.
             if(_awaitingBs) {
                 _awaitingBs.Init();
             }
+            _primaryButton.interactable = false;
+            _awaitingKey = true;
+            _awaitingAlternative = false;
             _awaitingBs = this;
         }
 
         public void OnSecondaryClick() {
-            _secondaryButton.interactable = false;
-            _awaitingKey = true;
-            _awaitingAlternative = true;
             if(_awaitingBs) {
                 _awaitingBs.Init();
             }
+            _secondaryButton.interactable = false;
+            _awaitingKey = true;
+            _awaitingAlternative = true;
             _awaitingBs = this;
         }
 

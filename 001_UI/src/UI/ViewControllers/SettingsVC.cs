@@ -287,7 +287,7 @@ namespace UI.ViewControllers {
 			_resolutionHeight.text = _resolutionWidth.text = resolution.width + "x" + resolution.height + "@" + resolution.refreshRate + "Hz";
 			_resolutionWidth.gameObject.SetActive(slider.value > slider.maxValue / 2.0f);
 			_resolutionHeight.gameObject.SetActive(!_resolutionWidth.gameObject.activeSelf);
-			_applyButton.gameObject.SetActive(true);
+			ShowApplyButton();
 		}
 
 		public void OnQualityChange() {
@@ -338,8 +338,8 @@ namespace UI.ViewControllers {
 		public void OnApplyButtonClick(Button button) {
 			_applyButton.gameObject.SetActive(false);
 			// Current values are captured before applying, so SaveTimeout can restore them.
-			_originalResolutionW = Screen.currentResolution.width;
-			_originalResolutionH = Screen.currentResolution.height;
+			_originalResolutionW = Screen.width;
+			_originalResolutionH = Screen.height;
 			_originalFullscreen = Screen.fullScreen;
 			_originalAntiAliasing = Client.PersistentData.GetInt("Options:AntiAliasing", 0) == 1;
 			_originalScale = Mathf.Clamp(Client.PersistentData.GetFloat("Options:InterfaceScale", 1.0f), .5f, 1.5f);

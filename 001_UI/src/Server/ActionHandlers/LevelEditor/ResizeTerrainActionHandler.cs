@@ -91,16 +91,16 @@ namespace Server.ActionHandlers.LevelEditor
 
 			// Runtime size must match the new model before the recalculation uses it.
 			railsRuntime.SetTerrainSize(newWidth, newHeight);
-			RailsModelUtils.RecalculateBridgesAndTunnels(true, model, controller);
 
-			// Objects are shifted after the recalculation, so it still sees their old cells;
-			// objects may end up outside the new bounds.
+			// Objects are shifted before the recalculation, so it sees their new cells; objects
+			// may end up outside the new bounds.
 			if (offsetX != 0 || offsetY != 0)
 			{
 				Vector2I offset = new Vector2I(offsetX, offsetY);
 				foreach (KeyValuePair<string, LevelObjectModel> item in model.LevelObjectsModel.Objects)
 					item.Value.Cell.V += offset;
 			}
+			RailsModelUtils.RecalculateBridgesAndTunnels(true, model, controller);
 
 			// Cell caches are rebuilt last, from the final dimensions.
 			Client.GameCaches.InitCells(model.TerrainModel.Width.V, model.TerrainModel.Height.V);
