@@ -41,8 +41,7 @@ namespace UnityEngine
         public static int height { get; internal set; } = 1080;
         public static bool fullScreen { get; set; } = true;
         // In a window the display's own mode, the desktop's 1920x1080, is reported and not the window's size.
-        public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 }
-            : new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = fullScreen ? width : 1920, height = fullScreen ? height : 1080, refreshRate = 60 };
         // A few display modes at the current refresh rate, smallest first; the default screen is one of them.
         public static Resolution[] resolutions => Array.ConvertAll(new[] { 1280, 1600, 1920, 2560 },
             w => new Resolution { width = w, height = w * 9 / 16, refreshRate = currentResolution.refreshRate });
